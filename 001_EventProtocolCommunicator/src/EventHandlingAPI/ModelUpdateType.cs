@@ -1,0 +1,13 @@
+namespace EventProtocolCommunicator.EventHandlingAPI
+{
+    /// <summary>
+    /// How a model update is applied.
+    /// </summary>
+    public enum ModelUpdateType
+    {
+        partial,
+        complete,
+        persistent,
+        invalidate
+    }
+}

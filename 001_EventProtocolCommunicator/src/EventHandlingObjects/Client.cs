@@ -1,0 +1,8 @@
+using EventProtocolCommunicator.EventHandlingAPI;
+
+namespace EventProtocolCommunicator.EventHandlingObjects
+{
+    public partial class Client : IClient
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace ICSharpEventHandler.Interfaces.Enumerations {
+
+    /// <summary>
+    /// The axis a flow layout follows.
+    /// </summary>
+    public enum Axis {
+        X, Y
+    }
+
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Media.Imaging;
+using UIProtocol.UiClientCore.Managers;
+using UiTv.Utils;
+
+namespace UIProtocol.dotNET.GenericClient.Converters
+{
+
+    /// <summary>
+    /// Loads an image from inline base64 text or downloads it over HTTP from the server.
+    /// </summary>
+    public class StringToBitmapConverter : IValueConverter
+    {
+
+        private ClientManager _clientManagerReference;
+        private BitmapImage _myBitmapImage;
+        private string _sourceUri;
+
+        private StringToBitmapConverter() { }
+
+        public StringToBitmapConverter(ClientManager clientManagerReferece)
+        {
+            _clientManagerReference = clientManagerReferece;
+        }
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            try
+            {
+                // This empty bitmap is returned only when base64 decoding fails.
+                _myBitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+
+                string valueString = value.ToString();
+                
+                //Image encoded into base64 string
+                if (valueString.Length > 512)
+                {
+                    try
+                    {
+                        // A string longer than 512 characters is assumed to be base64; shorter
+                        // inline data is treated as a path or URL instead.
+                        byte[] binaryData = System.Convert.FromBase64String(valueString);
+
+                        System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(binaryData);
+
+                       
+                        BitmapImage bi = new BitmapImage();
+                        bi.BeginInit();
+                        bi.StreamSource = memoryStream;
+                        // The memory stream is left open because the image reads from it when
+                        // EndInit runs.
+                        bi.EndInit();
+                        return bi;
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.WriteException(ex);
+                    }
+                }else
+                {
+
+                    if (valueString.Contains("http:") == false)
+                    {
+                        _sourceUri = string.Format("http://{0}:{1}/{2}", _clientManagerReference.ServerProperties.Address, _clientManagerReference.ServerProperties.HttpPort, value);
+                    }
+                    else
+                    {
+                        _sourceUri = valueString;
+                    }
+
+                    //Create web-request
+                    System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(_sourceUri);
+                    request.Timeout = 5000; //set the Timeout to 5 seconds.
+                    request.ReadWriteTimeout = 20000; // set the data transfer Timeout to 20 seconds.
+                    // The download runs synchronously on the calling thread, so a slow server can
+                    // hold up the conversion for up to the timeouts above.
+                    System.Net.HttpWebResponse response = ((System.Net.HttpWebResponse)(request.GetResponse()));
+                    System.IO.Stream stream = response.GetResponseStream();
+
+                    // Re-encoding through System.Drawing as PNG hands WPF a fully buffered
+                    // seekable stream instead of the network stream.
+                    System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
+                    System.IO.MemoryStream mem = new System.IO.MemoryStream();
+                    img.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
+
+                    System.Windows.Media.Imaging.BitmapImage b = new System.Windows.Media.Imaging.BitmapImage();
+                    b.BeginInit();
+                    b.StreamSource = mem;
+                    // The memory stream has been written to the end and is not rewound before
+                    // EndInit.
+                    b.EndInit();
+
+                    return b;
+                }
+
+                return _myBitmapImage;
+            }
+            catch (FormatException exFormat)
+            {
+                Log.Write(SeverityEnum.ERROR,"Number value has wrong format  (string2bitmap) " + exFormat.Message);
+                return new BitmapImage();
+            }
+            catch (Exception ex)
+            {
+                Log.Write(SeverityEnum.ERROR, "Exception during conversion (string2bitmap) " + ex.Message);
+                return new BitmapImage();
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value is BitmapImage)
+            {
+                // Images built from streams have no UriSource, so this throws for them.
+                return ((BitmapImage)value).UriSource.ToString();
+            }
+            else
+            {
+                return "UNKNOWN";
+            }
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Globalization;
+
+using System.Windows;
+using System.Windows.Data;
+
+using UiTv.Utils;
+
+namespace UIProtocol.dotNET.GenericClient.Converters
+{
+    public class StringToThicknessConverter : IValueConverter
+    {
+        private readonly DependencyProperty _dependencyProperty;
+        private readonly FrameworkElement _border;
+        private readonly ThicknessPossition _thicknessPostion;
+
+        public StringToThicknessConverter(FrameworkElement border, DependencyProperty dependencyProperty, ThicknessPossition thicknessPossition)
+        {
+            _border = border;
+            _dependencyProperty = dependencyProperty;
+            _thicknessPostion = thicknessPossition;
+        }
+
+        #region IValueConverter Members
+
+        /// <summary>
+        /// Replaces one side of the element's current thickness and keeps the other three.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            try
+            {
+                NumberFormatInfo provider = CultureInfo.InvariantCulture.NumberFormat;
+                string valueNormalized = value.ToString();
+                valueNormalized = valueNormalized.Replace(",", ".");
+                // Commas become dots, so "2,5" parses as 2.5 with the invariant culture.
+                double bordertThickness = Double.Parse(valueNormalized, provider);
+
+                // Read at conversion time, so sides set by earlier conversions are kept; the
+                // property must hold a Thickness.
+                Thickness currentBorderThickness = (Thickness)_border.GetValue(_dependencyProperty);
+                Thickness newBorderThickness = currentBorderThickness;
+
+                // Negative widths are ignored and the current thickness is returned unchanged.
+                if (bordertThickness >= 0)
+                {
+                    switch (_thicknessPostion)
+                    {
+                        case ThicknessPossition.Left:
+                            newBorderThickness = new Thickness(bordertThickness, currentBorderThickness.Top, currentBorderThickness.Right, currentBorderThickness.Bottom);
+                            break;
+
+                        case ThicknessPossition.Top:
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, bordertThickness, currentBorderThickness.Right, currentBorderThickness.Bottom);
+                            break;
+
+                        case ThicknessPossition.Right:
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, bordertThickness, currentBorderThickness.Bottom);
+                            break;
+
+                        // Any position other than Left, Top or Right sets the bottom side.
+                        default:
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, currentBorderThickness.Right, bordertThickness);
+                            break;
+                    }
+                }
+                return newBorderThickness;
+            }
+            catch (FormatException ex)
+            {
+                Log.Write(SeverityEnum.WARN, string.Format("Number value has wrong format (string2thickness) {0}", ex.Message));
+                // Errors return a double, not a Thickness.
+                return 1d;
+            }
+            catch (Exception ex)
+            {
+                Log.Write(SeverityEnum.WARN, string.Format("Exception during conversion (string2thickness) {0}", ex.Message));
+                return 1d;
+            }
+        }
+
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is double)
+            {
+                return value;
+            }
+        else return 0d;
+    }
+
+        #endregion
+    }
+}

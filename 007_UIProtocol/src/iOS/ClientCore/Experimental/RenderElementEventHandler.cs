@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using EventProtocolCommunicator.EventHandlingAPI;
+using EventProtocolCommunicator.EventHandlingObjects;
+using EventProtocolCommunicator;
+using UIProtocol.UiClientCore.Managers;
+
+namespace UIProtocol.iOS.ClientCore.Experimental
+{
+    class RenderElementEventHandler : IEventHandler
+    {
+        private const string _id = "public.element.render";
+        private ClientManager _clientManager;
+
+        public RenderElementEventHandler(ClientManager clientManager)
+        {
+            this._clientManager = clientManager;
+        }
+
+        #region IEventHandler Members
+
+        public string getId()
+        {
+            return _id;
+        }
+
+        public string handleEvent(Event @event)
+        {
+            // The cast throws InvalidCastException if the renderer returns an event that is not a
+            // UIPEvent.
+            UIPEvent re = (UIPEvent)_clientManager.Renderer.RenderElementBitmap(@event);
+            if (re == null)
+            {
+                Console.WriteLine("Can not handle event, event properties");
+                // Cast of the properties to Dictionary<string, string>; any other type throws
+                // InvalidCastException here.
+                foreach(KeyValuePair<string, string> ev in (Dictionary<string, string>)@event.getProperties())
+                {
+                    Console.WriteLine(String.Format("Property: {0} - {1}", ev.Key, ev.Value));
+                }
+            }
+            // When re is null the properties are logged above, but this line then throws
+            // NullReferenceException.
+            return re.GetConcreteContent();
+        }
+
+        #endregion
+    }
+}

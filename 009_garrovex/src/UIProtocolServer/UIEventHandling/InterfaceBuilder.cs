@@ -1,0 +1,273 @@
+using System.Xml;
+using System.Text;
+using System.IO;
+
+using ICSharpEventHandler.Interfaces;
+
+namespace UIProtocolServer.UIEventHandling
+{
+    public partial class InterfaceBuilder : IInterfaceBuilder
+    {
+        /// <summary>
+        /// Holds the document being built; it stays null until initializeInterface or
+        /// initializeInterfaceFromXml runs, and every other method dereferences it.
+        /// </summary>
+        private XmlDocument _document = null;
+        /// <summary>
+        /// Cursor for nesting: each introduce call appends under it and moves it down, each
+        /// finalize call moves it back to the parent, so calls must come in matched pairs.
+        /// </summary>
+        private XmlElement _currentElement = null;
+
+        /// <summary>
+        /// Starts a fresh document and drops any earlier one, giving UIProtocol version 1.0, then
+        /// interfaces, then one interface of the given class, with the cursor on the interface.
+        /// </summary>
+        public void initializeInterface(string interfaceClass)
+        {
+            _document = new XmlDocument();
+            XmlDeclaration xmldecl = _document.CreateXmlDeclaration("1.0", "utf-8", null);
+            XmlElement uipElement = _document.CreateElement("UIProtocol");
+            uipElement.SetAttribute("version", "1.0");
+            XmlElement interfacesElement = _document.CreateElement("interfaces");
+            XmlElement interfaceElement = _document.CreateElement("interface");
+            interfaceElement.SetAttribute("class", string.Format("{0}", interfaceClass));
+            _currentElement = interfaceElement;
+            uipElement.AppendChild(interfacesElement);
+            interfacesElement.AppendChild(interfaceElement);
+            // The declaration is appended before the root element, because XmlDocument allows a
+            // declaration only as the first node.
+            _document.AppendChild(xmldecl);
+            _document.AppendChild(uipElement);
+        }
+
+        public void introduceContainer(string id, string clazz)
+        {
+            XmlElement containerElement = _document.CreateElement("container");
+            if (!string.IsNullOrEmpty(id))
+            {
+                containerElement.SetAttribute("id", id);
+            }
+            if (!string.IsNullOrEmpty(clazz))
+            {
+                containerElement.SetAttribute("class", clazz);
+            }
+            _currentElement.AppendChild(containerElement);
+            _currentElement = containerElement;
+        }
+
+        public void finalizeContainer()
+        {
+            // Casting the parent to XmlElement throws when the cursor is already on the interface
+            // element, whose parent is interfaces, and again one level up at the document node; an
+            // extra finalize past the root fails here.
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+        /// <summary>
+        /// The model argument is accepted but never written to the layout element.
+        /// </summary>
+        public void introduceLayout(string clazz, string model)
+        {
+            XmlElement layoutElement = _document.CreateElement("layout");
+            if (!string.IsNullOrEmpty(clazz))
+            {
+                layoutElement.SetAttribute("class", clazz);
+            }
+            _currentElement.AppendChild(layoutElement);
+            _currentElement = layoutElement;
+        }
+
+        public void finalizeLayout()
+        {
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+
+        public void introduceElement(string id, string clazz, string model)
+        {
+            XmlElement elementElement = _document.CreateElement("element");
+            if (!string.IsNullOrEmpty(id))
+            {
+                elementElement.SetAttribute("id", id);
+            }
+            if (!string.IsNullOrEmpty(clazz))
+            {
+                elementElement.SetAttribute("class", clazz);
+            }
+            _currentElement.AppendChild(elementElement);
+            _currentElement = elementElement;
+        }
+
+        public void finalizeElement()
+        {
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+        public void introduceBehaviour(string trigger, string action, bool @implicit)
+        {
+            XmlElement behaviorElement = _document.CreateElement("behavior");
+            if (!string.IsNullOrEmpty(trigger))
+            {
+                behaviorElement.SetAttribute("trigger", trigger);
+            }
+            if (!string.IsNullOrEmpty(action))
+            {
+                behaviorElement.SetAttribute("action", action);
+            }
+            _currentElement.AppendChild(behaviorElement);
+            _currentElement = behaviorElement;
+        }
+
+        public void finalizeBehaviour()
+        {
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+        public void introducePosition(string model, string layout)
+        {
+            XmlElement behaviorElement = _document.CreateElement("position");
+            if (!string.IsNullOrEmpty(model))
+            {
+                behaviorElement.SetAttribute("model", model);
+            }
+            if (!string.IsNullOrEmpty(layout))
+            {
+                behaviorElement.SetAttribute("layout", layout);
+            }
+            _currentElement.AppendChild(behaviorElement);
+            _currentElement = behaviorElement;
+        }
+
+        public void finalizePosition()
+        {
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+        /// <summary>
+        /// Both arguments are ignored, so the style element always comes out with no attributes.
+        /// </summary>
+        public void introduceStyle(string model, string layout)
+        {
+            XmlElement behaviorElement = _document.CreateElement("style");
+            _currentElement.AppendChild(behaviorElement);
+            _currentElement = behaviorElement;
+        }
+
+        public void finalizeStyle()
+        {
+            _currentElement = (XmlElement)_currentElement.ParentNode;
+        }
+
+
+        /// <summary>
+        /// Unlike the introduce methods, this appends a leaf and leaves the cursor where it was, so
+        /// no finalize call follows; domain is not written.
+        /// </summary>
+        public void createProperties(string values, string names, string domain, string keys, string separator)
+        {
+            XmlElement behaviorElement = _document.CreateElement("properties");
+            if (!string.IsNullOrEmpty(names))
+            {
+                behaviorElement.SetAttribute("names", names);
+            }
+            if (!string.IsNullOrEmpty(keys))
+            {
+                behaviorElement.SetAttribute("keys", keys);
+            }
+            if (!string.IsNullOrEmpty(values))
+            {
+                behaviorElement.SetAttribute("values", values);
+            }
+            if (!string.IsNullOrEmpty(separator))
+            {
+                behaviorElement.SetAttribute("separator", separator);
+            }
+            _currentElement.AppendChild(behaviorElement);
+        }
+
+        public void createProperty(string value, string name, string key, string converter)
+        {
+            XmlElement behaviorElement = _document.CreateElement("property");
+            if (!string.IsNullOrEmpty(name))
+            {
+                behaviorElement.SetAttribute("name", name);
+            }
+            if (!string.IsNullOrEmpty(key))
+            {
+                behaviorElement.SetAttribute("key", key);
+            }
+            if (!string.IsNullOrEmpty(value))
+            {
+                behaviorElement.SetAttribute("value", value);
+            }
+            if (!string.IsNullOrEmpty(converter))
+            {
+                behaviorElement.SetAttribute("converter", converter);
+            }
+            _currentElement.AppendChild(behaviorElement);
+        }
+
+        /// <summary>
+        /// Adds a complete public.flow layout as a leaf and leaves the cursor in place. Wrap is
+        /// always written, using bool.ToString, so the value is "True" or "False".
+        /// </summary>
+        public void createFlowLayout(string axis, string direction, bool wrap)
+        {
+            XmlElement layoutElement = _document.CreateElement("layout");
+            layoutElement.SetAttribute("class", "public.flow");
+            if (!string.IsNullOrEmpty(axis))
+            {
+                XmlElement child = _document.CreateElement("property");
+                child.SetAttribute("name", "axis");
+                child.SetAttribute("value", axis);
+                layoutElement.AppendChild(child);
+            }
+            if (!string.IsNullOrEmpty(direction))
+            {
+                XmlElement child1 = _document.CreateElement("property");
+                child1.SetAttribute("name", "direction");
+                child1.SetAttribute("value", direction);
+                layoutElement.AppendChild(child1);
+            }
+            XmlElement child2 = _document.CreateElement("property");
+            child2.SetAttribute("name", "wrap");
+            child2.SetAttribute("value", wrap.ToString());
+            layoutElement.AppendChild(child2);
+            _currentElement.AppendChild(layoutElement);
+        }
+
+        /// <summary>
+        /// Replaces the document with the parsed text but leaves _currentElement alone, so
+        /// introduce calls made afterwards still append to the old tree; the two model texts are
+        /// ignored.
+        /// </summary>
+        public void initializeInterfaceFromXml(string interfaceOutText, string textModelOutText, string styleModelOutText)
+        {
+            XmlReader reader = XmlReader.Create(new StringReader(interfaceOutText));
+            _document = new XmlDocument();
+            _document.Load(reader);
+        }
+
+        /// <summary>
+        /// Writes the document with indentation into a string; since a StringWriter reports UTF-16,
+        /// the output is not guaranteed to keep the utf-8 declaration set in initializeInterface.
+        /// </summary>
+        public string GetStringConent()
+        {
+            StringBuilder sb = new StringBuilder();
+            var xtw = new XmlTextWriter(new StringWriter(sb))
+            {
+                Formatting = Formatting.Indented
+            };
+
+            _document.WriteTo(xtw);
+            return sb.ToString();
+        }
+
+        public XmlElement GetRootElement()
+        {
+            return _document.DocumentElement;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace UIProtocolServer.UIEventHandling.JScript
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class JScriptEventManager
+    {
+    }
+}
