@@ -32,5 +32,18 @@ namespace EventProtocolCommunicator.EventHandlingObjects
         {
             return _properties;
         }
+
+        /// <summary>
+        /// Fills each variant name with this event's property of that name, or keeps the given value.
+        /// </summary>
+        public Map<string, string> prepareVariantMap(Map<string, string> parameters)
+        {
+            Map<string, string> variantMap = new Map<string, string>();
+            foreach (var parameter in parameters)
+            {
+                variantMap.Add(parameter.Key, _properties.ContainsKey(parameter.Key) ? _properties[parameter.Key] : parameter.Value);
+            }
+            return variantMap;
+        }
     }
 }
