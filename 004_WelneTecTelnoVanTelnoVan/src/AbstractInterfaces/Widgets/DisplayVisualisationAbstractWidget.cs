@@ -3,7 +3,6 @@ using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Labels;
 using WelneTec.TelnoVan.TelnoVan.Common;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
-using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Displayable;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements;

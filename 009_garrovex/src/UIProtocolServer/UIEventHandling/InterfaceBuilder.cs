@@ -238,6 +238,100 @@ namespace UIProtocolServer.UIEventHandling
         }
 
         /// <summary>
+        /// Adds a public.absolute layout as a leaf and leaves the cursor in place.
+        /// </summary>
+        public void createAbsoluteLayout()
+        {
+            XmlElement layoutElement = _document.CreateElement("layout");
+            layoutElement.SetAttribute("class", "public.absolute");
+            _currentElement.AppendChild(layoutElement);
+        }
+
+        /// <summary>
+        /// Adds a complete public.grid layout as a leaf and leaves the cursor in place.
+        /// </summary>
+        public void createGridLayout(int rows, int columns, int minWidth, int minHeight, int prefWidth, int prefHeight, int maxWidth, int maxHeight, int growWidth, int growHeight, int overWidth, int overHeight)
+        {
+            XmlElement layoutElement = _document.CreateElement("layout");
+            layoutElement.SetAttribute("class", "public.grid");
+            AppendProperty(layoutElement, "rows", rows.ToString());
+            AppendProperty(layoutElement, "columns", columns.ToString());
+            AppendProperty(layoutElement, "min.width", minWidth.ToString());
+            AppendProperty(layoutElement, "min.height", minHeight.ToString());
+            AppendProperty(layoutElement, "pref.width", prefWidth.ToString());
+            AppendProperty(layoutElement, "pref.height", prefHeight.ToString());
+            AppendProperty(layoutElement, "max.width", maxWidth.ToString());
+            AppendProperty(layoutElement, "max.height", maxHeight.ToString());
+            AppendProperty(layoutElement, "grow.width", growWidth.ToString());
+            AppendProperty(layoutElement, "grow.height", growHeight.ToString());
+            AppendProperty(layoutElement, "over.width", overWidth.ToString());
+            AppendProperty(layoutElement, "over.height", overHeight.ToString());
+            _currentElement.AppendChild(layoutElement);
+        }
+
+        /// <summary>
+        /// Adds a complete position as a leaf and leaves the cursor in place.
+        /// </summary>
+        public void createAbsolutePosition(int row, int column, int width, int height, int spreadX, int spreadY)
+        {
+            XmlElement positionElement = _document.CreateElement("position");
+            AppendProperty(positionElement, "row", row.ToString());
+            AppendProperty(positionElement, "column", column.ToString());
+            AppendProperty(positionElement, "width", width.ToString());
+            AppendProperty(positionElement, "height", height.ToString());
+            AppendProperty(positionElement, "spread.x", spreadX.ToString());
+            AppendProperty(positionElement, "spread.y", spreadY.ToString());
+            _currentElement.AppendChild(positionElement);
+        }
+
+        /// <summary>
+        /// Introduces a public.button with its text, font style and action; finalizeElement closes it.
+        /// </summary>
+        public void introduceButton(string id, string label, string fontColor, string fontSize, string handler)
+        {
+            introduceStaticLabel(id, label, fontColor, fontSize);
+            _currentElement.SetAttribute("class", "public.button");
+            introduceBehaviour("action", handler, false);
+            finalizeBehaviour();
+        }
+
+        /// <summary>
+        /// Introduces a public.text showing the given text; finalizeElement closes it.
+        /// </summary>
+        public void introduceStaticLabel(string id, string label, string fontColor, string fontSize)
+        {
+            introduceElement(id, "public.text", null);
+            createProperty(label, "text", null, null);
+            AppendFontStyle(fontColor, fontSize);
+        }
+
+        /// <summary>
+        /// Introduces a public.text bound to the given model key; finalizeElement closes it.
+        /// </summary>
+        public void introduceDynamicLabel(string id, string bind, string fontColor, string fontSize)
+        {
+            introduceElement(id, "public.text", null);
+            createProperty(null, "text", bind, null);
+            AppendFontStyle(fontColor, fontSize);
+        }
+
+        private void AppendFontStyle(string fontColor, string fontSize)
+        {
+            introduceStyle(null, null);
+            createProperty(fontColor, "font.color", null, null);
+            createProperty(fontSize, "font.size", null, null);
+            finalizeStyle();
+        }
+
+        private void AppendProperty(XmlElement parent, string name, string value)
+        {
+            XmlElement child = _document.CreateElement("property");
+            child.SetAttribute("name", name);
+            child.SetAttribute("value", value);
+            parent.AppendChild(child);
+        }
+
+        /// <summary>
         /// Replaces the document with the parsed text but leaves _currentElement alone, so
         /// introduce calls made afterwards still append to the old tree; the two model texts are
         /// ignored.

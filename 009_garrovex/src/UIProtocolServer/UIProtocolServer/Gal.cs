@@ -265,7 +265,7 @@ namespace UIProtocolServer.UIProtocolServer
             properties.Add(new ModelItem("screen_dpi", null, xmlClient.ClientInfo.Screen_Dpi));
             properties.Add(new ModelItem("supported_elements", null, xmlClient.ClientInfo.Elements));
 
-            modelManager.UpdateModel(modelName, properties, ModelUpdateType.FullReplace, xmlClient, 0, null);
+            modelManager.UpdateModel(modelName, properties, ModelUpdateType.complete, xmlClient, 0, null);
         }
 
         /// <summary>

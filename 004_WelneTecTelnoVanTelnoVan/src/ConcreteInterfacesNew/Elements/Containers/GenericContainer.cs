@@ -40,6 +40,14 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
         public Hashtable Properties { get; private set; }
 
         /// <summary>
+        /// The mapping lays out the children; the transparent container takes the space it is given.
+        /// </summary>
+        public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
+        {
+            return available;
+        }
+
+        /// <summary>
         /// Children are appended in their abstract order, so sibling order in the XML follows the
         /// abstract model.
         /// </summary>

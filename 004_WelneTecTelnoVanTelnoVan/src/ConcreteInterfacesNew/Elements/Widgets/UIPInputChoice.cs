@@ -3,24 +3,19 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using WelneTec.TelnoVan.TelnoVan.Dispatcher;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Support;
-using WelneTec.TelnoVan.TelnoVan.ToPresentation.Delegates;
-using WelneTec.TelnoVan.TelnoVan.Rules;
 using System.Xml;
 using garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces;
-using WelneTec.TelnoVan.TelnoVan.Abstraction.Widgets;
 using System.Net;
 using System.Net.Sockets;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets;
-using WelneTec.TelnoVan.TelnoVan.Sorting.Optimization;
 
 namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 {

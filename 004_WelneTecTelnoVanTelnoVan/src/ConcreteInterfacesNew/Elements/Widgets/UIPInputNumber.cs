@@ -11,7 +11,6 @@ using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Support;
-using UIProtocolServer.Messages;
 using garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces;
 using EventProtocolCommunicator;
 using Property = WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property;

@@ -1,8 +1,6 @@
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
-using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Widgets;
-using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Helpers;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Support;

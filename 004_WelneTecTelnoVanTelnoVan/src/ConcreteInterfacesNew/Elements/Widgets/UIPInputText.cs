@@ -2,17 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WelneTec.TelnoVan.TelnoVan.Dispatcher;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Support;
-using WelneTec.TelnoVan.TelnoVan.ToPresentation.Delegates;
 using garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces;
 using WelneTec.TelnoVan.TelnoVan.Interfaces;
-using WelneTec.TelnoVan.TelnoVan.Logging;
-using garrovex.UCH.UIProtocolUIPM.TelnoVan.Communication;
 using System.Net;
 using System.Net.Sockets;
 using System.Globalization;
@@ -20,8 +16,6 @@ using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets;
 using System.Xml;
-using UIProtocolServer.Communication.Messages;
-using UIProtocolCommunication;
 using UIProtocolServer.Utils;
 
 namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets

@@ -7,8 +7,6 @@ using System.Xml;
 using WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
-using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Widgets;
-using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Helpers;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces;
 using System.Globalization;
 using Position = garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces.Position;

@@ -63,7 +63,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
             try
             {
                 List<ModelItem> valuesToUpdate = new List<ModelItem>() { new ModelItem(name, key, value) };
-                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.UPDATE, _clientReference, 0, null);
+                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.partial, _clientReference, 0, null);
 
                 Dictionary<string, object> newValuesForScript = new Dictionary<string, object>();
 
@@ -88,7 +88,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
             {
                 List<ModelItem> valuesToUpdate = new List<ModelItem>() { new ModelItem(name, key, value) };
                 // modelUpdateType is accepted, but UPDATE is always passed in its place.
-                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.UPDATE, _clientReference, duration, interpolation);
+                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.partial, _clientReference, duration, interpolation);
 
                 Dictionary<string, object> newValuesForScript = new Dictionary<string, object>();
 
@@ -112,7 +112,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
             try
             {
                 List<ModelItem> valuesToUpdate = new List<ModelItem>() { new ModelItem(name, null, value) };
-                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.UPDATE, _clientReference, 0, null);
+                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.partial, _clientReference, 0, null);
 
                 Dictionary<string, object> newValuesForScript = new Dictionary<string, object>();
 

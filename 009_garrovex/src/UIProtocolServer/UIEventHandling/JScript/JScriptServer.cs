@@ -95,7 +95,7 @@ namespace UIProtocolServer.UIEventHandling.JScript {
                     // A single item with a null key. The model manager decides which items come
                     // back as updated.
                     List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> ml = new List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem>() { new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem(name, null, value) };
-                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> updatedModel = _galReference.ModelManager.UpdateModel(modelId, garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelUpdateOrigin.EventHandler, ml, garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType.Update);
+                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> updatedModel = _galReference.ModelManager.UpdateModel(modelId, garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelUpdateOrigin.EventHandler, ml, garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType.partial);
                     Dictionary<string, object> result = new Dictionary<string, object>();
                     foreach (garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem mItem in updatedModel)
                     {
@@ -273,6 +273,15 @@ namespace UIProtocolServer.UIEventHandling.JScript {
         // invalidateModel
         public void invalidateModel(string modelId) {
             
+        }
+        
+        /// <summary>
+        /// The server's properties, as a connecting client receives them in server.properties.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, string> properties {
+            get {
+                return new System.Collections.Generic.Dictionary<string, string> { { "http.port", global::UIProtocolServer.UIProtocolServer.Settings.HttpServerPort.ToString(System.Globalization.CultureInfo.InvariantCulture) } };
+            }
         }
         
         /// <summary>

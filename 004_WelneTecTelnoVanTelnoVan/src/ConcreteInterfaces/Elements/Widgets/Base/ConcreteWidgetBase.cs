@@ -53,6 +53,17 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Widgets.Base
         public Hashtable Properties { get; private set; }
 
         /// <summary>
+        /// Appends the widget as an element of its class with its position.
+        /// </summary>
+        public void AppendConcreteContent(System.Xml.XmlElement element)
+        {
+            System.Xml.XmlElement objectElement = element.OwnerDocument.CreateElement("element");
+            objectElement.SetAttribute("class", Class);
+            Position.AppendConcreteContent(objectElement);
+            element.AppendChild(objectElement);
+        }
+
+        /// <summary>
         /// Matching is by exact runtime type, so subclasses of a listed type do not match.
         /// </summary>
         public bool CompliesToAbstractElement(IAbstractElement abstractElement)

@@ -9,7 +9,6 @@ using System.IO;
 using System.Xml;
 using garrovex.UCH.UIProtocolUIPM.UIProtocolServer;
 using UIProtocolServer.Utils;
-using garrovex.UCH.UIProtocolUIPM.TelnoVan.Widgets;
 using garrovex.UCH.UIProtocolUIPM.UIEventHandling;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces;
@@ -267,7 +266,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                     {
                         List<ModelItem> update = new List<ModelItem>();
                         update.Add(new ModelItem("current.id", null, "q00" + (newUserInt + 1)));
-                        this.galReference.ModelManager.UpdateModel("igs.user", update, ModelUpdateType.MODIFY, xmlClient, 0, null);
+                        this.galReference.ModelManager.UpdateModel("igs.user", update, ModelUpdateType.partial, xmlClient, 0, null);
                     }
                      string currentID = this.galReference.ModelManager.GetModel("igs.user").GetModelItem("current.id").Value.ToString();
                      
@@ -306,7 +305,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
             update.Add(new ModelItem("screen_dpi", null, clientInfo.Screen_Dpi));
             update.Add(new ModelItem("supported_elements", null, clientInfo.Elements));
 
-            galReference.ModelManager.UpdateModel(modelID, update, ModelUpdateType.MODIFY, null, 0, null);           
+            galReference.ModelManager.UpdateModel(modelID, update, ModelUpdateType.partial, null, 0, null);           
 
         }
 
@@ -386,7 +385,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                 List<ModelItem> update = new List<ModelItem>();
                 update.Add(new ModelItem(interfaceClass, defaultInterfacesForDevices[interfaceClass].ToString(), null));
 
-                galReference.ModelManager.UpdateModel("public.interfaces", update, ModelUpdateType.MODIFY, xmlClient, 0, null);
+                galReference.ModelManager.UpdateModel("public.interfaces", update, ModelUpdateType.partial, xmlClient, 0, null);
 
                 isInterfaceAvailable = true;
             }
@@ -409,7 +408,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                 List<ModelItem> update = new List<ModelItem>();
                 update.Add(new ModelItem("interfaceClass", "public.interfaces:" + rootClass, ""));
 
-                galReference.ModelManager.UpdateModel("public.interfaces", update, ModelUpdateType.MODIFY, xmlClient, 0, null);
+                galReference.ModelManager.UpdateModel("public.interfaces", update, ModelUpdateType.partial, xmlClient, 0, null);
             }
         }
         #endregion

@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using EventProtocolCommunicator.EventHandlingAPI;
+using ModelUpdateType = garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType;
 using WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces;
 using WelneTec.TelnoVan.TelnoVan.Context;
 using UIProtocolServer.Core.Interfaces;
@@ -148,7 +149,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                 List<ModelItem> model = new List<ModelItem>();
                 model.Add(new ModelItem("language", null, locale));
 
-                UpdateModel("public.model.variant.default", model, ModelUpdateType.REPLACE, null, 0, "");
+                UpdateModel("public.model.variant.default", model, ModelUpdateType.complete, null, 0, "");
 
             }
         }
@@ -186,7 +187,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
             List<ModelItem> valuesToUpdate = new List<ModelItem>();
             valuesToUpdate.Add(new ModelItem(name, key, value));
 
-            UpdateModel(modelId, ModelUpdateOrigin.Unknown, ModelType.Client, valuesToUpdate, ModelUpdateType.REPLACE, null, 0, null);
+            UpdateModel(modelId, ModelUpdateOrigin.Unknown, ModelType.Client, valuesToUpdate, ModelUpdateType.complete, null, 0, null);
         }
 
         /// <summary>
@@ -281,7 +282,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                 this.UpdateDefaultModelVariant(id, valuesToUpdate, xmlClient);
             }
 
-            if (updateType == ModelUpdateType.PERSIST)
+            if (updateType == ModelUpdateType.persistent)
             {
                 if (model != null)
                 {
@@ -319,7 +320,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                     {
                         Model model = container.GetModelForDefaultVariant();
 
-                        NotifyClientAboutModelUpdate(model.Id, model.Values, xmlClient, ModelUpdateType.UPDATE, 0, null);//force to reapply new variant
+                        NotifyClientAboutModelUpdate(model.Id, model.Values, xmlClient, ModelUpdateType.partial, 0, null);//force to reapply new variant
                     }
                 }
             }
@@ -475,7 +476,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
         {
             List<ModelItem> sockets = new List<ModelItem>();
             sockets.Add(new ModelItem("root", xmlClient.ClientInfo.RootInterfaceClass, null));
-            UpdateModel("public.application", sockets, ModelUpdateType.REPLACE, xmlClient, 0, null);
+            UpdateModel("public.application", sockets, ModelUpdateType.complete, xmlClient, 0, null);
         }
 
         public void HandleModelRequest(CommandItem ci, XmlClient xmlClient)

@@ -1,6 +1,5 @@
 using System;
 using garrovex.UCH.UIProtocolUIPM.UIProtocolServer;
-using garrovex.UCH.UIProtocolUIPM.TelnoVan.Widgets;
 using garrovex.UCH.UIProtocolUIPM.UIEventHandling;
 using garrovex.UCH.UIProtocolUIPM.ModelHandling;
 

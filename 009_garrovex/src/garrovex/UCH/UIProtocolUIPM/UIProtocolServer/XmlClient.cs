@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using garrovex.UCH.UIProtocolUIPM.Exceptions;
-using UIEventProtocolLib.Interface;
 using UIProtocolServer.Core.Interfaces;
 using UIProtocolServer.Core;
 using UIProtocolServer.Utils;
