@@ -20,8 +20,9 @@ namespace UIProtocol.Tests
         public int HttpPort { get; }
 
         /// <summary>
-        /// Writes settings.xml with free ports unless useDefaultSettings, lets prepare fill the
-        /// folder, then starts the server and waits until its XML port accepts connections.
+        /// Writes settings.xml with free ports unless useDefaultSettings, copies the shipped
+        /// Applications folder and the mappings plug-in, lets prepare fill the folder, then starts
+        /// the server and waits until it has started.
         /// </summary>
         public ServerProcess(Action<string> prepare = null, bool useDefaultSettings = false, string workingDirectory = null)
         {
@@ -29,10 +30,15 @@ namespace UIProtocol.Tests
             Directory.CreateDirectory(WorkingDirectory);
             XmlPort = useDefaultSettings ? 5678 : EventProtocolTests.FreePort();
             HttpPort = useDefaultSettings ? 4567 : EventProtocolTests.FreePort();
-            if (!useDefaultSettings && workingDirectory == null)
+            if (!useDefaultSettings)
             {
                 File.WriteAllText(Path.Combine(WorkingDirectory, "settings.xml"), string.Format(
                     "<SettingsData><XmlServerPort>{0}</XmlServerPort><HttpServerPort>{1}</HttpServerPort></SettingsData>", XmlPort, HttpPort));
+            }
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Applications");
+            if (Directory.Exists(shipped) && workingDirectory == null)
+            {
+                ServingTests.CopyDirectory(shipped, Path.Combine(WorkingDirectory, "Applications"));
             }
             string mappings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mappings");
             if (Directory.Exists(mappings))

@@ -130,9 +130,10 @@ namespace UIProtocolServer.UIPApplication
         /// <summary>
         /// Recursively collects all directories holding concrete interfaces of this application
         /// </summary>
-        /// <returns>returns list of concrete interface directories</returns>
+        /// <returns>returns list of concrete interface directories; none for an application that is not backed by a package</returns>
         public List<DirectoryInfo> GetConcreteInterfaceDirectories()
         {
+            if (_path == null) return new List<DirectoryInfo>();
             return GetConcreteInterfaceDirectoriesRecursively(_path + "/" + "concrete" + "/" + "interfaces");
         }
 

@@ -186,7 +186,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// <summary>
         /// Creates HTML code for HTTP response
         /// </summary>
-        private static void CreateErrorMessage(string message, byte[] buffer, int readBytesCount)
+        private static void CreateErrorMessage(string message, byte[] buffer, out int readBytesCount)
         {
             string pageBody =
             "<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Strict//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd\">\r\n" +
@@ -200,8 +200,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             message +
             "\r\n</body>\r\n</html>";
 
-            readBytesCount = pageBody.Length;
-            Encoding.UTF8.GetBytes(pageBody, 0, readBytesCount, buffer, 500);
+            readBytesCount = Encoding.UTF8.GetBytes(pageBody, 0, pageBody.Length, buffer, 500);
         }
 
         /// <summary>
@@ -213,9 +212,16 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
             byte[] buffer = new byte[1048576];
             long length = 0;
+            int errorPageLength = 0;
+
+            // Without a file the error page takes the place of the first file chunk.
+            if (fs == null)
+            {
+                CreateErrorMessage("The requested file was not found.", buffer, out errorPageLength);
+            }
 
             // Content-Length is the full file length although later chunks are sent separately.
-            length = fs.Length;
+            length = fs != null ? fs.Length : errorPageLength;
 
             responseHeader.Append("HTTP/1.1 200 OK\r\n");
             responseHeader.Append("Server: UI Protocol Module (Win32)\r\n");
@@ -252,7 +258,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
             using (fs)
             {
-                int read = fs.Read(buffer, 500, 1048076);
+                int read = fs != null ? fs.Read(buffer, 500, 1048076) : errorPageLength;
                 // Requires the header to fit in 500 bytes; a longer header gives a negative start
                 // index.
                 int startIndex = 500 - responseHeader.Length;
