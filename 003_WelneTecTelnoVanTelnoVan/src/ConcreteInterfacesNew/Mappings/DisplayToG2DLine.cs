@@ -51,11 +51,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             {
                 // An explicit target is resolved against "public.g2d.line" instead of being
                 // checked against the elements the client supports.
-                return TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "public.g2d.line");
+                return WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "public.g2d.line");
             }
             else
             {
-                if (!TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+                if (!WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
                 {
                     return false;
                 }

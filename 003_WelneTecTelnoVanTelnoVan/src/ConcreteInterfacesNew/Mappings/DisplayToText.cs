@@ -35,7 +35,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		UIPText _concreteLabel;
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is DisplayAbstractWidget))
 				return false;
@@ -74,7 +74,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		 }
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.Layout"/>
-		public Position Layout(Position available, Context context, bool final, IConcreteContainer containerReference)
+		public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
 		 {
 			Position PosLabel = _concreteLabel.Layout(available, context, final, containerReference);
 			// The origin stays at the available position and the size is that of the label, since

@@ -35,7 +35,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		UIPMediaStill _mediaStill;
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is DisplayVisualisationAbstractWidget))
 				return false;
@@ -86,7 +86,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		 }
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.Layout"/>
-		public Position Layout(Position available, Context context, bool final, IConcreteContainer containerReference)
+		public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
 		 {
 			return _mediaStill.Layout(available, context, final, containerReference);
 		 }

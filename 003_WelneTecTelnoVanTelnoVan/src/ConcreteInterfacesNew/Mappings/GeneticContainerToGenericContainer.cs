@@ -53,11 +53,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             {
                 // An explicit "welnetec.target" restriction decides the result and skips the client
                 // support check.
-                return TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "");
+                return WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "");
             }
             else
             {
-                if (!TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+                if (!WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
                 {
                     return false;
                 }

@@ -38,7 +38,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		UIPInputChoice _choiceRadio;
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is InputAbstractWidget))
 				return false;
@@ -78,7 +78,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		 }
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.Layout"/>
-		public Position Layout(Position available, Context context, bool final, IConcreteContainer containerReference)
+		public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
 		 {
 			// Layout runs in two passes. The first pass measures each element and records the
 			// widest label in the container. The final pass places every radio at that shared

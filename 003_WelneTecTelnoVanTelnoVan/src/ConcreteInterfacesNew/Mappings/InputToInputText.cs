@@ -38,7 +38,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		protected UIPText _warningText;
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public virtual bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public virtual bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is InputAbstractWidget))
 				return false;
@@ -100,7 +100,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 		 }
 
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.Layout"/>
-		public virtual Position Layout(Position available, Context context, bool final, IConcreteContainer containerReference)
+		public virtual Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
 		 {
 			if (!final)
 			 {

@@ -20,7 +20,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 	class InputToInputTextPassword:InputToInputText, IMapping
 	 {		
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public override bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public override bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is InputAbstractWidget))
 				return false;
