@@ -49,8 +49,6 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
                 {
                     value = propertyNode.Attributes["value"].Value;
                 }
-                // The order of arguments here is (name, key, value), but the properties branch
-                // below passes (name, value, key).
                 WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property property = new WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property(name, key, value);
                 properties.Add(property.Name, property);
             }
@@ -91,7 +89,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
                         {
                             key = keys[i];
                         }
-                        properties.Add(names[i], new WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property(names[i], values[i], key));
+                        properties.Add(names[i], new WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property(names[i], key, values[i]));
                     }
                 }
                 else

@@ -87,8 +87,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                 if (element.Mappings.Count > 0)
                 {
                     bool next = false;
-                    // The key is checked in Restrictions, but the value is read from Properties.
-                    if (element is IAbstractContainer && element.Restrictions != null && element.Restrictions.ContainsKey("welnetec.layout.fill") && ((WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property)element.Properties["welnetec.layout.fill"]).Value == "remaining")
+                    if (element is IAbstractContainer && element.Restrictions != null && element.Restrictions.ContainsKey("welnetec.layout.fill") && ((WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property)element.Restrictions["welnetec.layout.fill"]).Value == "remaining")
                     {
                         toBeDone.Add((IAbstractContainer)element);
                         next=true;

@@ -66,7 +66,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 
 			if (abstractElement.Restrictions.ContainsKey("welnetec.target"))
 			 {
-				return SupportMethods.ResolveTargetMapping(abstractElement, "public.input.text");
+				return SupportMethods.ResolveTargetMapping(abstractElement, "public.input.text.password");
 			 }
 
 			// Only the exact, case-sensitive value "true" is accepted. A missing isPassword
