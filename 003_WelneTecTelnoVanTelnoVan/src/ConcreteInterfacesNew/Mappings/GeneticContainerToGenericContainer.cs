@@ -53,11 +53,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             {
                 // An explicit "welnetec.target" restriction decides the result and skips the client
                 // support check.
-                return TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "");
+                return WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.ResolveTargetMapping(abstractElement, "");
             }
             else
             {
-                if (!TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+                if (!WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
                 {
                     return false;
                 }
@@ -87,8 +87,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                 if (element.Mappings.Count > 0)
                 {
                     bool next = false;
-                    // The key is checked in Restrictions, but the value is read from Properties.
-                    if (element is IAbstractContainer && element.Restrictions != null && element.Restrictions.ContainsKey("welnetec.layout.fill") && ((WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property)element.Properties["welnetec.layout.fill"]).Value == "remaining")
+                    if (element is IAbstractContainer && element.Restrictions != null && element.Restrictions.ContainsKey("welnetec.layout.fill") && ((WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property)element.Restrictions["welnetec.layout.fill"]).Value == "remaining")
                     {
                         toBeDone.Add((IAbstractContainer)element);
                         next=true;

@@ -20,7 +20,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 	class InputToInputTextPassword:InputToInputText, IMapping
 	 {		
 		/// <see cref="WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Interfaces.IMapping.CheckAndInit"/>
-		public override bool CheckAndInit(IAbstractElement abstractElement, Context context)
+		public override bool CheckAndInit(IAbstractElement abstractElement, Context.Context context)
 		 {
 			if (!(abstractElement is InputAbstractWidget))
 				return false;
@@ -66,7 +66,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 
 			if (abstractElement.Restrictions.ContainsKey("welnetec.target"))
 			 {
-				return SupportMethods.ResolveTargetMapping(abstractElement, "public.input.text");
+				return SupportMethods.ResolveTargetMapping(abstractElement, "public.input.text.password");
 			 }
 
 			// Only the exact, case-sensitive value "true" is accepted. A missing isPassword
