@@ -39,12 +39,6 @@ namespace UIProtocol.Tests
             using (EventProtocolServer device = new EventProtocolServer(6789, manager))
             using (ServerProcess server = new ServerProcess(prepare: dir =>
             {
-                string data = Path.Combine(dir, "Applications", "interfaces", "data");
-                Directory.CreateDirectory(data);
-                foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Applications", "interfaces", "data")))
-                {
-                    File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-                }
                 Directory.CreateDirectory(Path.Combine(dir, "Applications", "abstractInterfaces"));
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "generated.uipa.xml"),
                     Path.Combine(dir, "Applications", "abstractInterfaces", "generated.uipa.xml"));

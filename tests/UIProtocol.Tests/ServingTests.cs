@@ -69,7 +69,9 @@ namespace UIProtocol.Tests
 
                 Assert.Contains("<interface class=\"test.hello\">", Request(client, "public.request.interface", "class", "public.interfaces:test.hello"));
                 Assert.Contains("<interface class=\"test.package\">", Request(client, "public.request.interface", "class", "test.package"));
-                Assert.Contains("error.interfaces.InterfaceNotFound", Request(client, "public.request.interface", "class", "test.nowhere"));
+                // A class without a file goes to the generator, which first updates the client model.
+                Assert.Contains("<model id=\"igs.client.test.client\" update=\"partial\">", Request(client, "public.request.interface", "class", "test.nowhere"));
+                Assert.Contains("error.interfaces.InterfaceNotFound", client.Receive());
             }
         }
 
