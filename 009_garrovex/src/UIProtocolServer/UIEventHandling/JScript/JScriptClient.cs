@@ -87,8 +87,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
             try
             {
                 List<ModelItem> valuesToUpdate = new List<ModelItem>() { new ModelItem(name, key, value) };
-                // modelUpdateType is accepted, but UPDATE is always passed in its place.
-                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, ModelUpdateType.partial, _clientReference, duration, interpolation);
+                List<ModelItem> newValues = _galReference.ModelManager.UpdateModel(modelId, valuesToUpdate, modelUpdateType, _clientReference, duration, interpolation);
 
                 Dictionary<string, object> newValuesForScript = new Dictionary<string, object>();
 

@@ -302,9 +302,9 @@ namespace UIProtocolServer.UIEventHandling.JScript {
         /// <param name="builder" type="ICSharpEventHandler.Interfaces.IBuilder"></param>
         public void sendCreatedObjects(ICSharpEventHandler.Interfaces.IBuilder builder) {
             string content = builder.GetStringConent();
-            // Only the root element is passed on; the string content fetched on the line above is
-            // not used.
-            this._galReference.UIPM.TelnoVan.AddAbstractInterface(builder.GetRootElement());
+            // The interface element is passed on, found as UpdateAbstractInterface finds it; the
+            // string content fetched on the line above is not used.
+            this._galReference.UIPM.TelnoVan.AddAbstractInterface((System.Xml.XmlElement)builder.GetRootElement().SelectSingleNode("//interface"));
         }
     }
 }

@@ -85,6 +85,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                     if (readBytesCount == 0)
                     {
                         Log.Write(SeverityEnum.Error, "XmlClient", "Receive", string.Format("Xml Client {0} closed the socket", remoteAddress));
+                        server.Gal_reference.ClientDisconnected(this);
                         break;
                     }
 
@@ -162,8 +163,6 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 Log.Write(SeverityEnum.Error, "XmlClient", "Receive", string.Format("{0},{1}", "Socket exception on XMLClient: ", ex.Message));
 
 
-                // Only a socket error reports the disconnect to the GAL; a normal close with zero
-                // bytes does not.
                 if (server.Gal_reference != null)
                     server.Gal_reference.ClientDisconnected(this);
             }
