@@ -29,7 +29,7 @@ namespace UIProtocol.Tests
             Directory.CreateDirectory(WorkingDirectory);
             XmlPort = useDefaultSettings ? 5678 : EventProtocolTests.FreePort();
             HttpPort = useDefaultSettings ? 4567 : EventProtocolTests.FreePort();
-            if (!useDefaultSettings && workingDirectory == null)
+            if (!useDefaultSettings)
             {
                 File.WriteAllText(Path.Combine(WorkingDirectory, "settings.xml"), string.Format(
                     "<SettingsData><XmlServerPort>{0}</XmlServerPort><HttpServerPort>{1}</HttpServerPort></SettingsData>", XmlPort, HttpPort));
@@ -191,6 +191,15 @@ namespace UIProtocol.Tests
             namesAndValues.CopyTo(properties, 2);
             Send(Event("public.connection.connect", properties));
             return ReceiveContaining("server.properties");
+        }
+
+        /// <summary>
+        /// Drops the connection with a reset instead of a close.
+        /// </summary>
+        public void Break()
+        {
+            _client.Client.LingerState = new LingerOption(true, 0);
+            _client.Close();
         }
 
         public void Dispose()

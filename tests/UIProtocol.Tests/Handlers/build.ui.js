@@ -1,0 +1,16 @@
+var b = buildersFactory.createInterfaceBuilder();
+b.initializeInterface("demo.built");
+b.introduceContainer("main", "public.container");
+b.createGridLayout(2, 1, 10, 10, 100, 20, 200, 40, 1, 0, 0, 0);
+b.introduceStaticLabel("title", "Hello", "#000000", "12");
+b.createAbsolutePosition(0, 0, 100, 20, 1, 1);
+b.finalizeElement();
+b.introduceButton("ok", "OK", "#000000", "12", "demo.ok");
+b.finalizeElement();
+b.introduceContainer("panel", "public.container");
+b.createAbsoluteLayout();
+b.introduceDynamicLabel("status", "demo:status", "#ff0000", "10");
+b.finalizeElement();
+b.finalizeContainer();
+b.finalizeContainer();
+client.sendCreatedObjects(b);

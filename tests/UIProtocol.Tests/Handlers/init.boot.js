@@ -1,0 +1,2 @@
+server.updateModel("boot", "ready", "yes");
+server.logMessage("init.boot done");

@@ -1,0 +1,1 @@
+client.updateModel("seen", "item", event.properties["model.name"] + "=" + event.properties["model.value"]);

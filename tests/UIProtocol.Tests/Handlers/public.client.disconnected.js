@@ -1,0 +1,1 @@
+server.updateModel("clients", "gone", client.class);

@@ -1,0 +1,1 @@
+client.updateModel("m", event.properties["name"], event.properties["value"]);
