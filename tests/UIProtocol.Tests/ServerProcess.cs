@@ -199,6 +199,15 @@ namespace UIProtocol.Tests
             return ReceiveContaining("server.properties");
         }
 
+        /// <summary>
+        /// Drops the connection with a reset instead of a close.
+        /// </summary>
+        public void Break()
+        {
+            _client.Client.LingerState = new LingerOption(true, 0);
+            _client.Close();
+        }
+
         public void Dispose()
         {
             _client.Close();
