@@ -228,7 +228,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                             Log.Write(SeverityEnum.ERROR, ex.Message + ex.StackTrace);
                         }
 
-                        // Names not found are appended, so a REPLACE update never removes existing
+                        // Names not found are appended, so a complete update never removes existing
                         // items.
                         if (added == false)
                         {
