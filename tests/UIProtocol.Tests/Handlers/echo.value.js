@@ -1,2 +1,2 @@
 var value = event.properties["value"];
-client.updateModel("echo", "value", value == null ? "absent" : value);
+client.updateModel("echoed", "value", value == null ? "absent" : value);
