@@ -39,7 +39,7 @@ namespace UIProtocol.UiClientCore.Managers
         /// <summary>
         /// Used only for experimental renderering. Normal situation the renderer comes as parameter of event call
         /// </summary>
-        private IUIProtocolClientRenderer _renderer;
+        private UIProtocol.Client.IUIProtocolClientRenderer _renderer;
 
         private ClientInfo _clientInfo;
 
@@ -70,6 +70,8 @@ namespace UIProtocol.UiClientCore.Managers
            _serverProperties = new ServerProperties();
            
            TVController.Settings.Load();
+           _serverProperties.XmlPort = TVController.Settings.XmlServerPort;
+           _serverProperties.HttpPort = TVController.Settings.HttpServerPort;
             Log.Open();
             Log.Write(SeverityEnum.Error, "Log opened");
             Log.Write(SeverityEnum.Debug, "ClientManager - starting");
@@ -363,7 +365,7 @@ namespace UIProtocol.UiClientCore.Managers
             get { return _uIProtocolServerCommManager; }
         }
 
-        public IUIProtocolClientRenderer Renderer
+        public UIProtocol.Client.IUIProtocolClientRenderer Renderer
         {
             get { return _renderer; }
             set { _renderer = value; }

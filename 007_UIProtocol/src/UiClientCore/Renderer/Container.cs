@@ -18,7 +18,7 @@ namespace UIProtocol.UiClientCore.Renderer
     /// Node of the interface tree built from one XML "container" or "interface" element; owns its
     /// child nodes and its concrete element, and disposes both.
     /// </summary>
-    public class Container : IContainer
+    public class Container : UIProtocol.Client.IContainer
     {
         private readonly string _class;
 

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace UIProtocol.Client
+{
+    /// <summary>
+    /// Properties that a node gained and lost, by name.
+    /// </summary>
+    public delegate void PropertiesChandedDelegate(Hashtable added, Hashtable removed);
+}

@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using UIProtocol.Client;
+using UIProtocol.iOS.Client.Interfaces;
+using UIProtocol.iOS.ClientCore.Renderer;
+using UIProtocol.IUIProtocolClientRenderer;
+using UIProtocol.UiClientCore.Managers;
+using Property = UiTv.Renderer.Property;
+
+namespace ConsoleClient
+{
+    /// <summary>
+    /// The caller's part for a console: an element provider that knows a few widget classes, and
+    /// a renderer that prints an interface tree with its texts resolved through the model.
+    /// </summary>
+    public class ConsoleRenderer : UIProtocol.Client.IUIProtocolClientRenderer, IElementProvider
+    {
+        private static readonly string[] WidgetClasses = { "public.text", "public.button", "public.input.text", "public.input.number" };
+        private readonly ClientManager _clientManager;
+        private readonly TextWriter _output;
+        private readonly object _printing = new object();
+
+        public ConsoleRenderer(ClientManager clientManager, TextWriter output)
+        {
+            _clientManager = clientManager;
+            _output = output;
+        }
+
+        public IElementProvider ElementProvider
+        {
+            get { return this; }
+        }
+
+        public IConcreteWidget GetWidget(string clazz)
+        {
+            return Array.IndexOf(WidgetClasses, clazz) >= 0 ? new TextWidget(clazz) : null;
+        }
+
+        public IConcreteContainer GetContainer(string clazz)
+        {
+            return null;
+        }
+
+        public string GetAvailableElements(string clientClass)
+        {
+            return string.Join(" ", WidgetClasses);
+        }
+
+        /// <summary>
+        /// Prints the interface, indented by the text given as the render arguments.
+        /// </summary>
+        public void Render(IUIProtocolInterface uiprotocolInterface, object args)
+        {
+            uiprotocolInterface.RenderArgs = args;
+            lock (_printing)
+            {
+                Print(uiprotocolInterface.RootNode, (args as string) ?? "");
+            }
+        }
+
+        private void Print(InterfaceNode node, string indent)
+        {
+            _output.WriteLine("{0}{1}{2}", indent, node.Class, Text(node));
+            IContainer container = node as IContainer;
+            if (container != null)
+            {
+                foreach (InterfaceNode child in container.Nodes)
+                {
+                    Print(child, indent + "  ");
+                }
+            }
+            Element element = node as Element;
+            if (element != null && element.ContentInterface != null)
+            {
+                Render(element.ContentInterface, indent + "  ");
+            }
+        }
+
+        /// <summary>
+        /// The "text" property, read from the model when it names a model key.
+        /// </summary>
+        private string Text(InterfaceNode node)
+        {
+            Property text = node.Properties == null ? null : (Property)node.Properties["text"];
+            if (text == null) return "";
+            object value = string.IsNullOrEmpty(text.Key) ? text.Value : _clientManager.ModelManager.ResolveModelKey(text.Key);
+            return string.Format(" \"{0}\"", value);
+        }
+
+        public void SetWorkingOverlay(bool working)
+        {
+            _output.WriteLine("working: {0}", working);
+        }
+
+        public object RenderElementBitmap(object requestObj)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Marks a widget class as supported; the tree is printed by the renderer.
+        /// </summary>
+        private class TextWidget : IConcreteWidget
+        {
+            private readonly string _class;
+
+            public TextWidget(string clazz)
+            {
+                _class = clazz;
+            }
+
+            public string Class
+            {
+                get { return _class; }
+            }
+
+            public IWidget Widget
+            {
+                get { return null; }
+            }
+
+            public void Render(IWidget widget, object args)
+            {
+            }
+
+            public object RenderToBase64EncodedBitmap(IWidget widget, object args)
+            {
+                return null;
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
