@@ -1,10 +1,16 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text;
+using EventProtocolCommunicator;
+using EventProtocolCommunicator.EventHandlingAPI;
+using EventProtocolCommunicator.EventHandlingObjects;
 using UIProtocol.Client;
 using UIProtocol.iOS.Client.Interfaces;
 using UIProtocol.iOS.ClientCore.Renderer;
 using UIProtocol.IUIProtocolClientRenderer;
 using UIProtocol.UiClientCore.Managers;
+using UIProtocol.UiClientCore.Renderer;
 using Property = UiTv.Renderer.Property;
 
 namespace ConsoleClient
@@ -47,14 +53,16 @@ namespace ConsoleClient
         }
 
         /// <summary>
-        /// Prints the interface, indented by the text given as the render arguments.
+        /// Prints the interface, indented by the text given as the render arguments; an
+        /// interface the server sends again is printed again with its first arguments.
         /// </summary>
         public void Render(IUIProtocolInterface uiprotocolInterface, object args)
         {
             uiprotocolInterface.RenderArgs = args;
             lock (_printing)
             {
-                Print(uiprotocolInterface.RootNode, (args as string) ?? "");
+                _output.WriteLine("{0}interface {1}", args, ((Interface)uiprotocolInterface).Class);
+                Print(uiprotocolInterface.RootNode, args + "  ");
             }
         }
 
@@ -92,9 +100,26 @@ namespace ConsoleClient
             _output.WriteLine("working: {0}", working);
         }
 
+        /// <summary>
+        /// Answers the server's size request (public.element.render) for a widget class it knows:
+        /// a line of its text, 8 px a character and 20 px high, or the size asked for; the
+        /// content is that line.
+        /// </summary>
         public object RenderElementBitmap(object requestObj)
         {
-            return null;
+            Map<string, string> request = ((Event)requestObj).getProperties();
+            string text;
+            if (GetWidget(request["element.class"]) == null) return null;
+            request.TryGetValue("text", out text);
+            text = text ?? "";
+            string width, height;
+            if (!request.TryGetValue("position.width", out width)) width = (8 * text.Length).ToString(CultureInfo.InvariantCulture);
+            if (!request.TryGetValue("position.height", out height)) height = "20";
+            UIPEvent response = new UIPEvent("public.element.render.response");
+            response.AddProperty("width", width);
+            response.AddProperty("height", height);
+            response.AddProperty("base64content", Convert.ToBase64String(Encoding.UTF8.GetBytes(text)));
+            return response;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace ConsoleClient
     /// <summary>
     /// Connects to the server named on the command line, prints the root interface, then sends
     /// each line typed ("id name=value ...") as an event and prints the model updates that come
-    /// back.
+    /// back. It listens on port 6789 and answers the server's size requests with its renderer.
     /// </summary>
     public static class Program
     {
@@ -21,7 +21,7 @@ namespace ConsoleClient
                 Console.WriteLine("usage: ConsoleClient.exe <server> [client class]");
                 return 1;
             }
-            using (ClientManager clientManager = new ClientManager(false))
+            using (ClientManager clientManager = new ClientManager(true))
             {
                 ConsoleRenderer renderer = new ConsoleRenderer(clientManager, Console.Out);
                 clientManager.Renderer = renderer;
@@ -31,6 +31,10 @@ namespace ConsoleClient
                     Console.WriteLine("model {0}: {1}", e.ModelId, string.Join(", ",
                         model.Values.Values.Cast<ModelItem>().Select(item =>
                         string.IsNullOrEmpty(item.Key) ? item.Name + "=" + item.Value : item.Name + "=" + item.Value + " (" + item.Key + ")")));
+                };
+                clientManager.ModelManager.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName.StartsWith("invalidate")) Console.WriteLine("model {0}", e.PropertyName);
                 };
                 clientManager.Connect(args.Length > 1 ? args[1] : TVController.Settings.Class, args[0], 640, 480, "0");
 

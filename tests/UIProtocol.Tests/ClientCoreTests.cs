@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Collections.Generic;
 using System.Net.Sockets;
+using EventProtocolCommunicator;
 using ConsoleClient;
 using UIProtocol.Client;
 using UIProtocol.iOS.ClientCore.Renderer;
@@ -8,6 +11,7 @@ using UIProtocol.UiClientCore.Managers;
 using UIProtocol.UiClientCore.Renderer;
 using UiTv.Renderer;
 using UiTv.Renderer.ModelManager;
+using Property = UiTv.Renderer.Property;
 using Xunit;
 
 namespace UIProtocol.Tests
@@ -22,13 +26,19 @@ namespace UIProtocol.Tests
     {
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
+        /// <summary>
+        /// A server with the client test interfaces, models and handlers, the abstract interface
+        /// and the test package.
+        /// </summary>
         internal static ServerProcess StartServer()
         {
             return new ServerProcess(prepare: dir =>
             {
-                ServingTests.CopyDirectory(Path.Combine(Data, "client"), Path.Combine(dir, "Applications", "interfaces"));
+                ServingTests.CopyDirectory(Path.Combine(Data, "client", "interfaces"), Path.Combine(dir, "Applications", "interfaces"));
+                ServingTests.CopyDirectory(Path.Combine(Data, "client", "handlers"), Path.Combine(dir, "Applications", "handlers"));
                 Directory.CreateDirectory(Path.Combine(dir, "Applications", "abstractInterfaces"));
                 File.Copy(Path.Combine(Data, "generated.uipa.xml"), Path.Combine(dir, "Applications", "abstractInterfaces", "generated.uipa.xml"));
+                ZipFile.CreateFromDirectory(Path.Combine(Data, "package"), Path.Combine(dir, "Applications", "test.uipapp"));
             });
         }
 
@@ -89,7 +99,7 @@ namespace UIProtocol.Tests
                     Assert.Equal("public.grid", container.Layout.Class);
                     Assert.Equal("3", ((Property)container.Layout.Properties["rows"]).Value);
                     Assert.Equal("#ffffff", ((Property)container.Style["background.color"]).Value);
-                    Assert.Equal(3, container.Nodes.Count);
+                    Assert.Equal(4, container.Nodes.Count);
 
                     Element text = (Element)container.Nodes[0];
                     Assert.NotNull(text.ContentWidget);
@@ -105,13 +115,17 @@ namespace UIProtocol.Tests
                     Assert.Equal("client.ok", behavior.Action);
                     Assert.Equal("client.data:title", behavior.Properties[0].Key);
 
-                    Element nested = (Element)container.Nodes[2];
+                    Element bound = (Element)container.Nodes[2];
+                    Assert.Equal("client.data:title", ((Property)bound.Properties["title"]).Key);
+
+                    Element nested = (Element)container.Nodes[3];
                     Assert.Null(nested.ContentWidget);
                     Assert.Equal("client.nested", nested.ContentInterface.Class);
                     Assert.Equal("public.input.text", ((InterfaceNode)((Container)nested.ContentInterface.RootNode).Nodes[0]).Class);
 
-                    Assert.Equal(string.Join(Environment.NewLine, "public.container", "  public.text \"Hello\"", "  public.button \"OK\"",
-                        "  client.nested", "    public.container", "      public.input.text \"nested\"", ""), output.ToString());
+                    Assert.Equal(string.Join(Environment.NewLine, "interface client.root", "  public.container", "    public.text \"Hello\"",
+                        "    public.button \"OK\"", "    public.text", "    client.nested", "      interface client.nested", "        public.container",
+                        "          public.input.text \"nested\"", ""), output.ToString());
                     Assert.Contains("<property name=\"widthAvailable\" value=\"300\" />", server.Output);
                 }
                 using (ClientManager client = CreateClient(server.XmlPort, output))
@@ -136,6 +150,126 @@ namespace UIProtocol.Tests
                 Assert.Null(client.ModelManager.ResolveModelKey("client.data:none"));
                 Assert.Equal("client.root", client.ModelManager["public.application"].GetValueAsModelItemCopy("root").Key);
             }
+        }
+
+        private static Interface ConnectAndRender(ClientManager client, string clientClass)
+        {
+            client.Connect(clientClass, "127.0.0.1", 640, 480, "0");
+            Interface root = client.GetRootInterface();
+            root.Build(client.Renderer.ElementProvider);
+            client.Renderer.Render(root, "");
+            return root;
+        }
+
+        private static void Send(ClientManager client, string eventId, params string[] namesAndValues)
+        {
+            List<KeyValuePair<string, string>> properties = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < namesAndValues.Length; i += 2)
+            {
+                properties.Add(new KeyValuePair<string, string>(namesAndValues[i], namesAndValues[i + 1]));
+            }
+            client.UIEventManager.Send(eventId, properties);
+        }
+
+        [Fact]
+        public void PushedModelUpdatesChangeTheModelReachBoundElementsAndCompleteAndInvalidateApply()
+        {
+            using (ServerProcess server = StartServer())
+            {
+                StringWriter output = new StringWriter();
+                using (ClientManager client = CreateClient(server.XmlPort, output))
+                {
+                    Interface root = ConnectAndRender(client, "client.test");
+                    Element bound = (Element)((Container)root.RootNode).Nodes[2];
+                    List<string> changed = new List<string>();
+                    client.ModelManager.PropertyChanged += (sender, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+                    Send(client, "client.update", "model", "client.data", "name", "subtitle", "value", "Sub", "type", "partial");
+                    server.WaitFor(() => client.ModelManager["client.data"]["subtitle"] == "Sub", "the partial update");
+                    Assert.Equal("Hello", client.ModelManager["client.data"]["title"]);
+                    lock (changed) Assert.Contains("Model[client.data][subtitle]", changed);
+                    Assert.Equal("client.data:subtitle", ((Property)bound.Properties["subtitle"]).Key);
+
+                    Send(client, "client.update", "model", "client.data", "name", "only", "value", "1", "type", "complete");
+                    server.WaitFor(() => client.ModelManager["client.data"]["only"] == "1", "the complete update");
+                    Assert.Single(client.ModelManager["client.data"].Values);
+
+                    Send(client, "client.update", "model", "public.welnetec", "name", "working", "value", "true", "type", "partial");
+                    server.WaitFor(() => output.ToString().Contains("working: True"), "the working overlay");
+
+                    Send(client, "client.update", "model", "client.data", "name", "only", "value", "", "type", "invalidate");
+                    server.WaitFor(() => !client.ModelManager.Contains("client.data"), "the invalidation");
+                }
+            }
+        }
+
+        [Fact]
+        public void BehaviourSendsItsEventWithResolvedPropertiesAndTheHandlersReplyLandsInTheModel()
+        {
+            using (ServerProcess server = StartServer())
+            using (ClientManager client = CreateClient(server.XmlPort, new StringWriter()))
+            {
+                Element button = (Element)((Container)ConnectAndRender(client, "client.test").RootNode).Nodes[1];
+                SupportMethods.ManageInternalBehaviour((Behavior)button.Behaviors["action"], button.ContentWidget, client);
+                server.WaitFor(() => client.ModelManager.Contains("client.reply"), "the handler's reply");
+                Assert.Equal("public.button Hello MODEL_FAIL", client.ModelManager["client.reply"]["text"]);
+            }
+        }
+
+        [Fact]
+        public void ChangedInterfaceFileIsBuiltAndRenderedInPlaceOfTheOldOne()
+        {
+            using (ServerProcess server = StartServer())
+            {
+                StringWriter output = new StringWriter();
+                using (ClientManager client = CreateClient(server.XmlPort, output))
+                {
+                    Interface old = ConnectAndRender(client, "client.package");
+                    Assert.Equal("test.package", old.Class);
+
+                    string extracted = Directory.GetFiles(Path.Combine(server.WorkingDirectory, "temp"), "test.package.uip.xml", SearchOption.AllDirectories)[0];
+                    File.WriteAllText(extracted, File.ReadAllText(extracted).Replace("Packaged", "Reloaded"));
+
+                    server.WaitFor(() => client.InterfaceManager.Interfaces["test.package"] != old, "the new interface");
+                    Interface updated = (Interface)client.InterfaceManager.Interfaces["test.package"];
+                    Assert.Equal("", updated.RenderArgs);
+                    Assert.Equal("Reloaded", ((Property)((InterfaceNode)((Container)updated.RootNode).Nodes[0]).Properties["text"]).Value);
+                    Assert.EndsWith(string.Join(Environment.NewLine, "interface test.package", "  unknown", "    public.button \"Reloaded\"", ""), output.ToString());
+                }
+            }
+        }
+
+        [Fact]
+        public void DevicePortAnswersTheGeneratorsSizeRequestsAndTheElementListThroughTheRenderer()
+        {
+            using (ServerProcess server = StartServer())
+            using (ClientManager client = CreateClient(server.XmlPort, new StringWriter(), true))
+            {
+                // The generator reads the shipped igs.client model of this class.
+                client.Connect("cz.brabevo.uip.client.wpf.desktop", "127.0.0.1", 640, 480, "0");
+                Interface generated = client.InterfaceManager.GetInterface("demo.form", false);
+                generated.Build(client.Renderer.ElementProvider);
+                Element input = FindElement((Container)generated.RootNode, "public.input.text");
+                // The generator asks for "mmmmmmmmmmmmmmmm": 16 characters at 8 px, and adds 5 px to the height.
+                Assert.Equal("128", ((Property)input.Position.Properties["width"]).Value);
+                Assert.Equal("25", ((Property)input.Position.Properties["height"]).Value);
+
+                UIPEvent list = new EventProtocolClient("127.0.0.1", 6789).SendEvent(new UIPEvent("public.element.list"));
+                Assert.Equal("public.element.list.response", list.Id);
+                Assert.Equal(client.ClientInfo.SupportedElements, ((EventProtocolCommunicator.Property)list.Properties["elementList"]).Value);
+            }
+        }
+
+        private static Element FindElement(Container container, string elementClass)
+        {
+            foreach (InterfaceNode node in container.Nodes)
+            {
+                Element element = node as Element;
+                if (element != null && element.Class == elementClass) return element;
+                Element found = node is Container ? FindElement((Container)node, elementClass) : null;
+                if (found != null) return found;
+            }
+            return null;
         }
     }
 }

@@ -138,8 +138,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer
             else
             {
                 // Segments may be empty and the closing bracket is optional. "Model[menu][title]"
-                // yields the matches "[menu]" and "[title]". "Model" yields none, and
-                // "Model[(menu,title)]" yields only "[", so both are ignored below.
+                // yields the matches "[menu]" and "[title]". "Model" yields none, so it is
+                // ignored below.
                 var definition = "[a-zA-Z0-9_$]*(\\.[a-zA-Z0-9_$]*)*";
                 var regex =
                     new Regex(string.Format(@"\[{0}\]*", definition));

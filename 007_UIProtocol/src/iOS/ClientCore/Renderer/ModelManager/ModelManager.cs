@@ -183,9 +183,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
                 {
                     if (PropertyChanged != null)
                     {
-                        // This name has the form "Model[(menu,title)]", unlike the
-                        // "Model[menu][title]" raised by the string overload.
-                        string propId = string.Format("Model[({0},{1})]", modelId, entry.Value.Name);
+                        // The same "Model[menu][title]" form as the string overload raises, which
+                        // bound elements read.
+                        string propId = string.Format("Model[{0}][{1}]", modelId, entry.Value.Name);
                         PropertyChanged(this, new PropertyChangedEventArgs(propId));
                     }
                     if (CollectionChanged != null)
