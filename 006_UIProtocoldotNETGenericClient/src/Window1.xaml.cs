@@ -11,7 +11,6 @@ using UIProtocol.iOS.ClientCore.Communication;
 using UIProtocol.iOS.ClientCore.Renderer.ModelManager;
 using UIProtocol.UiClientCore.Managers;
 using UiTv.Renderer;
-using UIProtocol.iOS.Client;
 using EventProtocolCommunicator.EventHandlingObjects;
 using UIProtocol.iOS.Client.Interfaces;
 using UIProtocol.Client;
@@ -26,6 +25,7 @@ using System.Collections.Generic;
 using UIProtocol.ClientCore.Renderer;
 using UIProtocol.dotNET.GenericClient.Interfaces;
 using Property = UiTv.Renderer.Property;
+using PropertySimple = EventProtocolCommunicator.Property;
 
 namespace UIProtocol.dotNET.GenericClient
 {
@@ -39,6 +39,11 @@ namespace UIProtocol.dotNET.GenericClient
 		#region private members
 		private readonly ClientManager _clientManager;
 		private readonly Renderer _renderer;
+		private readonly UserDriveWatcher _userDriveWatcher = new UserDriveWatcher();
+		/// <summary>
+		/// The user whose drive is connected, sent on the next connect in place of the chosen one.
+		/// </summary>
+		private string _driveUser;
 		#endregion
 
 		#region constructor
@@ -60,6 +65,8 @@ namespace UIProtocol.dotNET.GenericClient
             this.InitializeComponent();
 			_clientManager = new ClientManager(startEventServer);
 		    _resizeTimer.Tick += this._resizeTimer_Tick;
+		    _userDriveWatcher.UserDriveConnected += userId => _driveUser = userId;
+		    _userDriveWatcher.UserDriveDisconnected += userId => _driveUser = null;
 			_renderer = new Renderer(_clientManager.ModelManager, this);
 		    _clientManager.Renderer = _renderer;
 
@@ -130,9 +137,9 @@ namespace UIProtocol.dotNET.GenericClient
 		            ipAddress = ((ComboBoxItem)connectToComboBox.Items[connectToComboBox.SelectedIndex]).Content.ToString();
                     break;
             }
-            // The user id is the zero-based index of the selected user entry, e.g. "User 2" gives
-            // "2".
-            user = userComboBox.SelectedIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            // The user id is that of a connected user drive, else the zero-based index of the
+            // selected user entry, e.g. "User 2" gives "2".
+            user = _driveUser ?? userComboBox.SelectedIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
             this.ConnectionGrid.Visibility = Visibility.Hidden;
 
 

@@ -6,7 +6,7 @@ using EventProtocolCommunicator;
 using EventProtocolCommunicator.EventHandlingAPI;
 using EventProtocolCommunicator.EventHandlingObjects;
 using UIProtocol.Client;
-using UIProtocol.iOS.Client.Interfaces;
+using UIProtocol.Client.ConcreteElements;
 using UIProtocol.iOS.ClientCore.Renderer;
 using UIProtocol.IUIProtocolClientRenderer;
 using UIProtocol.UiClientCore.Managers;

@@ -11,6 +11,7 @@ using UIProtocol.iOS.Client.Interfaces.Concrete;
 using UIProtocol.IUIProtocolClientRenderer;
 using UIProtocol.ClientCore.Renderer;
 using UIProtocol.iOS.ClientCore.Renderer;
+using Property = UiTv.Renderer.Property;
 
 namespace UIProtocol.dotNet.DesktopClientElements.Containers
 {

@@ -13,7 +13,6 @@ using System.Globalization;
 using UIProtocol.Client;
 using UIProtocol.UiClientCore.Managers;
 using UIProtocol.Client.ConcreteElements;
-using UIProtocol.Client.WPF.ConcreteElements;
 using UIProtocol.Client.WPF.Support;
 using UIProtocol.iOS.Client.Interfaces;
 using UIProtocol.iOS.Client.Interfaces.Concrete;

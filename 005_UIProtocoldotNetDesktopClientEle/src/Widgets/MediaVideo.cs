@@ -9,10 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using UIProtocol.Client;
-using UIProtocol.Client.RendererObjects;
-using UIProtocol.Client.Composed;
 using UIProtocol.Client.ConcreteElements;
-using UIProtocol.Client.WPF.ConcreteElements;
 using UIProtocol.Client.WPF.Support;
 using UIProtocol.dotNET.GenericClient.Converters;
 

@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 
 using UIProtocol.Client;
 using UIProtocol.Client.ConcreteElements;
-using UIProtocol.Client.RendererObjects;
-using UIProtocol.Client.WPF.ConcreteElements;
 using UIProtocol.Client.WPF.Support;
 using UIProtocol.iOS.Client.Interfaces;
 using UIProtocol.iOS.Client.Interfaces.Concrete;

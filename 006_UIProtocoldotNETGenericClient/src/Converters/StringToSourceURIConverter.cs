@@ -20,6 +20,11 @@ namespace UIProtocol.dotNET.GenericClient.Converters
         private BitmapImage _myBitmapImage;
         private string _sourceUri;
 
+        public StringToSourceURIConverter(ClientManager clientManagerReference)
+        {
+            _clientManagerReference = clientManagerReference;
+        }
+
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             try

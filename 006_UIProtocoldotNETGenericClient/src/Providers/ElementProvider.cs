@@ -7,8 +7,6 @@ using System.Linq;
 using UIProtocol.Client.ConcreteElements;
 using UIProtocol.dotNET.GenericClient.Interfaces;
 using UIProtocol.IUIProtocolClientRenderer;
-using UIProtocol.dotNET.GenericClient.ConcreteElements;
-using UIProtocol.dotNET.GenericClient.ConcreteElements.Containers;
 using UiTv.Utils;
 using UIProtocol.iOS.Client.Interfaces;
 

@@ -9,7 +9,6 @@ using UIProtocol.iOS.ClientCore.Communication;
 using UIProtocol.iOS.ClientCore.Renderer.ModelManager;
 using UIProtocol.UiClientCore.Managers;
 using UIProtocol.dotNET.GenericClient.Converters;
-using UIProtocol.Utils;
 
 namespace UIProtocol.dotNET.GenericClient.Support
 {
@@ -26,12 +25,13 @@ namespace UIProtocol.dotNET.GenericClient.Support
 
         /// <summary>
         /// Any argument may be null; a null property makes SetBindingToProperty do nothing, and a
-        /// null converter passes values through.
+        /// null or absent converter passes values through. The property comes as the IProperty
+        /// that the node's tables hold.
         /// </summary>
-        public BoundProperty(DependencyObject elemnent, IProperty property, DependencyProperty dp, IValueConverter converter)
+        public BoundProperty(DependencyObject elemnent, object property, DependencyProperty dp, IValueConverter converter = null)
         {
             _elemnent = elemnent;
-            _property = property;
+            _property = (IProperty)property;
             _dp = dp;
             _converter = converter;
         }

@@ -11,7 +11,6 @@ using UIProtocol.iOS.ClientCore.Communication;
 using UIProtocol.iOS.ClientCore.Renderer.ModelManager;
 using UIProtocol.UiClientCore.Managers;
 using UIProtocol.dotNET.GenericClient.Converters;
-using UIProtocol.Utils;
 using Behavior = UiTv.Renderer.Behavior;
 using ModelItem = UiTv.Renderer.ModelManager.ModelItem;
 using Property = UiTv.Renderer.Property;
@@ -240,7 +239,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                         //avoid the boxing/unboxing issues (double <-> double?), but we wouldn't 
                         //gain too much using it with a converter involved anyway
                         bool directlyBindedToModelItem = false;
-                        if (!(converter is StringToMarginTopConverter) && !(converter is StringToMarginTopConverter))
+                        if (!(converter is StringToMarginTopConverter) && !(converter is StringToMarginLeftConverter))
                         {
                             try
                             {

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using PropertySimple = EventProtocolCommunicator.Property;
 
 namespace UIProtocol.dotNET.GenericClient.Support
 {

@@ -23,6 +23,19 @@ namespace UIProtocol.dotNET.GenericClient.Support
 
         private string _id;
 
+        /// <summary>
+        /// Starts watching WMI volume arrival (event type 2) and removal (event type 3).
+        /// </summary>
+        public UserDriveWatcher()
+        {
+            ManagementEventWatcher arrival = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2"));
+            arrival.EventArrived += WatcherConnected;
+            arrival.Start();
+            ManagementEventWatcher removal = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 3"));
+            removal.EventArrived += WatcherDisconnected;
+            removal.Start();
+        }
+
 
         /// <summary>
         /// Expects the WMI event to carry a "driveName" property; a missing one throws before the

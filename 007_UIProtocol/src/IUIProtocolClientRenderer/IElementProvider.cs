@@ -1,4 +1,4 @@
-using UIProtocol.iOS.Client.Interfaces;
+using UIProtocol.Client.ConcreteElements;
 
 namespace UIProtocol.IUIProtocolClientRenderer
 {

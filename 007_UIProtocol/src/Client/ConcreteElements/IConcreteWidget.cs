@@ -1,7 +1,7 @@
 using UIProtocol.Client;
 using UIProtocol.iOS.Client.Interfaces.Concrete;
 
-namespace UIProtocol.iOS.Client.Interfaces
+namespace UIProtocol.Client.ConcreteElements
 {
     /// <summary>
     /// A platform widget that renders a widget node, on screen or to a bitmap.
