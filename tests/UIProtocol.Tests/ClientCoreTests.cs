@@ -260,6 +260,23 @@ namespace UIProtocol.Tests
             }
         }
 
+        [Fact]
+        public void WindowResizeSendsThePublicInterfacesUpdateOfTheRootAndTheNextGenerationUsesTheNewSize()
+        {
+            using (ServerProcess server = StartServer())
+            using (ClientManager client = CreateClient(server.XmlPort, new StringWriter()))
+            {
+                client.Connect("client.test", "127.0.0.1", 640, 480, "0");
+                Send(client, "public.window.resize", "root", "client.root", "width", "800", "height", "600");
+                server.WaitFor(() => client.ModelManager.Contains("public.interfaces"), "the public.interfaces update");
+                Assert.Equal("public.interfaces:client.root", ((ModelItem)client.ModelManager["public.interfaces"].Values["interfaceClass"]).Key);
+
+                client.InterfaceManager.GetInterface("demo.form", false);
+                Assert.Equal("800", client.ModelManager["igs.client.client.test"]["screen_width"]);
+                Assert.Equal("600", client.ModelManager["igs.client.client.test"]["screen_height"]);
+            }
+        }
+
         private static Element FindElement(Container container, string elementClass)
         {
             foreach (InterfaceNode node in container.Nodes)

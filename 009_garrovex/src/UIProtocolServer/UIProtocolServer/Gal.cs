@@ -164,6 +164,7 @@ namespace UIProtocolServer.UIProtocolServer
                                 uIEventManager.HandleEvent(cItem, xmlClient);
                                 break;
                             case "public.window.resize":
+                                ifManager.HandleClientUpdatedRequest(cItem, xmlClient);
                                 uIEventManager.HandleEvent(cItem, xmlClient);
                                 break;
 
