@@ -28,12 +28,16 @@ namespace UIProtocol.dotNET.GenericClient.Support
         /// </summary>
         public UserDriveWatcher()
         {
-            ManagementEventWatcher arrival = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2"));
-            arrival.EventArrived += WatcherConnected;
-            arrival.Start();
-            ManagementEventWatcher removal = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 3"));
-            removal.EventArrived += WatcherDisconnected;
-            removal.Start();
+            Watch(2, WatcherConnected);
+            Watch(3, WatcherDisconnected);
+        }
+
+        private static void Watch(int eventType, EventArrivedEventHandler handler)
+        {
+            ManagementEventWatcher watcher = new ManagementEventWatcher(new WqlEventQuery(
+                "SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = " + eventType));
+            watcher.EventArrived += handler;
+            watcher.Start();
         }
 
 
