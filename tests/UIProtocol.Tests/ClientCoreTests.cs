@@ -261,19 +261,26 @@ namespace UIProtocol.Tests
         }
 
         [Fact]
-        public void WindowResizeSendsThePublicInterfacesUpdateOfTheRootAndTheNextGenerationUsesTheNewSize()
+        public void WindowResizeRendersTheRootAgainWithTheChildrenOfAllItsContainersAndTheNextGenerationUsesTheNewSize()
         {
             using (ServerProcess server = StartServer())
-            using (ClientManager client = CreateClient(server.XmlPort, new StringWriter()))
             {
-                client.Connect("client.test", "127.0.0.1", 640, 480, "0");
-                Send(client, "public.window.resize", "root", "client.root", "width", "800", "height", "600");
-                server.WaitFor(() => client.ModelManager.Contains("public.interfaces"), "the public.interfaces update");
-                Assert.Equal("public.interfaces:client.root", ((ModelItem)client.ModelManager["public.interfaces"].Values["interfaceClass"]).Key);
+                StringWriter output = new StringWriter();
+                using (ClientManager client = CreateClient(server.XmlPort, output))
+                {
+                    ConnectAndRender(client, "client.pair");
+                    string rendered = string.Join(Environment.NewLine, "interface client.pair", "  unknown", "    public.container",
+                        "      public.text \"Left\"", "    public.container", "      public.button \"Right\"", "");
+                    Assert.Equal(rendered, output.ToString());
 
-                client.InterfaceManager.GetInterface("demo.form", false);
-                Assert.Equal("800", client.ModelManager["igs.client.client.test"]["screen_width"]);
-                Assert.Equal("600", client.ModelManager["igs.client.client.test"]["screen_height"]);
+                    Send(client, "public.window.resize", "root", "client.pair", "width", "800", "height", "600");
+                    server.WaitFor(() => output.ToString().Length >= 2 * rendered.Length, "the root rendered again");
+                    Assert.Equal(rendered + rendered, output.ToString());
+
+                    client.InterfaceManager.GetInterface("demo.form", false);
+                    Assert.Equal("800", client.ModelManager["igs.client.client.pair"]["screen_width"]);
+                    Assert.Equal("600", client.ModelManager["igs.client.client.pair"]["screen_height"]);
+                }
             }
         }
 

@@ -83,12 +83,19 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
         }
 
         /// <summary>
-        /// Renders the text box and answers its PNG, width and height (invariant culture).
+        /// Renders the text box and answers its PNG, width and height (invariant culture). With no
+        /// size asked, the text box takes the size of its text in the asked font.
         /// </summary>
         public virtual Object RenderToBase64EncodedBitmap(IWidget widget, Object args)
         {
             if (!(args is WPFElementRenderArgs)) throw new Exception("Wrong parameters");
+            bool sizeAsked = widget.Position != null;
             Render(widget, args);
+            if (!sizeAsked)
+            {
+                _textBox.ClearValue(FrameworkElement.WidthProperty);
+                _textBox.ClearValue(FrameworkElement.HeightProperty);
+            }
             _elementGrid.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             _elementGrid.Arrange(new Rect(_elementGrid.DesiredSize));
             _elementGrid.UpdateLayout();

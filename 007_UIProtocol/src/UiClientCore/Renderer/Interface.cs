@@ -54,10 +54,9 @@ namespace UIProtocol.UiClientCore.Renderer
                     XmlNode virtualChildContainer = _interfaceRootNode.OwnerDocument.CreateElement("container");
                     foreach (XmlNode childContainer in childContainers)
                     {
-                        // AppendChild moves each node out of the received document into the
-                        // synthetic wrapper. Iterating the XmlNodeList during this relies on
-                        // SelectNodes having returned a snapshot.
-                        virtualChildContainer.AppendChild((childContainer));
+                        // A copy of each container goes into the synthetic wrapper, so that every
+                        // later Build of this interface reads the same received document.
+                        virtualChildContainer.AppendChild(childContainer.CloneNode(true));
                     }
                     _root = new UiClientCore.Renderer.Container(virtualChildContainer, _interfaceManagerReference, elementProvider);
                 }

@@ -406,7 +406,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                 string rootClass = ci.Properties["root"].Value;
 
                 List<ModelItem> update = new List<ModelItem>();
-                update.Add(new ModelItem("interfaceClass", "public.interfaces:" + rootClass, ""));
+                update.Add(new ModelItem(rootClass, "public.interfaces:" + rootClass, ""));
 
                 galReference.ModelManager.UpdateModel("public.interfaces", update, ModelUpdateType.partial, xmlClient, 0, null);
             }
