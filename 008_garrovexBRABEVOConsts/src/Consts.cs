@@ -379,10 +379,7 @@ namespace garrovex.BRABEVO.Consts
         public const string ErrorXmlValidation           = "error.XmlValidation";
         public const string ErrorXmlSchemaValidation     = "error.XmlSchemaValidation";
         public const string ErrorUserNotConnected        = "error.UserNotConnected";
-        /// <summary>
-        /// This carries the same code string as ErrorResourceWrongFormat.
-        /// </summary>
-        public const string ErrorResourceWrongSocket     = "error.resource.wrongFormat";
+        public const string ErrorResourceWrongSocket     = "error.resource.wrongSocket";
         public const string ErrorResourceWrongRole       = "error.resource.wrongRole";
         public const string ErrorResourceWrongFormat     = "error.resource.wrongFormat";
         public const string ErrorResourceWrongType       = "error.resource.wrongType";

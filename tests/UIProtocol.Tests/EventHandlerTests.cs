@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using ICSharpEventHandler.Interfaces;
+using UIProtocolServer.UIEventHandling;
 using Xunit;
 
 namespace UIProtocol.Tests
@@ -107,6 +109,21 @@ namespace UIProtocol.Tests
                 Assert.Contains("<property name=\"text\" value=\"Hello\" />", ui);
                 Assert.Contains("<property name=\"text\" key=\"demo:status\" />", ui);
                 Assert.Contains("<property name=\"font.color\" value=\"#ff0000\" />", ui);
+            }
+        }
+
+        [Fact]
+        public void BuildersLoadedFromXmlAddUnderItsInterface()
+        {
+            const string xml = "<UIProtocol version=\"1.0\"><interfaces><interface class=\"demo.loaded\" /></interfaces></UIProtocol>";
+            IBuilder[] builders = { new BuildersFactory().createInterfaceBuilder(), new BuildersFactory().createAbstractInterfaceBuilder() };
+            ((IInterfaceBuilder)builders[0]).initializeInterfaceFromXml(xml, null, null);
+            ((IInterfaceBuilder)builders[0]).introduceContainer("added", "public.container");
+            ((IAbstractInterfaceBuilder)builders[1]).initializeInterfaceFromXml(xml, null, null);
+            ((IAbstractInterfaceBuilder)builders[1]).introduceContainer("public.container");
+            foreach (IBuilder builder in builders)
+            {
+                Assert.NotNull(builder.GetRootElement().SelectSingleNode("interfaces/interface[@class='demo.loaded']/container[@class='public.container']"));
             }
         }
 

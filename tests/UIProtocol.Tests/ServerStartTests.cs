@@ -40,6 +40,25 @@ namespace UIProtocol.Tests
         }
 
         [Fact]
+        public void ConnectWithAnAccountInTheSettingsTakesOnlyItsNameAndPassword()
+        {
+            using (ServerProcess server = new ServerProcess(dir => File.WriteAllText(Path.Combine(dir, "settings.xml"),
+                File.ReadAllText(Path.Combine(dir, "settings.xml")).Replace("</SettingsData>", "<UserName>admin</UserName><UserPassword>secret</UserPassword></SettingsData>"))))
+            {
+                using (UipConnection client = server.Connect())
+                {
+                    client.Send(UipConnection.Event("public.connection.connect", "client.class", "test.client", "user.username", "admin", "user.password", "wrong"));
+                    Assert.Contains("error.login.BadPassword", client.Receive());
+                    Assert.Throws<IOException>(() => client.Receive());
+                }
+                using (UipConnection client = server.Connect())
+                {
+                    Assert.Contains("server.properties", client.Login("test.client", "user.username", "admin", "user.password", "secret"));
+                }
+            }
+        }
+
+        [Fact]
         public void MalformedXmlGetsXmlExceptionAndTheConnectionGoesOn()
         {
             using (ServerProcess server = new ServerProcess())
@@ -51,6 +70,14 @@ namespace UIProtocol.Tests
                 Assert.Contains("XmlException", error);
 
                 Assert.Contains("server.properties", client.Login("test.client"));
+
+                // An event without id ends this connection, not the server.
+                client.Send("<UIProtocol version=\"1.0\"><events><event/></events></UIProtocol>");
+                Assert.Throws<IOException>(() => client.Receive());
+                using (UipConnection other = server.Connect())
+                {
+                    Assert.Contains("server.properties", other.Login("test.client"));
+                }
             }
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace UIProtocol.Tests
@@ -62,15 +63,23 @@ namespace UIProtocol.Tests
         [Fact]
         public void InterfaceRequestAnswersFileAndPackageInterfacesAndNotFound()
         {
-            using (ServerProcess server = new ServerProcess(PrepareApplications))
+            // A second file of the same class does not stop the server.
+            using (ServerProcess server = new ServerProcess(dir =>
+            {
+                PrepareApplications(dir);
+                File.Copy(Path.Combine(Data, "interfaces", "test.hello.uip.xml"), Path.Combine(dir, "Applications", "interfaces", "test.hello.copy.uip.xml"));
+            }))
             using (UipConnection client = server.Connect())
             {
                 client.Login("test.client");
 
                 Assert.Contains("<interface class=\"test.hello\">", Request(client, "public.request.interface", "class", "public.interfaces:test.hello"));
                 Assert.Contains("<interface class=\"test.package\">", Request(client, "public.request.interface", "class", "test.package"));
-                // A class without a file goes to the generator, which first updates the client model.
-                Assert.Contains("<model id=\"igs.client.test.client\" update=\"partial\">", Request(client, "public.request.interface", "class", "test.nowhere"));
+                // A class without a file goes to the generator, which first updates the client model,
+                // with the default elements for a client that named none.
+                string clientModel = Request(client, "public.request.interface", "class", "test.nowhere");
+                Assert.Contains("<model id=\"igs.client.test.client\" update=\"partial\">", clientModel);
+                Assert.Contains("name=\"supported_elements\" value=\"public.text,public.button,public.container,public.media.image\"", clientModel);
                 Assert.Contains("error.interfaces.InterfaceNotFound", client.Receive());
             }
         }
@@ -135,6 +144,28 @@ namespace UIProtocol.Tests
                 string missing = HttpGet(server.HttpPort, "missing.png");
                 Assert.Contains("Content-Type: text/html", missing);
                 Assert.Contains("The requested file was not found.", missing);
+                Assert.Contains("The requested file was not found.", HttpGet(server.HttpPort, ""));
+            }
+        }
+
+        [Fact]
+        public void MediaFileIsServedWhileAnotherClientStillReadsIt()
+        {
+            using (ServerProcess server = new ServerProcess(dir =>
+            {
+                Directory.CreateDirectory(Path.Combine(dir, "Applications", "media"));
+                File.WriteAllText(Path.Combine(dir, "Applications", "media", "big.bin"), new string('x', 16 * 1048576));
+            }))
+            using (TcpClient first = new TcpClient("127.0.0.1", server.HttpPort))
+            {
+                // The first client reads nothing, so the server still holds the file open.
+                byte[] request = Encoding.ASCII.GetBytes("GET /big.bin HTTP/1.1\r\nHost: localhost\r\n\r\n");
+                first.GetStream().Write(request, 0, request.Length);
+                Thread.Sleep(1000);
+
+                string second = HttpGet(server.HttpPort, "big.bin");
+                Assert.StartsWith("HTTP/1.1 200 OK", second);
+                Assert.Contains("Content-Length: 16777216", second);
             }
         }
     }

@@ -48,7 +48,7 @@ namespace UIProtocol
             try
             {
                 // Start service:
-                _uipmStatus = UIPMStatus.Started;
+                _uipmStatus = UIPMStatus.Starting;
 
                 // Load log settings:
                 Log.Open();

@@ -182,6 +182,7 @@ namespace UIProtocolServer.UIEventHandling
             XmlReader xtr = XmlReader.Create(new StringReader(interfaceOutText));
             _document = new XmlDocument();
             _document.Load(xtr);
+            _currentElement = (XmlElement)_document.SelectSingleNode("/UIProtocol/interfaces/interface");
         }
 
         public string GetStringConent()

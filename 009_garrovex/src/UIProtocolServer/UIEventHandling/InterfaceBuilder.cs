@@ -332,15 +332,15 @@ namespace UIProtocolServer.UIEventHandling
         }
 
         /// <summary>
-        /// Replaces the document with the parsed text but leaves _currentElement alone, so
-        /// introduce calls made afterwards still append to the old tree; the two model texts are
-        /// ignored.
+        /// Replaces the document with the parsed text and puts the cursor on its interface, as
+        /// initializeInterface does; the two model texts are ignored.
         /// </summary>
         public void initializeInterfaceFromXml(string interfaceOutText, string textModelOutText, string styleModelOutText)
         {
             XmlReader reader = XmlReader.Create(new StringReader(interfaceOutText));
             _document = new XmlDocument();
             _document.Load(reader);
+            _currentElement = (XmlElement)_document.SelectSingleNode("/UIProtocol/interfaces/interface");
         }
 
         /// <summary>

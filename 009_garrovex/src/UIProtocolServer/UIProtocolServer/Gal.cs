@@ -222,7 +222,13 @@ namespace UIProtocolServer.UIProtocolServer
                 bool userAuthorized = xmlClient.ClientInfo.Authorize(username, password);
 
                 if (!userAuthorized)
-                    Log.Write(SeverityEnum.Warning, "Gal", "ClientConnected", "User was not successfully authorized, in production version will be rejected");
+                {
+                    Log.Write(SeverityEnum.Warning, "Gal", "ClientConnected", "User was not successfully authorized and is rejected");
+                    xmlClient.ClientInfo = null;
+                    xmlClient.SendErrorResponse("error.login.BadPassword", "Error", "User name or password does not fit");
+                    xmlClient.Socket.Shutdown(SocketShutdown.Both);
+                    return;
+                }
 
                 xmlClient.ClientInfo.UserName = username;
                 xmlClient.ClientInfo.UserPassword = password;
@@ -235,7 +241,7 @@ namespace UIProtocolServer.UIProtocolServer
 
                 //into these properties are stored abstract names, corresponding to languages
                 xmlClient.ClientInfo.Containers = GetValueFromProperty(item, "protocol.containers", "");
-                xmlClient.ClientInfo.Elements = GetValueFromProperty(item, "protocol.elements", "");
+                xmlClient.ClientInfo.Elements = GetValueFromProperty(item, "protocol.elements", xmlClient.ClientInfo.Elements);
                 xmlClient.ClientInfo.Layouts = GetValueFromProperty(item, "protocol.layouts", "public.absolute,public.grid");
                 xmlClient.ClientInfo.Interpolators = GetValueFromProperty(item, "protocol.interpolations", "");
                 xmlClient.ClientInfo.Animations = GetValueFromProperty(item, "protocol.animations", "");

@@ -56,6 +56,19 @@ namespace UIProtocolServer.UIProtocolServer
             get { return settingsData.LoadHandlersDynamically; }
         }
 
+        /// <summary>
+        /// The account a client must log in with; null lets every client in.
+        /// </summary>
+        public static string UserName
+        {
+            get { return settingsData.UserName; }
+        }
+
+        public static string UserPassword
+        {
+            get { return settingsData.UserPassword; }
+        }
+
         public static void Load()
         {
             try
@@ -91,5 +104,7 @@ namespace UIProtocolServer.UIProtocolServer
         public string CacheRoot = "./Applications/media/";
         public string InterfacesRoot = "./Applications/interfaces/";
         public bool LoadHandlersDynamically = false;
+        public string UserName = null;
+        public string UserPassword = null;
     }
 }

@@ -87,7 +87,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                     {
 
                         Interface uipInterface = new Interface(interfaceClass, content, new Uri(uipInterfaceFile.FullName));
-                        interfaces.Add(interfaceClass, uipInterface);
+                        interfaces[interfaceClass] = uipInterface;
                     }
                     else
                     {
@@ -157,7 +157,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
 
             if (interfaceClass != null)
             {
-                Interface uipInterface = new Interface(interfaceClass, content, null);
+                Interface uipInterface = new Interface(interfaceClass, content, interfaces.ContainsKey(interfaceClass) ? ((Interface)interfaces[interfaceClass]).SoruceFileUri : null);
                 if (interfaces.ContainsKey(interfaceClass))
                 {
                     interfaces[interfaceClass] = uipInterface;
@@ -216,7 +216,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
             Uri x = @interface.SoruceFileUri;
 
             string content;
-            using (StreamReader sr = new StreamReader(x.AbsolutePath, System.Text.Encoding.UTF8))
+            using (StreamReader sr = new StreamReader(x.LocalPath, System.Text.Encoding.UTF8))
             {
                 content = sr.ReadToEnd();
             }

@@ -177,8 +177,10 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
         {
             ModelItem item = GetModelItem(name);
 
-            // This dereferences the item without a null check, so an unknown name throws
-            // NullReferenceException instead of returning null.
+            if (item == null)
+            {
+                return null;
+            }
             if (string.IsNullOrEmpty(item.Key))
             {
                 return item.Value.ToString();

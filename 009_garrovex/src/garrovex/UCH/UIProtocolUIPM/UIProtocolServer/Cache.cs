@@ -121,16 +121,15 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// <returns></returns>
         public static string GetIconId(string uiIdentifier, string targetId, string iconExtension)
         {
-            // The name looked up includes the cache root, for example "<root>/ui1_icon.png".
-            // Entries added by Open are bare file names, so those never match this form.
-            var realName = global::UIProtocolServer.UIProtocolServer.Settings.CacheRoot + "/" + string.Format("{0}_icon.{1}", uiIdentifier, iconExtension);
+            // Entries are bare file names, for example "ui1_icon.png".
+            var realName = string.Format("{0}_icon.{1}", uiIdentifier, iconExtension);
             var alternativeName = string.Format("{0}_icon.{1}", targetId, iconExtension);
             if (cache.Contains(realName))
             {
                 if (!dictionary.ContainsKey(alternativeName))
                 {
-                    // The icon is exposed under the target id, mapped to the cache-root path.
-                    dictionary.Add(alternativeName, realName);
+                    // The icon is exposed under the target id, mapped to the icon file's path.
+                    dictionary.Add(alternativeName, dictionary[realName]);
                 }
                 return alternativeName;
             }
@@ -153,9 +152,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 {
                     
 
-                        // FileMode.Open with the default access opens the file read-write. The
-                        // caller owns the returned stream and must dispose it.
-                        return File.Open(name, FileMode.Open);
+                        // Opened for reading, shared with other readers. The caller owns the
+                        // returned stream and must dispose it.
+                        return File.Open(name, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                     
                 }

@@ -284,6 +284,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             //load rootinterface
             _rootInterfaceClass = _modelManagerReferece.GetResolvedModelValue("igs.client." + _clientClass,
                                                                               "root_interface");        
+            _settingsUserName = global::UIProtocolServer.UIProtocolServer.Settings.UserName;
+            _settingsUserPassword = global::UIProtocolServer.UIProtocolServer.Settings.UserPassword;
         }
 
 
@@ -295,9 +297,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// <returns>True if the given username and password fit the username and password of these <see cref="ClientInfo"/></returns>
         public bool Authorize(string username, string password)
         {
-            // Compares the name against the settings user name and the password against the user
-            // password. Both fields may still be null, in which case null arguments match.
-            if ((username == _settingsUserName) && (password == _userPassword))
+            // Compares the name and the password against those of the server settings; without a
+            // user name in the settings every client is let in.
+            if ((_settingsUserName == null) || ((username == _settingsUserName) && (password == _settingsUserPassword)))
                 return true;
             return false;            
         }

@@ -118,7 +118,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 // is caught there as "..".
                 id = HttpUtility.UrlDecode(id);
 
-                string extension = Encoding.UTF8.GetString(buffer, dotIndex, endOfStr - dotIndex);
+                string extension = dotIndex > endOfStr ? "" : Encoding.UTF8.GetString(buffer, dotIndex, endOfStr - dotIndex);
 
                 SendResponse2(id, extension, requestType);
             }

@@ -166,6 +166,13 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 if (server.Gal_reference != null)
                     server.Gal_reference.ClientDisconnected(this);
             }
+            catch (Exception ex)
+            {
+                Log.Write(SeverityEnum.Error, "XmlClient", "Receive", string.Format("{0},{1}", "Exception on XMLClient: ", ex.Message));
+
+                if (server.Gal_reference != null)
+                    server.Gal_reference.ClientDisconnected(this);
+            }
 
             lock (server.Clients)
             {

@@ -103,7 +103,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
             if (clients != null)
             {
-                foreach (XmlClient client in (List<XmlClient>)clients)
+                // Each shutdown ends a Receive that removes its client from the list, so a copy is walked.
+                foreach (XmlClient client in clients.ToArray())
                 {
                     client.Socket.Shutdown(SocketShutdown.Both);
                 }
