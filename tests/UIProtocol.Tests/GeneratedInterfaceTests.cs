@@ -32,7 +32,7 @@ namespace UIProtocol.Tests
             }
         }
 
-        private static void Run(string elements, Action<UipConnection> job)
+        internal static void Run(string elements, Action<UipConnection> job)
         {
             EventManager manager = new EventManager();
             manager.RegisterEventHandler(new RenderHandler());
@@ -51,7 +51,7 @@ namespace UIProtocol.Tests
             }
         }
 
-        private static XmlElement RequestInterface(UipConnection client, params string[] properties)
+        internal static XmlElement RequestInterface(UipConnection client, params string[] properties)
         {
             client.Send(UipConnection.Event("public.request.interface", properties));
             XmlDocument document = new XmlDocument();
@@ -59,7 +59,7 @@ namespace UIProtocol.Tests
             return (XmlElement)document.SelectSingleNode("//interface");
         }
 
-        private static int[] Position(XmlNode node)
+        internal static int[] Position(XmlNode node)
         {
             return node.SelectSingleNode("position/properties").Attributes["values"].Value.Split(',').Select(int.Parse).ToArray();
         }

@@ -33,8 +33,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             }
 
             // Containers whose label has text are rejected, so that another mapping handles them;
-            // a null Label would throw here.
-            if (abstractElement.Label.Text != null)
+            // a container without a label object counts as unlabelled.
+            if (abstractElement.Label != null && abstractElement.Label.Text != null)
             {
                 return false;
             }
@@ -113,7 +113,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             // added to this container's size.
             if (toBeDone.Count == 1)
             {
-                ((ILayoutable)toBeDone[0]).Layout(new Position(available.X + width, available.Y, (available.Width - width), available.Height - 2 * padding), context, final, containerReference);
+                ((ILayoutable)toBeDone[0]).Layout(new Position(width, 0, (available.Width - width), available.Height - 2 * padding), context, final, containerReference);
             }
 
             _position.Width = width;

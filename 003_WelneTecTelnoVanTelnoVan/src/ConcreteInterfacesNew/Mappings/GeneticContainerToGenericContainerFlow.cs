@@ -36,6 +36,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             containerPosition.X = available.X;
             containerPosition.Y = available.Y;
             int maxHeight = 0;
+            int rowWidth = 0;
             int width = 0;
             int padding = (int)Math.Ceiling(context.ClientProperties.KeySize * context.UserProperties.KeySize);
             // The usable area is inset by one padding at the top and left; the wrap check keeps
@@ -51,9 +52,10 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                     // A child that is too wide is laid out a second time on the next row.
                     if (subWidth < returnPosition.Width) //would be to wide for actual column, new line
                     {
-                        // The new row moves down by this child's height, not by the tallest child
-                        // in the row.
-                        usableSpace = new Position(containerPosition.X + padding, usableSpace.Y + returnPosition.Height + padding, available.Width - padding, available.Height - padding - maxHeight);
+                        // The new row moves down below the tallest child of the row above.
+                        usableSpace = new Position(containerPosition.X + padding, usableSpace.Y + maxHeight + padding, available.Width - padding, usableSpace.Height - maxHeight - padding);
+                        maxHeight = 0;
+                        rowWidth = 0;
                         returnPosition = ((ILayoutable)element).Layout(usableSpace, context, final, containerReference);
                     }
                     subWidth = usableSpace.Width - returnPosition.Width - padding;
@@ -63,15 +65,15 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                     {
                         maxHeight = returnPosition.Height;
                     }
-                    // The width adds up every child across all rows, and the height is the tallest
-                    // single child, so with wrapped rows the reported size is not the bounding
-                    // box.
-                    width += returnPosition.Width + padding;
+                    // The width is that of the widest row, and the height reaches the bottom of the
+                    // tallest child in the last row, so the reported size is the bounding box.
+                    rowWidth += returnPosition.Width + padding;
+                    width = Math.Max(width, rowWidth);
                 }
             }
 
             containerPosition.Width = width;
-            containerPosition.Height = maxHeight;
+            containerPosition.Height = usableSpace.Y + maxHeight - containerPosition.Y - padding;
             return containerPosition;
         }
 

@@ -125,7 +125,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 				if (containerReference.LabelToElementOffset < labelPos.Width)
 					containerReference.LabelToElementOffset = labelPos.Width;
 
-				if (labelPos.Width + inputTextPos.Width < available.Width / 2)
+				if (labelPos.Width + inputTextPos.Width <= available.Width / 2)
 				 {//if label and input text element fit completely in a row, print warning to the right instead of making a new one
 				
 					return new Position(available.X, available.Y, labelPos.Width + inputTextPos.Width + warningPos.Width, Math.Max(Math.Max(labelPos.Height, inputTextPos.Height), warningPos.Height));

@@ -29,9 +29,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
 
         public bool CheckAndInit(AbstractInterfaces.Interfaces.IAbstractElement abstractElement, Context.Context context)
         {
-            // The label is read before the type check, so Label must not be null for any element
-            // passed here.
-            if (abstractElement.Label.Text == null)
+            // The label is read before the type check; an element without a label object or
+            // without label text is declined.
+            if (abstractElement.Label == null || abstractElement.Label.Text == null)
                 return false;
 
             if (!(abstractElement is GenericAbstractContainer))

@@ -28,9 +28,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
 
         public bool CheckAndInit(IAbstractElement abstractElement, Context context)
         {
-            // Labelled containers are left to other mappings, and only unlabelled ones scroll.
-            // Label is dereferenced without a null check, so a null Label throws here.
-            if (abstractElement.Label.Text != null)
+            // Labelled containers are left to other mappings, and only unlabelled ones scroll; a
+            // container without a label object counts as unlabelled.
+            if (abstractElement.Label != null && abstractElement.Label.Text != null)
                 return false;
 
             if (!(abstractElement is GenericAbstractContainer))

@@ -59,9 +59,9 @@ namespace WelneTec.Mappings.Heuristics
             else if (inputElement is IAbstractContainer)
             {
                 List<IAbstractElement> newElements = (inputElement as IAbstractContainer).Elements;
-                // This is the same list instance as the caller's path, not a copy, so a label
-                // added here is also seen by the containers that come after this one.
-                List<String> newPath = path;
+                // A copy of the caller's path, so a label added here reaches only this container's
+                // own pages and not the containers that come after it.
+                List<String> newPath = new List<String>(path);
 
                 if (inputElement.Label != null)
                 {
