@@ -80,9 +80,9 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
                     if (!_widget.Properties.ContainsKey("height"))
                     {
                         // Example: font.size 12 gives height ceil(12*1.7)=21 and width
-                        // ceil(12*25)=300. int.Parse throws on a non-integer size like "12.5".
+                        // ceil(12*25)=300; a non-integer size like "12.5" is rounded up to 13 first.
                         int s = (int)Math.Ceiling(
-                            (double)int.Parse(((UiTv.Renderer.Property)widget.Style["font.size"]).Value.ToString()));
+                            double.Parse(((UiTv.Renderer.Property)widget.Style["font.size"]).Value.ToString(), CultureInfo.InvariantCulture));
                         ((UiTv.Renderer.Property)_widget.Position.Properties["height"]).Value =
                             ((int)Math.Ceiling(s * 1.7)).ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat);
                         ((UiTv.Renderer.Property)_widget.Position.Properties["width"]).Value =
