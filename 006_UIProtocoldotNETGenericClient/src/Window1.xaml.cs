@@ -301,7 +301,8 @@ namespace UIProtocol.dotNET.GenericClient
 
         /// <summary>
         /// Rendering to a bitmap runs on a new STA thread, as WPF elements need one; the caller
-        /// blocks until it finishes and gets the resulting event.
+        /// blocks until it finishes and gets the resulting event, or null for an element class that
+        /// the selected set does not provide.
         /// </summary>
         public object RenderElementBitmap(object requestObj)
         {
@@ -316,7 +317,7 @@ namespace UIProtocol.dotNET.GenericClient
 
         /// <summary>
         /// Converts a simple event into a generic one, renders it, then copies the result's id and
-        /// properties back into a simple event.
+        /// properties back into a simple event; null stays null.
         /// </summary>
         public object RenderElementBitmapFromSimple(object request)
         {
@@ -331,6 +332,7 @@ namespace UIProtocol.dotNET.GenericClient
 
 
             var gResult = (EventProtocolCommunicator.UIPEvent) RenderElementBitmap(gRequest);
+            if (gResult == null) return null;
             var simpleResult = new UipEventSimple(gResult.Id);
             foreach (var propObj in gResult.Properties.Values)
             {
@@ -474,6 +476,7 @@ namespace UIProtocol.dotNET.GenericClient
 		    string concreteWidgetRendererClazz =(String)((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties()["element.class"];
 
 		    var concreteWidget = _elementProvider.GetWidget(concreteWidgetRendererClazz);
+		    if (concreteWidget == null) return null;
 		    // create property list
 		    System.Collections.Hashtable properties = new System.Collections.Hashtable();
 		    foreach (var property in ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties())

@@ -76,20 +76,24 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                     request.ReadWriteTimeout = 20000; // set the data transfer Timeout to 20 seconds.
                     // The download runs synchronously on the calling thread, so a slow server can
                     // hold up the conversion for up to the timeouts above.
-                    System.Net.HttpWebResponse response = ((System.Net.HttpWebResponse)(request.GetResponse()));
-                    System.IO.Stream stream = response.GetResponseStream();
-
+                    System.IO.MemoryStream mem = new System.IO.MemoryStream();
+                    // The response, its stream and the drawing image are closed once the image is
+                    // copied, so their connection goes back to the pool.
+                    using (System.Net.HttpWebResponse response = ((System.Net.HttpWebResponse)(request.GetResponse())))
+                    using (System.IO.Stream stream = response.GetResponseStream())
                     // Re-encoding through System.Drawing as PNG hands WPF a fully buffered
                     // seekable stream instead of the network stream.
-                    System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
-                    System.IO.MemoryStream mem = new System.IO.MemoryStream();
-                    img.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
+                    using (System.Drawing.Image img = System.Drawing.Image.FromStream(stream))
+                    {
+                        img.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
+                    }
 
                     System.Windows.Media.Imaging.BitmapImage b = new System.Windows.Media.Imaging.BitmapImage();
                     b.BeginInit();
+                    // The memory stream has been written to the end, so it is rewound for the
+                    // bitmap to read it from the start at EndInit.
+                    mem.Position = 0;
                     b.StreamSource = mem;
-                    // The memory stream has been written to the end and is not rewound before
-                    // EndInit.
                     b.EndInit();
 
                     return b;

@@ -8,7 +8,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 {
 
     /// <summary>
-    /// Turns a numeric string into a GridLength of unit type Auto.
+    /// Turns a numeric string into a GridLength of that many pixels.
     /// </summary>
     public class StringToGridLenghtConverter : IValueConverter
     {
@@ -29,9 +29,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 valueTmp = valueTmp.Replace(",", ".");
                 double desiredValue = Double.Parse(valueTmp, myNFI);
 
-                // With GridUnitType.Auto the parsed number does not affect the resulting length;
-                // only the Auto unit type carries through.
-                GridLength newGridLenght = new GridLength(desiredValue, GridUnitType.Auto);
+                GridLength newGridLenght = new GridLength(desiredValue, GridUnitType.Pixel);
 
                 return newGridLenght;
             }

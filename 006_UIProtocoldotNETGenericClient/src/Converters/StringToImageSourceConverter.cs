@@ -55,32 +55,39 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 // write.
                 request.Timeout = 5000;
                 request.ReadWriteTimeout = 20000;
-                HttpWebResponse response = (HttpWebResponse) request.GetResponse();
-                Image image = Image.FromStream(response.GetResponseStream());
                 MemoryStream ms = new MemoryStream();
-
-                // The format is chosen from the URI text; with none of these extensions the stream
-                // stays empty and loading fails into the catch.
-                if (_sourceUri.Contains(".gif"))
+                // The response with its stream and the image are closed once the image is copied,
+                // so the connection goes back to the pool.
+                using (HttpWebResponse response = (HttpWebResponse) request.GetResponse())
+                using (Image image = Image.FromStream(response.GetResponseStream()))
                 {
-                    image.Save(ms, ImageFormat.Gif);
-                }
-                if (_sourceUri.Contains(".png"))
-                {
-                    image.Save(ms, ImageFormat.Png);
-                }
-                if (_sourceUri.Contains(".jpg"))
-                {
-                    image.Save(ms, ImageFormat.Jpeg);
+                    // The format is chosen from the URI text; with none of these extensions the
+                    // image is saved as PNG.
+                    if (_sourceUri.Contains(".gif"))
+                    {
+                        image.Save(ms, ImageFormat.Gif);
+                    }
+                    if (_sourceUri.Contains(".png"))
+                    {
+                        image.Save(ms, ImageFormat.Png);
+                    }
+                    if (_sourceUri.Contains(".jpg"))
+                    {
+                        image.Save(ms, ImageFormat.Jpeg);
+                    }
+                    if (ms.Length == 0)
+                    {
+                        image.Save(ms, ImageFormat.Png);
+                    }
                 }
                 BitmapImage bmp = new BitmapImage();
                 bmp.BeginInit();
-                // The MemoryStream is not rewound after Save, so the bitmap reads from the written
-                // position.
+                // The MemoryStream is rewound after Save, so the bitmap reads it from the start.
+                ms.Position = 0;
                 bmp.StreamSource = ms;
                 bmp.EndInit();
-                ImageSourceConverter c = new ImageSourceConverter();
-                ImageSource imageSource = (ImageSource)c.ConvertFrom(bmp);
+                // A BitmapImage already is an ImageSource.
+                ImageSource imageSource = bmp;
 
                 return imageSource;
             }

@@ -45,9 +45,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 
                 string top = "";
 
-                // The top value is looked up only when the top property has a key; otherwise the
-                // element's current top margin is kept.
-                if (!string.IsNullOrEmpty(_topProperty.Key))
+                // The top value is looked up only when a top property exists and has a key;
+                // otherwise the element's current top margin is kept.
+                if (_topProperty != null && !string.IsNullOrEmpty(_topProperty.Key))
                 {
                     top = _modelManagerReference.ResolveModelKey(_topProperty.Key).ToString();
                 }
@@ -56,9 +56,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 {
                     return new Thickness(desiredValue, currentValue.Top, currentValue.Right, currentValue.Bottom);
                 }
-                // This parse uses the current culture and does no comma replacement, unlike the
-                // left value parsed above; a FormatException here resets the whole margin to zero.
-                return new Thickness(desiredValue, Double.Parse(top), currentValue.Right, currentValue.Bottom);
+                // The top value is parsed like the left value above; a FormatException here resets
+                // the whole margin to zero.
+                return new Thickness(desiredValue, Double.Parse(top.Replace(",", "."), myNFI), currentValue.Right, currentValue.Bottom);
                 
             }
             catch (FormatException exFormat)

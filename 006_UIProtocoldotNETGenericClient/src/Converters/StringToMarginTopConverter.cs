@@ -46,9 +46,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 
                 string left = "";
 
-                // The left value is looked up only when the left property has a key; otherwise the
-                // element's current left margin is kept.
-                if (!string.IsNullOrEmpty(_leftProperty.Key))
+                // The left value is looked up only when a left property exists and has a key;
+                // otherwise the element's current left margin is kept.
+                if (_leftProperty != null && !string.IsNullOrEmpty(_leftProperty.Key))
                 {
                     left = _modelManagerReference.ResolveModelKey(_leftProperty.Key).ToString();
                 }
@@ -57,9 +57,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 {
                     return new Thickness(currentValue.Left, desiredValue, currentValue.Right, currentValue.Bottom);
                 }
-                // This parse uses the current culture and does no comma replacement, unlike the
-                // top value parsed above; a FormatException here resets the whole margin to zero.
-                return new Thickness(Double.Parse(left), desiredValue, currentValue.Right, currentValue.Bottom);
+                // The left value is parsed like the top value above; a FormatException here resets
+                // the whole margin to zero.
+                return new Thickness(Double.Parse(left.Replace(",", "."), myNFI), desiredValue, currentValue.Right, currentValue.Bottom);
 
             }
             catch (FormatException exFormat)

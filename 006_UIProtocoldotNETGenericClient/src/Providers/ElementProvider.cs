@@ -166,7 +166,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
             foreach (DictionaryEntry de in _concreteWidgets)
             {
                 // iteration on all concrete elements - only elements from right assembly should be returned
-                if (de.Key.ToString().StartsWith(elementSetType))
+                if (de.Key.ToString().StartsWith(elementSetType + "."))
                 {
                     String widgetClass = ((IConcreteWidget)de.Value).Class;
                     widgets += String.Format("{0} ", widgetClass);
@@ -178,7 +178,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
             foreach (DictionaryEntry de in _concreteContainers)
             {
                 // iteration on all concrete elements - only elements from right assembly should be returned
-                if (de.Key.ToString().StartsWith(elementSetType))
+                if (de.Key.ToString().StartsWith(elementSetType + "."))
                 {
                     String containerClass = ((IConcreteContainer)de.Value).Class;
                     containers += String.Format("{0} ", containerClass); 

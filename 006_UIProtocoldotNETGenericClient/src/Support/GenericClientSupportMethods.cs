@@ -157,8 +157,8 @@ namespace UIProtocol.dotNET.GenericClient.Support
                         if (position.Properties.ContainsKey("x"))
                         {
                             frameworkElementToBePlaced.HorizontalAlignment = HorizontalAlignment.Left;
-                            // Looks up "y" as well, so a position with x but no y throws before
-                            // binding.
+                            // Looks up "y" as well; a position with x but no y passes null, and the
+                            // converter then keeps the current top margin.
                             boundProperties.Add(new BoundProperty(elementToBePlaced, (IProperty)position.Properties["x"], FrameworkElement.MarginProperty, new StringToMarginLeftConverter(frameworkElementToBePlaced, modelManagerReference, (IProperty)position.Properties["y"])));
                         }
 
