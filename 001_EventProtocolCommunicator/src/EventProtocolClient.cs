@@ -20,7 +20,7 @@ namespace EventProtocolCommunicator
         //contains all previous request-responses
         private static readonly Hashtable Cache = new Hashtable();
 
-        private readonly Socket _socket;
+        private Socket _socket;
         private readonly IPEndPoint _remoteEp;
 
         #endregion private fields
@@ -32,7 +32,6 @@ namespace EventProtocolCommunicator
             //setup TCP
             IPAddress remoteip = IPAddress.Parse(destination);
             _remoteEp = new IPEndPoint(remoteip, port);
-            _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         }
 
         public UIPEvent SendEvent(UIPEvent uipEvent)
@@ -45,8 +44,9 @@ namespace EventProtocolCommunicator
             }
             try
             {
-                // The socket is created once in the constructor and closed after a reply is
-                // parsed, so a second uncached call on the same instance reuses a closed socket.
+                // Each uncached call connects a new socket, which is closed after its reply is
+                // parsed, so one instance can send several requests.
+                _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 _socket.Connect(_remoteEp);
             }
             catch(SocketException e)
@@ -65,6 +65,9 @@ namespace EventProtocolCommunicator
             byte[] buffer = Encoding.UTF8.GetBytes(xmlRequest);
             _socket.Send(buffer);
 
+            // The decoder keeps a character that is split between two receives whole.
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            var responseChars = new char[32768];
             while (true)
             {
                 var responseBytes = new byte[32768];
@@ -76,7 +79,7 @@ namespace EventProtocolCommunicator
                     break;
                 }
 
-                responseContent = responseContent + Encoding.UTF8.GetString(responseBytes, 0, byteRecieved);
+                responseContent = responseContent + new string(responseChars, 0, decoder.GetChars(responseBytes, 0, byteRecieved, responseChars, 0));
                 // Parsing starts only once the buffered text ends with the terminator; a chunk
                 // ending mid-message keeps accumulating.
                 if (responseContent[responseContent.Length - 1].ToString(CultureInfo.InvariantCulture) == "\0")

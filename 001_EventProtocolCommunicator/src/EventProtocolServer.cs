@@ -66,6 +66,10 @@ namespace EventProtocolCommunicator
             catch (ThreadAbortException)
             {
             }
+            // The stopped listener makes a waiting AcceptSocket throw, which ends the loop too.
+            catch (SocketException)
+            {
+            }
         }
 
         #endregion methodes

@@ -8,8 +8,8 @@ using System.Xml;
 namespace EventProtocolCommunicator
 {
     /// <summary>
-    /// Serves one accepted connection: reads one buffer, answers each complete message in it, then
-    /// closes the socket.
+    /// Serves one accepted connection: reads until the text ends with a terminator, answers each
+    /// complete message in it, then closes the socket.
     /// </summary>
     class ServerWorker
     {
@@ -33,15 +33,23 @@ namespace EventProtocolCommunicator
             string request = "";
 
             var requestBytes = new Byte[32768];
-            // Only one receive is made, so a request longer than 32768 bytes or split across
-            // packets is not read in full.
+            // The decoder keeps a character that is split between two receives whole.
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            var requestChars = new char[32768];
             int byteRecieved = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
             if(byteRecieved == 0)
             {
                 return;
             }
 
-            request = request + Encoding.UTF8.GetString(requestBytes, 0, byteRecieved);
+            request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, byteRecieved, requestChars, 0));
+            // A request longer than 32768 bytes or split across packets arrives in several parts:
+            // receiving goes on until the text ends with the terminator or the peer closes.
+            while (byteRecieved != 0 && !request.EndsWith("\0", StringComparison.Ordinal))
+            {
+                byteRecieved = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
+                request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, byteRecieved, requestChars, 0));
+            }
             // Without a trailing terminator nothing is parsed and the connection is just closed.
             if (request[request.Length-1].ToString(CultureInfo.InvariantCulture) == "\0")
             {
@@ -91,9 +99,18 @@ namespace EventProtocolCommunicator
                                 request = "";
                                 continue;
                             }
-                            // Reached only when a message left an empty request but a further one
-                            // follows; leaves the loop.
-                            break;
+                            // A well-formed document that is no event (no events/event element, a
+                            // property without a name, a repeated name) is dropped the same way.
+                            catch (NullReferenceException)
+                            {
+                                request = "";
+                                continue;
+                            }
+                            catch (ArgumentException)
+                            {
+                                request = "";
+                                continue;
+                            }
                         }
                     }
 
