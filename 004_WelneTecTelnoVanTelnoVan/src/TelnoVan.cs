@@ -106,13 +106,18 @@ namespace WelneTec.TelnoVan.TelnoVan
         public Interface UpdateAbstractInterface(XmlElement documentRootElement, Context.Context context)
         {
             // The "working" flag in the public.welnetec model is set to true while the interface is
-            // rebuilt. If the update or build throws, the flag stays "true" because there is no
-            // finally.
+            // rebuilt, and back to false even when the update or build throws.
             context.ModelManager.UpdateModel("public.welnetec", "working", "true", null);
-            AbstractInterface queryResult = _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
-            Interface result = _concreteInterfaceBuilder.GetInterface(queryResult.Class, context);
-            context.ModelManager.UpdateModel("public.welnetec", "working", "false", null);
-            return result;
+            try
+            {
+                AbstractInterface queryResult = _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
+                Interface result = _concreteInterfaceBuilder.GetInterface(queryResult.Class, context);
+                return result;
+            }
+            finally
+            {
+                context.ModelManager.UpdateModel("public.welnetec", "working", "false", null);
+            }
         }
 
         /// <summary>

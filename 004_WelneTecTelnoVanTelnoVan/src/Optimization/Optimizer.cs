@@ -44,8 +44,10 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
             // mappings are kept as they are.
             if (availableSpace < realSpace)
             {
-                // The best cost is reset because the instance may be reused across calls.
+                // The best cost and rendition are reset because the instance may be reused across
+                // calls.
                 _bestCost = Double.PositiveInfinity;
+                _bestRendition = null;
                 PrepareUnassignedMappins();
                 try
                 {

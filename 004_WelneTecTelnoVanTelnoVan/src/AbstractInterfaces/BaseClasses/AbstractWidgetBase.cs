@@ -56,11 +56,11 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 		{
 			get
 			{
-				// With no chosen mapping, this returns the minimum effort starting from 0, so only
-				// negative efforts count. Mappings must not be null.
+				// With no chosen mapping, this returns the lowest effort of the mappings, or 0 when
+				// there are none. Mappings must not be null.
 				if(CurrentMappingIndex == -1 || Mappings.Count == 0)
 				{
-					double d = 0;
+					double d = Mappings.Count > 0 ? Mappings[0].EstimatedEffort : 0;
 					foreach (IMapping map in Mappings)
 					{
 						if(map.EstimatedEffort < d)

@@ -212,11 +212,11 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 			get
 			{
 				double estimatedEffortOfMapping = 0;
-				// With no chosen mapping, the lowest effort is used, but min starts at 0, so only
-				// negative efforts lower it. For example, efforts 3 and 5 give 0.
+				// With no chosen mapping, the lowest effort is used, or 0 when there are no
+				// mappings. For example, efforts 3 and 5 give 3.
 				if(this.CurrentMappingIndex == -1 || this.Mappings.Count == 0)
 				{
-					double min = 0;
+					double min = this.Mappings.Count > 0 ? this.Mappings[0].EstimatedEffort : 0;
 					foreach (IMapping im in this.Mappings)
 					{
 						if(im.EstimatedEffort < min)

@@ -38,7 +38,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Containers
         public FrameContainer()
         {
             _compliesTo = new List<Type>();
-            _compliesTo.Add(typeof(TriggerAbstractWidget));
+            _compliesTo.Add(typeof(GenericAbstractContainer));
 
             _position = new Position();
         }

@@ -15,7 +15,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
 {
     /// <summary>
     /// Concrete container that renders a container's children as a "public.table" with one
-    /// "public.table.group" cell per child; it matches only trigger widgets by exact type.
+    /// "public.table.group" cell per child; it matches only generic abstract containers by exact type.
     /// </summary>
     public class TableContainer : IConcreteContainer
     {
@@ -25,7 +25,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
 
         public TableContainer()
         {
-            _compliesTo = new List<Type> {typeof (TriggerAbstractWidget)};
+            _compliesTo = new List<Type> {typeof (GenericAbstractContainer)};
             _position = new Position();
         }
 
@@ -92,8 +92,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                 // child renders itself straight into the cell.
                 if (element2 is IAbstractContainer)
                 {
-                    Property titleProp = new Property("text", element2.Label.Text.Key, element2.Label.Text.Value);
-                    titleProp.AppendConcreteContent(cellElement);
+                    if (element2.Label != null && element2.Label.Text != null)
+                    {
+                        Property titleProp = new Property("text", element2.Label.Text.Key, element2.Label.Text.Value);
+                        titleProp.AppendConcreteContent(cellElement);
+                    }
                     IAbstractContainer groupElem = ((IAbstractContainer)element2);
                     foreach (IAbstractElement aElement in ((GenericAbstractContainer)groupElem).Elements)
                         {
@@ -162,20 +165,25 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                     SupportMethods.AppendBehaviors(((IAbstractWidget) aElement).Behaviors, "input", widgetContainer);
                                     containerElement.AppendChild(widgetContainer);
 
-                                    // The validation warning reads the label's "validation" and
-                                    // the element's "validation.notify" properties by direct
-                                    // lookup, with no presence check, so every plain text input is
-                                    // expected to have both.
+                                    // The validation warning takes its text from the label's
+                                    // "validation" and its visibility from the element's
+                                    // "validation.notify" property; either is left out when absent.
                                     System.Xml.XmlElement validationErrorContainer = element.OwnerDocument.CreateElement("element");
                                     validationErrorContainer.SetAttribute("class", "public.text");
                                     pProp = new Property("ios.table.purpose", null, "validationWarning");
                                     pProp.AppendConcreteContent(validationErrorContainer);
-                                    Property validationErrorValue = (Property) aElement.Label.Properties["validation"];
-                                    Property validationErrorKey = new Property("text", validationErrorValue.Key, validationErrorValue.Value);
-                                    validationErrorKey.AppendConcreteContent(validationErrorContainer);
+                                    Property validationErrorValue = aElement.Label == null ? null : (Property) aElement.Label.Properties["validation"];
+                                    if (validationErrorValue != null)
+                                    {
+                                        Property validationErrorKey = new Property("text", validationErrorValue.Key, validationErrorValue.Value);
+                                        validationErrorKey.AppendConcreteContent(validationErrorContainer);
+                                    }
                                     Property visibleProp = (Property) aElement.Properties["validation.notify"];
-                                    Property visibleTextProp = new Property("visible", visibleProp.Key, visibleProp.Value);
-                                    visibleTextProp.AppendConcreteContent(validationErrorContainer);
+                                    if (visibleProp != null)
+                                    {
+                                        Property visibleTextProp = new Property("visible", visibleProp.Key, visibleProp.Value);
+                                        visibleTextProp.AppendConcreteContent(validationErrorContainer);
+                                    }
                                     containerElement.AppendChild(validationErrorContainer);
                                 }
                                 else

@@ -23,7 +23,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
 
         public TabsContainer()
         {
-            _compliesTo = new List<Type> { typeof(TriggerAbstractWidget) };
+            _compliesTo = new List<Type> { typeof(GenericAbstractContainer) };
             _position = new Position();
         }
 

@@ -84,9 +84,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
 			UIPEvent response = client.SendEvent(uipEvent);
 
-			// Any non-null response is parsed directly; an error response without width and height
-			// is not checked for here.
-			if (response != null)
+			// A response with width and height is parsed; no response, or an error response without
+			// them, falls back to the estimate below.
+			if (response != null && response.Properties["width"] != null && response.Properties["height"] != null)
 			{
 				var width = (int) Math.Ceiling(Double.Parse(((EventProtocolCommunicator.Property) response.Properties["width"]).Value,
 				                                        CultureInfo.GetCultureInfo("en-US").NumberFormat));
@@ -121,7 +121,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 				// The default estimated label length is 20 characters when the label has no
 				// literal text.
 				var ISLabelLength = 20;
-				if (_correspondingAbstractElement.Label.Text.Value != null)
+				if (_correspondingAbstractElement.Label != null && _correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value != null)
 				{
 					Property textProperty = _correspondingAbstractElement.Label.Text;
 					string text = "";
@@ -183,11 +183,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 				// The widget's behaviors are attached to the button under the "mouse.up" event.
 				SupportMethods.AppendBehaviors(((IAbstractWidget)_correspondingAbstractElement).Behaviors, "mouse.up", button);
 
-				if (_correspondingAbstractElement.Label.Text != null)
+				if (_correspondingAbstractElement.Label != null && _correspondingAbstractElement.Label.Text != null)
 					_correspondingAbstractElement.Label.Text.AppendConcreteContent("text", button);
 
 				// The label colour becomes the button background inside style.
-				if (_correspondingAbstractElement.Label.Color != null)
+				if (_correspondingAbstractElement.Label != null && _correspondingAbstractElement.Label.Color != null)
 					_correspondingAbstractElement.Label.Color.AppendConcreteContent("background", style);
 				
 				//Adding style later for better readability

@@ -46,8 +46,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
         }
         /// <summary>
         /// This method has to run before AppendConcreteContent, because that method reads
-        /// _strokeThicknesProperty set here. There is no try/catch, so a render or parse failure
-        /// propagates to the caller.
+        /// _strokeThicknesProperty set here. There is no try/catch, so a parse failure propagates
+        /// to the caller.
         /// </summary>
         public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
         {
@@ -92,10 +92,14 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
             EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(drawingRequest);
 
-            // The client reply must contain "width" and "height" in en-US number format. Both are
-            // rounded up to whole units.
-            int widgetWidth = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["width"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
-            int widgetHeight = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["height"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            // The client reply carries "width" and "height" in en-US number format. Both are
+            // rounded up to whole units. Without such a reply, a default of 100 x 20 is used.
+            int widgetWidth = 100, widgetHeight = 20;
+            if (answer != null && answer.Properties["width"] != null && answer.Properties["height"] != null)
+            {
+                widgetWidth = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["width"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+                widgetHeight = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["height"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            }
             _position.Width = widgetWidth;
             _position.Height = widgetHeight;
             _position.X = available.X;

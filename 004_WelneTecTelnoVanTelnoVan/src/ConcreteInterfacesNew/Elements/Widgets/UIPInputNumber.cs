@@ -35,7 +35,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
         //default constructor
         public UIPInputNumber()
         {
-            _compliesTo = new List<Type> { typeof(DisplayAbstractWidget) };
+            _compliesTo = new List<Type> { typeof(InputAbstractWidget) };
             _position = new Position();
         }
 
@@ -98,7 +98,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             UIPEvent result = client.SendEvent(getRenderingSizeEvent);
 
 
-            if (result != null)
+            if (result != null && result.Properties["width"] != null && result.Properties["height"] != null)
             {
                 // The client reports sizes as invariant-culture decimals, which are rounded up.
                 // For example, "120.2" becomes 121.
@@ -116,7 +116,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             }
             else
             {
-                // Without a reply from the client, a fixed 100 x 25 size is used.
+                // Without a reply with a size from the client, a fixed 100 x 25 size is used.
                 this._position.Width = 100;
                 this._position.Height = 25;
             }

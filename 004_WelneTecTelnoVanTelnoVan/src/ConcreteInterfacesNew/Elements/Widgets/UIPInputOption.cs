@@ -47,9 +47,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
         public Position Position { get { return _position; } set { _position = value; } }
         /// <summary>
-        /// Only X and Y come from this method on success. The measured width and height are
-        /// discarded, so Width and Height keep whatever they held before unless the fallback sets
-        /// them to 200 x 100.
+        /// The size is the measured width and height, or 200 x 100 when measuring fails.
         /// </summary>
         public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
         {
@@ -81,6 +79,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                     (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["width"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
                 int widgetHeight =
                     (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["height"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+                _position.Width = widgetWidth;
+                _position.Height = widgetHeight;
             }
             catch (Exception e)
             {

@@ -40,7 +40,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
         /// </summary>
         public UIPInputText()
         {
-            _compliesTo.Add(typeof(DisplayAbstractWidget));
+            _compliesTo.Add(typeof(InputAbstractWidget));
             _position = new Position();
         }
 
@@ -104,8 +104,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             EventProtocolCommunicator.EventProtocolClient elementEstimatorManager = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
 
             EventProtocolCommunicator.UIPEvent evtFinished = elementEstimatorManager.SendEvent(evtCreate);
-            // A null reply means no estimate, and the fixed 100 × 25 size is used instead.
-            if (evtFinished != null)
+            // A null reply, or one without width and height, means no estimate, and the fixed
+            // 100 × 25 size is used instead.
+            if (evtFinished != null && evtFinished.Properties["width"] != null && evtFinished.Properties["height"] != null)
             {
                 // The width and height come back with "." as the decimal separator, so they are
                 // parsed as en-US rather than in the server's culture. They are rounded up, so

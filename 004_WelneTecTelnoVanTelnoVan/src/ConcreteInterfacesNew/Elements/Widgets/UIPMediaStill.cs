@@ -44,8 +44,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             set { _position = value; }
         }
         /// <summary>
-        /// There is no try/catch. A failed render request or a reply without a width or height
-        /// propagates to the caller.
+        /// There is no try/catch. A reply whose width or height does not parse propagates to the
+        /// caller.
         /// </summary>
         public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
         {
@@ -73,8 +73,13 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             var ipAdress = context.UIPClientReference.IPAddress;
             EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
             EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(objectEvent);
-            int widgetWidth = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["width"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
-            int widgetHeight = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["height"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            // Without a reply that carries width and height, a default of 100 x 20 is used.
+            int widgetWidth = 100, widgetHeight = 20;
+            if (answer != null && answer.Properties["width"] != null && answer.Properties["height"] != null)
+            {
+                widgetWidth = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["width"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+                widgetHeight = (int)Math.Ceiling(double.Parse(((EventProtocolCommunicator.Property)answer.Properties["height"]).Value, CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            }
 
             _position.Width = widgetWidth;
             _position.Height = widgetHeight;

@@ -126,7 +126,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 				{
 					uipEvent = new UIPEvent("public.element.render");
 					uipEvent.AddProperty("element.class", Class);
-					if (_correspondingAbstractElement.Label.Text.Value != null)
+					if (label != null)
 						uipEvent.AddProperty("text", label);
 
 					uipEvent.AddProperty("font.size", fontHeight.ToString(CultureInfo.InvariantCulture));
@@ -227,7 +227,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 						//Fit text to size
 						int numberOfChars = (int)Math.Floor(available.Width / (double)pixelsPerChar);
 
-						if (_correspondingAbstractElement.Label.Text.Value!=null)
+						if (_correspondingAbstractElement.Label.Text.Value!=null && _correspondingAbstractElement.Label.Text.Value.Length > numberOfChars)
 						{
 							_correspondingAbstractElement.Label.Text.Value = _correspondingAbstractElement.Label.Text.Value.Substring(0, numberOfChars - 3) + " ...";
 						}
