@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -18,6 +19,8 @@ namespace UIProtocol.Tests
     {
         private class RenderHandler : IEventHandler
         {
+            public Func<Event, string> Reply = e => Size("80", "20");
+
             public string getId()
             {
                 return "public.element.render";
@@ -25,37 +28,59 @@ namespace UIProtocol.Tests
 
             public string handleEvent(Event @event)
             {
-                UIPEvent reply = new UIPEvent("public.element.render");
-                reply.AddProperty("width", "80");
-                reply.AddProperty("height", "20");
-                return reply.GetConcreteContent();
+                return Reply(@event);
             }
         }
 
-        private static void Run(string elements, Action<UipConnection> job)
+        private static string Size(string width, string height)
+        {
+            UIPEvent reply = new UIPEvent("public.element.render");
+            reply.AddProperty("width", width);
+            reply.AddProperty("height", height);
+            return reply.GetConcreteContent();
+        }
+
+        private static readonly string NotSupported = new UIPEvent("public.error.notSupported").GetConcreteContent();
+
+        private static void Run(string elements, Action<UipConnection> job, Func<Event, string> reply = null,
+            string clientClass = "cz.brabevo.uip.client.wpf.desktop")
         {
             EventManager manager = new EventManager();
-            manager.RegisterEventHandler(new RenderHandler());
+            RenderHandler handler = new RenderHandler();
+            handler.Reply = reply ?? handler.Reply;
+            manager.RegisterEventHandler(handler);
             using (EventProtocolServer device = new EventProtocolServer(6789, manager))
             using (ServerProcess server = new ServerProcess(prepare: dir =>
             {
                 Directory.CreateDirectory(Path.Combine(dir, "Applications", "abstractInterfaces"));
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "generated.uipa.xml"),
-                    Path.Combine(dir, "Applications", "abstractInterfaces", "generated.uipa.xml"));
+                foreach (string file in new[] { "generated.uipa.xml", "generator.uipa.xml" })
+                {
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", file),
+                        Path.Combine(dir, "Applications", "abstractInterfaces", file));
+                }
             }))
             using (UipConnection client = server.Connect())
             {
-                client.Login("cz.brabevo.uip.client.wpf.desktop", "protocol.elements", elements,
+                client.Login(clientClass, "protocol.elements", elements,
                     "device.screen.width", "640", "device.screen.height", "480");
                 job(client);
             }
         }
 
+        /// <summary>
+        /// Returns the generated interface, or null when the server answers with an error.
+        /// </summary>
         private static XmlElement RequestInterface(UipConnection client, params string[] properties)
         {
             client.Send(UipConnection.Event("public.request.interface", properties));
+            string message;
+            do
+            {
+                message = client.Receive();
+            }
+            while (!message.Contains("<interfaces>") && !message.Contains("\"public.error\""));
             XmlDocument document = new XmlDocument();
-            document.LoadXml(client.ReceiveContaining("<interfaces>"));
+            document.LoadXml(message);
             return (XmlElement)document.SelectSingleNode("//interface");
         }
 
@@ -107,6 +132,59 @@ namespace UIProtocol.Tests
                 XmlNode fill = generated.SelectSingleNode("//container[element/property[@value='Side']]");
                 Assert.True(Position(fill)[0] >= choice[0] + choice[2], fill.OuterXml);
             });
+        }
+
+        [Fact]
+        public void DeviceRepliesWithoutASizeAndMissingLabelsStillGiveTheInterface()
+        {
+            foreach (string reply in new[] { "", NotSupported })
+            {
+                Run("public.text public.button public.g2d.line", client =>
+                {
+                    XmlElement generated = RequestInterface(client, "class", "demo.unmeasured");
+                    Assert.NotNull(generated.SelectSingleNode("//element[@class='public.button']/behavior[@action='demo.go']"));
+                    Assert.NotNull(generated.SelectSingleNode("//element[@class='public.g2d.line']"));
+                }, e => reply);
+            }
+            Run("public.text public.input.text public.table", client =>
+            {
+                XmlElement phone = RequestInterface(client, "class", "demo.phone", "widthAvailable", "160", "heightAvailable", "300");
+                Assert.Equal("Twenty characters..", phone.SelectSingleNode("//element[@class='public.text']/property[@name='text']/@value").Value);
+                XmlElement table = RequestInterface(client, "class", "demo.table");
+                Assert.NotNull(table.SelectSingleNode("//container[@class='public.table']//element[@class='public.input.text']"));
+            }, e => NotSupported, "cz.brabevo.uip.client.ios.iphone");
+        }
+
+        [Fact]
+        public void MeasuredSizesAndResolvedLabelTextsReachTheDeviceAndTheLayout()
+        {
+            List<Dictionary<string, string>> requests = new List<Dictionary<string, string>>();
+            Run("public.text public.input.option", client =>
+            {
+                XmlElement generated = RequestInterface(client, "class", "demo.measured");
+                Assert.Equal(new[] { 80, 20 }, Position(generated.SelectSingleNode("//element[@class='public.input.option']")).Skip(2));
+                lock (requests)
+                {
+                    Assert.Contains(requests, r => r.ContainsKey("position.width") && r.ContainsKey("text") && r["text"] == "q001");
+                }
+            }, e =>
+            {
+                lock (requests) requests.Add(new Dictionary<string, string>(e.getProperties()));
+                return Size(e.getProperties()["element.class"] == "public.text" ? "500" : "80", "20");
+            });
+        }
+
+        [Fact]
+        public void AnInterfaceThatCannotFitIsGeneratedAlikeBeforeAndAfterOneThatFits()
+        {
+            Run("public.text public.media.still", client =>
+            {
+                string[] tiny = { "class", "demo.pair", "widthAvailable", "10", "heightAvailable", "10" };
+                string first = RequestInterface(client, tiny).OuterXml;
+                XmlElement fitting = RequestInterface(client, "class", "demo.pair", "widthAvailable", "300", "heightAvailable", "200");
+                Assert.Equal(2, fitting.SelectNodes("//element[@class='public.text']").Count);
+                Assert.Equal(first, RequestInterface(client, tiny).OuterXml);
+            }, e => e.getProperties()["element.class"] == "public.media.still" ? Size("200", "200") : Size("80", "80"));
         }
     }
 }
