@@ -144,6 +144,7 @@ namespace UIProtocol.Tests
                     XmlElement generated = RequestInterface(client, "class", "demo.unmeasured");
                     Assert.NotNull(generated.SelectSingleNode("//element[@class='public.button']/behavior[@action='demo.go']"));
                     Assert.NotNull(generated.SelectSingleNode("//element[@class='public.g2d.line']"));
+                    Assert.NotNull(generated.SelectSingleNode("//element[@class='public.text']"));
                 }, e => reply);
             }
             Run("public.text public.input.text public.table", client =>

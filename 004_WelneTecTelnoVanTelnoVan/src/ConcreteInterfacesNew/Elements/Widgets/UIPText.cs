@@ -63,7 +63,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 		{
 			try
 			{
-				var label = _correspondingAbstractElement.Label.Text.Value;
+				var label = _correspondingAbstractElement.Label.Text != null ? _correspondingAbstractElement.Label.Text.Value : null;
 				if (_textProperty != null)
 				{
 					// The key is resolved once and cached; later layouts reuse the cached value
@@ -176,7 +176,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 			// Reached only when measuring threw; the size is estimated from the label length, or
 			// 30 characters when there is no label.
 			int ISLabelLength = 30;
-			if (_correspondingAbstractElement.Label.Text.Value!=null)
+			if (_correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value!=null)
 				ISLabelLength = _correspondingAbstractElement.Label.Text.Value.ToString(CultureInfo.InvariantCulture).Length;
 
 			int fontSize = (int)Math.Ceiling(context.ClientProperties.FontHeight*context.UserProperties.FontHeight);
@@ -206,7 +206,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 						//Fit text to size
 						int numberOfChars = (int)Math.Floor(available.Width / (double)pixelsPerChar);
 
-						if (_correspondingAbstractElement.Label.Text.Value!=null && _correspondingAbstractElement.Label.Text.Value.Length > numberOfChars)
+						if (_correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value!=null && _correspondingAbstractElement.Label.Text.Value.Length > numberOfChars)
 						{
 							if (_correspondingAbstractElement.Label.Text.Value!=null)
 								_correspondingAbstractElement.Label.Text.Value = _correspondingAbstractElement.Label.Text.Value.Substring(0, numberOfChars - 3) + " ...";
@@ -227,7 +227,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 						//Fit text to size
 						int numberOfChars = (int)Math.Floor(available.Width / (double)pixelsPerChar);
 
-						if (_correspondingAbstractElement.Label.Text.Value!=null && _correspondingAbstractElement.Label.Text.Value.Length > numberOfChars)
+						if (_correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value!=null && _correspondingAbstractElement.Label.Text.Value.Length > numberOfChars)
 						{
 							_correspondingAbstractElement.Label.Text.Value = _correspondingAbstractElement.Label.Text.Value.Substring(0, numberOfChars - 3) + " ...";
 						}
@@ -266,9 +266,10 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 				var style = element.OwnerDocument.CreateElement("style");
 
 				_position.AppendConcreteContent(text);
-			    // _textProperty must be set, by the constructor or AssignAbstractElement, before
-			    // this runs.
-			    _textProperty.AppendConcreteContent("text", text);
+			    // _textProperty comes from the constructor or AssignAbstractElement; it is null when
+			    // the element has no label text, and then no text is written.
+			    if (_textProperty != null)
+			        _textProperty.AppendConcreteContent("text", text);
 
 
 			    if (_fontSizeProperty != null)
