@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Net.Sockets;
+using System.Threading;
+using System.Xml;
 using EventProtocolCommunicator;
 using ConsoleClient;
 using UIProtocol.Client;
@@ -183,10 +186,15 @@ namespace UIProtocol.Tests
                     Element bound = (Element)((Container)root.RootNode).Nodes[2];
                     List<string> changed = new List<string>();
                     client.ModelManager.PropertyChanged += (sender, e) => { lock (changed) changed.Add(e.PropertyName); };
+                    List<NotifyCollectionChangedAction> collection = new List<NotifyCollectionChangedAction>();
+                    client.ModelManager.CollectionChanged += (sender, e) => { lock (collection) collection.Add(e.Action); };
 
                     Send(client, "client.update", "model", "client.data", "name", "subtitle", "value", "Sub", "type", "partial");
                     server.WaitFor(() => client.ModelManager["client.data"]["subtitle"] == "Sub", "the partial update");
+                    server.WaitFor(() => { lock (collection) return collection.Contains(NotifyCollectionChangedAction.Replace); }, "the collection change");
                     Assert.Equal("Hello", client.ModelManager["client.data"]["title"]);
+                    // One "Model" for the one item, though the model has been updated before.
+                    lock (changed) Assert.Single(changed, "Model");
                     lock (changed) Assert.Contains("Model[client.data][subtitle]", changed);
                     Assert.Equal("client.data:subtitle", ((Property)bound.Properties["subtitle"]).Key);
 
@@ -197,8 +205,22 @@ namespace UIProtocol.Tests
                     Send(client, "client.update", "model", "public.welnetec", "name", "working", "value", "true", "type", "partial");
                     server.WaitFor(() => output.ToString().Contains("working: True"), "the working overlay");
 
+                    // Invalidating another model leaves the bound element's properties.
+                    Send(client, "client.update", "model", "public.welnetec", "name", "working", "value", "", "type", "invalidate");
+                    server.WaitFor(() => !client.ModelManager.Contains("public.welnetec"), "the other invalidation");
+                    Assert.Equal("client.data:subtitle", ((Property)bound.Properties["subtitle"]).Key);
+
                     Send(client, "client.update", "model", "client.data", "name", "only", "value", "", "type", "invalidate");
                     server.WaitFor(() => !client.ModelManager.Contains("client.data"), "the invalidation");
+                    Assert.Null(client.ModelManager.ResolveModelKey("client.data:title"));
+
+                    // The root built again binds its element to no model; the old, disposed element
+                    // no longer follows the model.
+                    Send(client, "public.window.resize", "root", "client.root", "width", "800", "height", "600");
+                    server.WaitFor(() => output.ToString().Contains("    public.text \"\""), "the root rendered again");
+                    Send(client, "client.update", "model", "client.data", "name", "later", "value", "L", "type", "partial");
+                    server.WaitFor(() => { lock (changed) return changed.Contains("Model[client.data][later]"); }, "the later update");
+                    Assert.False(bound.Properties.ContainsKey("later"));
                 }
             }
         }
@@ -254,6 +276,11 @@ namespace UIProtocol.Tests
                 Assert.Equal("128", ((Property)input.Position.Properties["width"]).Value);
                 Assert.Equal("25", ((Property)input.Position.Properties["height"]).Value);
 
+                // A class the renderer does not render gets an empty reply, read as none.
+                UIPEvent render = new UIPEvent("public.element.render");
+                render.AddProperty("element.class", "public.unknown");
+                Assert.Null(new EventProtocolClient("127.0.0.1", 6789).SendEvent(render));
+
                 UIPEvent list = new EventProtocolClient("127.0.0.1", 6789).SendEvent(new UIPEvent("public.element.list"));
                 Assert.Equal("public.element.list.response", list.Id);
                 Assert.Equal(client.ClientInfo.SupportedElements, ((EventProtocolCommunicator.Property)list.Properties["elementList"]).Value);
@@ -265,7 +292,7 @@ namespace UIProtocol.Tests
         {
             using (ServerProcess server = StartServer())
             {
-                StringWriter output = new StringWriter();
+                FailingWriter output = new FailingWriter();
                 using (ClientManager client = CreateClient(server.XmlPort, output))
                 {
                     ConnectAndRender(client, "client.pair");
@@ -280,7 +307,49 @@ namespace UIProtocol.Tests
                     client.InterfaceManager.GetInterface("demo.form", false);
                     Assert.Equal("800", client.ModelManager["igs.client.client.pair"]["screen_width"]);
                     Assert.Equal("600", client.ModelManager["igs.client.client.pair"]["screen_height"]);
+
+                    // A render that fails releases the model manager's lock.
+                    output.Fail = true;
+                    Send(client, "public.window.resize", "root", "client.pair", "width", "640", "height", "480");
+                    server.WaitFor(() => output.Failed, "the failed render");
+                    Assert.True(Monitor.TryEnter(client.ModelManager, 5000));
+                    Monitor.Exit(client.ModelManager);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Console output that fails once Fail is set.
+        /// </summary>
+        private sealed class FailingWriter : StringWriter
+        {
+            public volatile bool Fail, Failed;
+
+            public override void WriteLine(string format, object arg0, object arg1)
+            {
+                if (Fail)
+                {
+                    Failed = true;
+                    throw new IOException("The output is closed");
+                }
+                base.WriteLine(format, arg0, arg1);
+            }
+        }
+
+        [Fact]
+        public void SupportMethodsKeepTheLiteralForAKeyWithoutAColonOrAModelNotHeld()
+        {
+            using (ClientManager client = CreateClient(EventProtocolTests.FreePort(), new StringWriter()))
+            {
+                XmlDocument document = new XmlDocument();
+                document.LoadXml("<container><property name=\"text\" value=\"Hi\" key=\"title\"/><element class=\"public.text\">" +
+                    "<property name=\"text\" value=\"Hi\" key=\"title\"/><property name=\"other\" value=\"Yo\" key=\"client.data:title\"/></element></container>");
+                Container container = new Container(document.DocumentElement, client.InterfaceManager, client.Renderer.ElementProvider);
+                Element element = (Element)container.Nodes[0];
+                Assert.Equal("Hi", SupportMethods.GetProperty("text", element, client.ModelManager));
+                Assert.Equal("Hi", SupportMethods.GetContainerProperty("text", container, client.ModelManager));
+                Assert.Equal("", SupportMethods.GetPropertyModel((Property)element.Properties["text"]));
+                Assert.Equal("Yo", SupportMethods.GetProperty("other", element, client.ModelManager));
             }
         }
 

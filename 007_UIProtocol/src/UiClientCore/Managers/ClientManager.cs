@@ -290,29 +290,34 @@ namespace UIProtocol.UiClientCore.Managers
                             if (oldInterface != null)
                             {
                                 // Holds the model manager lock while the old interface is torn
-                                // down and the new one is built and rendered. The lock is not
-                                // released if Build or Render throws, so a later Enter on this
-                                // object from another thread would block.
+                                // down and the new one is built and rendered; it is released
+                                // even if Build or Render throws.
                                 Monitor.Enter(_modelManager);
-                                Log.WriteSpecial(String.Format("Interface rendering (start) {0}", interfac.Class), SignalSeverityEnum.MutaMonitor);
-                                
                                 try
                                 {
-                                    // A failure while disposing the old interface is logged and
-                                    // does not stop the redraw.
-                                    oldInterface.Dispose();
-                                }
-                                catch (Exception e)
-                                {
-                                    Log.WriteException(e);
-                                }
+                                    Log.WriteSpecial(String.Format("Interface rendering (start) {0}", interfac.Class), SignalSeverityEnum.MutaMonitor);
                                 
-                                interfac.Build(_renderer.ElementProvider);
+                                    try
+                                    {
+                                        // A failure while disposing the old interface is logged and
+                                        // does not stop the redraw.
+                                        oldInterface.Dispose();
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        Log.WriteException(e);
+                                    }
+                                
+                                    interfac.Build(_renderer.ElementProvider);
 
-                                // Reuses the old interface's render arguments so the new one is
-                                // drawn in the same place.
-                                _renderer.Render(interfac, oldInterface.RenderArgs);
-                                Monitor.Exit(_modelManager);
+                                    // Reuses the old interface's render arguments so the new one is
+                                    // drawn in the same place.
+                                    _renderer.Render(interfac, oldInterface.RenderArgs);
+                                }
+                                finally
+                                {
+                                    Monitor.Exit(_modelManager);
+                                }
                             }
                             else
                             {

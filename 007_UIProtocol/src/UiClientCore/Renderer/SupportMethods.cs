@@ -24,7 +24,8 @@ namespace UIProtocol.UiClientCore.Renderer
         #region Metody vracejici data pro vykresleni elementu
         /// <summary>
         /// A model binding in Key ("model:key") takes priority over the literal Value; the split is
-        /// at the last colon. For example, "a:b:c" gives model "a:b" and key "c".
+        /// at the last colon. For example, "a:b:c" gives model "a:b" and key "c". A Key without a
+        /// colon, or a model that is not held, leaves the literal Value.
         /// </summary>
         public static string GetProperty(string propertyName, Element elementReference, ModelManager modelManagerReference)
         {
@@ -36,13 +37,12 @@ namespace UIProtocol.UiClientCore.Renderer
                     result = ((Property)elementReference.Properties[propertyName]).Value.ToString();
                 
                 String prop = ((Property)elementReference.Properties[propertyName]).Key;
-                if (prop != null)
+                if (prop != null && prop.Contains(":"))
                 {
-                    // A Key without a colon makes LastIndexOf return -1, and Substring then
-                    // throws.
                     String model = prop.Substring(0, prop.LastIndexOf(":"));
                     String key = prop.Substring(prop.LastIndexOf(":") + 1);
-                    result = modelManagerReference[model][key];
+                    UiTv.Renderer.ModelManager.Model boundModel = modelManagerReference[model];
+                    if (boundModel != null) result = boundModel[key];
                 }
             }
             return result;
@@ -56,9 +56,10 @@ namespace UIProtocol.UiClientCore.Renderer
         public static string GetPropertyModel(Property mainProperty)
         {
             String prop = mainProperty.Key;
-            // The model is everything before the last colon; "ui:user:name" gives "ui:user".
+            // The model is everything before the last colon; "ui:user:name" gives "ui:user", and a
+            // Key without a colon (a key alone, see GetPropertyKey) gives "".
             if (prop != null)
-                return prop.Substring(0, prop.LastIndexOf(":"));
+                return prop.Substring(0, Math.Max(prop.LastIndexOf(":"), 0));
             else return "";
         }
         /// <summary>
@@ -89,11 +90,12 @@ namespace UIProtocol.UiClientCore.Renderer
                 if (value != null)
                     result = ((Property)containerReference.Properties[propertyName]).Value.ToString();
                 String prop = ((Property)containerReference.Properties[propertyName]).Key;
-                if (prop != null)
+                if (prop != null && prop.Contains(":"))
                 {
                     String model = prop.Substring(0, prop.LastIndexOf(":"));
                     String key = prop.Substring(prop.LastIndexOf(":") + 1);
-                    result = modelManagerReference[model][key];
+                    UiTv.Renderer.ModelManager.Model boundModel = modelManagerReference[model];
+                    if (boundModel != null) result = boundModel[key];
                 }
             }
             return result;

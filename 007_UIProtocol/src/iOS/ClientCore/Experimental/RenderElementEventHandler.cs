@@ -39,9 +39,9 @@ namespace UIProtocol.iOS.ClientCore.Experimental
                     Console.WriteLine(String.Format("Property: {0} - {1}", ev.Key, ev.Value));
                 }
             }
-            // When re is null the properties are logged above, but this line then throws
-            // NullReferenceException.
-            return re.GetConcreteContent();
+            // When re is null the properties are logged above and the reply is empty, which the
+            // asking side reads as no reply.
+            return re != null ? re.GetConcreteContent() : null;
         }
 
         #endregion

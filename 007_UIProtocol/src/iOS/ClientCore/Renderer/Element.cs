@@ -55,9 +55,11 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                 _boundModel = interfaceManagerReference.ModelManagerReference[modelId];
 
                 // This subscribes to the manager's notifications for every model, so the handler
-                // has to filter by the bound model's id itself.
-                _interfaceManagerReference.ModelManagerReference.PropertyChanged +=
-                    BoundModelPropertyChanged;
+                // has to filter by the bound model's id itself; without a bound model there is
+                // nothing to follow.
+                if (_boundModel != null)
+                    _interfaceManagerReference.ModelManagerReference.PropertyChanged +=
+                        BoundModelPropertyChanged;
 
                 // A bound element keeps only the XML "info" property; all other declared
                 // properties give way to the model's own.
@@ -132,8 +134,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                 if (_boundModel.Id == split[1])
                 {
                     PropertiesChanded(new Hashtable(), _properties);
+                    _properties.Clear();
                 }
-                _properties.Clear();
             }
             else
             {
@@ -228,10 +230,11 @@ namespace UIProtocol.iOS.ClientCore.Renderer
 
         /// <summary>
         /// Only the content that was built is disposed; the fields are nulled so a second call does
-        /// nothing.
+        /// nothing. The element stops following its bound model.
         /// </summary>
         public void Dispose()
         {
+            _interfaceManagerReference.ModelManagerReference.PropertyChanged -= BoundModelPropertyChanged;
             if (_contentWidget != null)
             {
                 ((IDisposable) _contentWidget).Dispose();

@@ -152,6 +152,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
                             // The snapshot is taken before the update, so each pair holds the old
                             // item and the new one.
                             var previousModelItem = newModel.GetValueAsModelItemCopy(tmpIndex);
+                            // Removed first, so the model holds one subscription however often it
+                            // is updated.
+                            newModel.PropertyChanged -= ModelPropertyChanged;
                             newModel.PropertyChanged += ModelPropertyChanged;
                             newModel.UpdateValue(tmpIndex, tmpKey, tmpValue, interpolation, duration);
 
@@ -192,7 +195,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
                     {
                         string collId = string.Format("Model[{0},{1}]", modelId, entry.Value.Name);
                         CollectionChanged(this,
-                            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, collId));
+                            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, collId, collId));
                     }
                 }
 
@@ -362,7 +365,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
 
         /// <summary>
         /// "menu:title" resolves to item "title" of model "menu". The split is at the first colon,
-        /// so "a:b:c" means model "a", item "b:c". A null key or one without a colon yields null.
+        /// so "a:b:c" means model "a", item "b:c". A null key, one without a colon or a model that
+        /// is not held (see the indexer) yields null.
         /// </summary>
         public object ResolveModelKey(string modelKey)
         {
@@ -370,7 +374,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
             if (!modelKey.Contains(":")) return null;
             var modelId = modelKey.Substring(0, modelKey.IndexOf(":"));
             var modelSubKey = modelKey.Substring(modelKey.IndexOf(":") + 1);
-            var tmp = (ModelItem) Model[modelId].Values[modelSubKey];
+            var model = Model[modelId];
+            var tmp = model != null ? (ModelItem) model.Values[modelSubKey] : null;
             if (tmp != null) return tmp.Value;
             return null;
         }
