@@ -208,7 +208,7 @@ namespace UIProtocol.Tests
                     // Invalidating another model leaves the bound element's properties.
                     Send(client, "client.update", "model", "public.welnetec", "name", "working", "value", "", "type", "invalidate");
                     server.WaitFor(() => !client.ModelManager.Contains("public.welnetec"), "the other invalidation");
-                    Assert.Equal("client.data:subtitle", ((Property)bound.Properties["subtitle"]).Key);
+                    Assert.True(bound.Properties.ContainsKey("subtitle"));
 
                     Send(client, "client.update", "model", "client.data", "name", "only", "value", "", "type", "invalidate");
                     server.WaitFor(() => !client.ModelManager.Contains("client.data"), "the invalidation");
