@@ -152,6 +152,7 @@ namespace UIProtocol.Tests
                 Assert.Equal("Hello", client.ModelManager.ResolveModelKey("client.data:title"));
                 Assert.Null(client.ModelManager.ResolveModelKey("client.data:none"));
                 Assert.Equal("client.root", client.ModelManager["public.application"].GetValueAsModelItemCopy("root").Key);
+                Assert.Equal("client.pair", client.ModelManager["igs.client.client.pair", "root_interface"]);
             }
         }
 

@@ -285,9 +285,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
         }
 
         /// <summary>
-        /// An unknown id with a server connection sends one request, then stores and returns an
-        /// empty placeholder model. Without a connection it yields null and stores nothing. The
-        /// setter does nothing.
+        /// An unknown id with a server connection sends one request and reads the model it brings,
+        /// or stores an empty placeholder model when none came. Without a connection it yields null
+        /// and stores nothing. The setter does nothing.
         /// </summary>
         public object this[string modelIndex, string keyIndex]
         {
@@ -317,9 +317,12 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
                         {
                             model = (Model) _models[modelIndex];
                         }
-                        var newModel = new Model(modelIndex, this);
-                        _models.Add(modelIndex, newModel);
-                        model = newModel;
+                        else
+                        {
+                            var newModel = new Model(modelIndex, this);
+                            _models.Add(modelIndex, newModel);
+                            model = newModel;
+                        }
                     }
                 }
 
