@@ -163,8 +163,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 		}
 
 		/// <summary>
-		/// Class always returns null here, so Substring throws; this identifier cannot be used on
-		/// this container.
+		/// Uses the first three letters of Class in upper case, as widgets do.
 		/// </summary>
 		public ElementStringIdentifier ElementStringIdentifier {
 			get {
@@ -309,7 +308,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 
 		public string Class {
 			get {
-				return null;
+				return "public.container";
 			}
 		}
 
