@@ -73,13 +73,13 @@ namespace EventProtocolCommunicator
                 var responseBytes = new byte[32768];
                 // Zero bytes means the peer closed the connection, which ends the loop with a null
                 // result.
-                int byteRecieved = _socket.Receive(responseBytes, 0, 32768, SocketFlags.None);
-                if (byteRecieved == 0)
+                int bytesReceived = _socket.Receive(responseBytes, 0, 32768, SocketFlags.None);
+                if (bytesReceived == 0)
                 {
                     break;
                 }
 
-                responseContent = responseContent + new string(responseChars, 0, decoder.GetChars(responseBytes, 0, byteRecieved, responseChars, 0));
+                responseContent = responseContent + new string(responseChars, 0, decoder.GetChars(responseBytes, 0, bytesReceived, responseChars, 0));
                 // Parsing starts only once the buffered text ends with the terminator; a chunk
                 // ending mid-message keeps accumulating.
                 if (responseContent[responseContent.Length - 1].ToString(CultureInfo.InvariantCulture) == "\0")

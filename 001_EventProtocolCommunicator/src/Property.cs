@@ -31,8 +31,8 @@ namespace EventProtocolCommunicator
             if (nameAttrib != null) _name = nameAttrib.Value;
 
             // get value
-            XmlAttribute ValueAttrib = propertyNode.Attributes["value"];
-            if (ValueAttrib != null) { _value = ValueAttrib.Value;}
+            XmlAttribute valueAttrib = propertyNode.Attributes["value"];
+            if (valueAttrib != null) { _value = valueAttrib.Value;}
             
             // get key
             XmlAttribute keyAttrib = propertyNode.Attributes["key"];

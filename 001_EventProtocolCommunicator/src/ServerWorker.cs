@@ -36,19 +36,19 @@ namespace EventProtocolCommunicator
             // The decoder keeps a character that is split between two receives whole.
             Decoder decoder = Encoding.UTF8.GetDecoder();
             var requestChars = new char[32768];
-            int byteRecieved = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
-            if(byteRecieved == 0)
+            int bytesReceived = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
+            if(bytesReceived == 0)
             {
                 return;
             }
 
-            request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, byteRecieved, requestChars, 0));
+            request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, bytesReceived, requestChars, 0));
             // A request longer than 32768 bytes or split across packets arrives in several parts:
             // receiving goes on until the text ends with the terminator or the peer closes.
-            while (byteRecieved != 0 && !request.EndsWith("\0", StringComparison.Ordinal))
+            while (bytesReceived != 0 && !request.EndsWith("\0", StringComparison.Ordinal))
             {
-                byteRecieved = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
-                request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, byteRecieved, requestChars, 0));
+                bytesReceived = _socket.Receive(requestBytes, 0, 32768, SocketFlags.None);
+                request = request + new string(requestChars, 0, decoder.GetChars(requestBytes, 0, bytesReceived, requestChars, 0));
             }
             // Without a trailing terminator nothing is parsed and the connection is just closed.
             if (request[request.Length-1].ToString(CultureInfo.InvariantCulture) == "\0")

@@ -5,7 +5,7 @@ namespace EventProtocolCommunicator.EventHandlingAPI
     /// <summary>
     /// Named alias of Dictionary with no members of its own.
     /// </summary>
-    public class Map<TA, TK> : Dictionary<TA, TK>
+    public class Map<TKey, TValue> : Dictionary<TKey, TValue>
     {
 
     }
