@@ -38,8 +38,7 @@ namespace EventProtocolCommunicator
             if(_eventHandlers.ContainsKey(uipEvent.Id))
             {
                 Event commonEvent = new Event(uipEvent);
-                string result = ((IEventHandler)_eventHandlers[uipEvent.Id]).handleEvent(commonEvent);
-                return result;
+                return ((IEventHandler)_eventHandlers[uipEvent.Id]).handleEvent(commonEvent);
             }
             else //not supported
             {

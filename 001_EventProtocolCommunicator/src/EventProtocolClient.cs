@@ -88,7 +88,6 @@ namespace EventProtocolCommunicator
                     {
 
                         int index = responseContent.IndexOf('\0');
-                        string temp = responseContent;
                         // Keeps only the text before the first terminator, so only the first
                         // message in the buffer is parsed.
                         responseContent = responseContent.Substring(0, index);
@@ -109,8 +108,7 @@ namespace EventProtocolCommunicator
                                     document = new XmlDocument();
                                     document.Load(reader);
                                     _socket.Close();
-                                    UIPEvent response = ParseXmlRequest(uipEvent, document);
-                                    return response;
+                                    return ParseXmlRequest(uipEvent, document);
                                 }
                                 catch (XmlException e)
                                 {
