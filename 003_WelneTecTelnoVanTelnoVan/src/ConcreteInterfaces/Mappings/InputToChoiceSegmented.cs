@@ -28,7 +28,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
         private List<IConcreteElement> _mappedElements;
         private UIPText _labelText;
 
-        private UIPInputChoiceSegmented _choiceSingle;
+        private UIPInputChoiceSegmented _choiceSegmented;
 
         #region IMapping Members
 
@@ -47,9 +47,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
             _labelText.AssignAbstractElement(abstractElement);
 
 
-            _choiceSingle = new UIPInputChoiceSegmented();
-            _mappedElements.Add(_choiceSingle);
-            _choiceSingle.AssignAbstractElement(abstractElement);
+            _choiceSegmented = new UIPInputChoiceSegmented();
+            _mappedElements.Add(_choiceSegmented);
+            _choiceSegmented.AssignAbstractElement(abstractElement);
 
             // An explicit target restriction decides the outcome alone; the option and client
             // checks below are skipped.
@@ -87,7 +87,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
             if (!final)
             {
                 Position labelTextSize = _labelText.Layout(available, context, final, containerReference);
-                Position choiceBoxSize = _choiceSingle.Layout(new Position(available.X + labelTextSize.Width,
+                Position choiceBoxSize = _choiceSegmented.Layout(new Position(available.X + labelTextSize.Width,
                     available.Y, available.Width - labelTextSize.Width, available.Height), context, final, containerReference);
 
                 // The offset only grows, ending as the widest label measured in the container.
@@ -100,7 +100,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
             else
             {
                 Position labelTextSize = _labelText.Layout(available, context, final, containerReference);
-                Position choiceBoxSize = _choiceSingle.Layout(new Position(available.X + containerReference.LabelToElementOffset,
+                Position choiceBoxSize = _choiceSegmented.Layout(new Position(available.X + containerReference.LabelToElementOffset,
                     available.Y, available.Width - containerReference.LabelToElementOffset, available.Height), context, final, containerReference);
 
                 // Reported width is offset plus control width, e.g. 120 + 80 = 200, regardless of

@@ -83,7 +83,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
             if (!final)
             {
                 Position labelTextSize = _labelText.Layout(available, context, final, containerReference);
-                Position choiceBoxSize = _uipInputNumber.Layout(new Position(available.X + labelTextSize.Width,
+                Position numberFieldSize = _uipInputNumber.Layout(new Position(available.X + labelTextSize.Width,
                     available.Y, available.Width - labelTextSize.Width, available.Height), context, final, containerReference);
 
                 // Keeps the largest label width seen, so all fields in the container start at the
@@ -91,18 +91,18 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
                 if(containerReference.LabelToElementOffset < labelTextSize.Width)
                     containerReference.LabelToElementOffset = labelTextSize.Width;
 
-                return new Position(available.X, available.Y, labelTextSize.Width + choiceBoxSize.Width, Math.Max(labelTextSize.Height, choiceBoxSize.Height));
+                return new Position(available.X, available.Y, labelTextSize.Width + numberFieldSize.Width, Math.Max(labelTextSize.Height, numberFieldSize.Height));
             }
 
             else
             {
                 Position labelTextSize = _labelText.Layout(available,context, final, containerReference);
-                Position choiceBoxSize = _uipInputNumber.Layout(new Position(available.X + containerReference.LabelToElementOffset,
+                Position numberFieldSize = _uipInputNumber.Layout(new Position(available.X + containerReference.LabelToElementOffset,
                     available.Y, available.Width - containerReference.LabelToElementOffset, available.Height), context, final, containerReference);
 
                 // E.g. offset 120 and field width 80 report 200 wide, with height the taller of
                 // label and field.
-                return new Position(available.X, available.Y, containerReference.LabelToElementOffset + choiceBoxSize.Width, Math.Max(labelTextSize.Height, choiceBoxSize.Height));
+                return new Position(available.X, available.Y, containerReference.LabelToElementOffset + numberFieldSize.Width, Math.Max(labelTextSize.Height, numberFieldSize.Height));
             }
         }
 

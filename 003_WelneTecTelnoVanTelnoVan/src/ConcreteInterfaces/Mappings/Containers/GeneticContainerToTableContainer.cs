@@ -25,7 +25,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
         private Context _context;
         private IAbstractContainer _abstractContainer;
         private List<IConcreteElement> _mappedElements;
-        private TableContainer _concreteTabsContainer;
+        private TableContainer _concreteTableContainer;
         
 
         public bool CheckAndInit(IAbstractElement abstractElement, Context context)
@@ -42,17 +42,17 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
 
             _mappedElements = new List<IConcreteElement>();
 
-            _concreteTabsContainer = new TableContainer();
-            _mappedElements.Add(_concreteTabsContainer);
+            _concreteTableContainer = new TableContainer();
+            _mappedElements.Add(_concreteTableContainer);
 
-            _concreteTabsContainer.AssignAbstractElement(abstractElement);
+            _concreteTableContainer.AssignAbstractElement(abstractElement);
 
             // Client support is checked before the children are examined, so unsupported clients
             // are rejected without walking them.
             if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
                 return false;
 
-            bool noArtifacts = false;
+            bool hasSection = false;
             // Non-container children are skipped, so they neither disqualify the table nor count
             // toward the required section.
             foreach (IAbstractElement abstractElementChild in _abstractContainer.Elements)
@@ -70,7 +70,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
                     if (abstractElementChild.Label.Text.Value=="")
                         return false;
 
-                    noArtifacts = true;
+                    hasSection = true;
                     // Only one level of nesting is allowed; a container inside a section rejects
                     // the mapping.
                     foreach (IAbstractElement abstractElementChild2 in ((IAbstractContainer)abstractElementChild).Elements)
@@ -83,7 +83,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
 
             // With no qualifying child container there are no sections, so an empty container or
             // one holding only plain elements is refused.
-            if (!noArtifacts)
+            if (!hasSection)
                 return false;
 
             return true;
@@ -93,7 +93,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
         {
             // The table is laid out 30 units narrower and 30 shorter than offered, e.g. 320x480
             // becomes 290x450, keeping X and Y.
-            return _concreteTabsContainer.Layout(new Position(available.X, available.Y, available.Width - (30), available.Height - (30)), context, final, containerReference);
+            return _concreteTableContainer.Layout(new Position(available.X, available.Y, available.Width - (30), available.Height - (30)), context, final, containerReference);
         }
 
         public IAbstractElement Source
