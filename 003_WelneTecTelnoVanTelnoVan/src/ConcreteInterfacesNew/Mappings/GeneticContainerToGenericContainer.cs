@@ -24,7 +24,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
         private IAbstractContainer _abstractContainer;
         private List<WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces.IConcreteElement> _mappedElements;
         private garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces.Position _position;
-        private GenericContainer _concreteGeneticContainer;
+        private GenericContainer _concreteGenericContainer;
         public bool CheckAndInit(WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces.IAbstractElement abstractElement, WelneTec.TelnoVan.TelnoVan.Context.Context context)
         {
             if (!(abstractElement is GenericAbstractContainer))
@@ -43,11 +43,11 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             _context = context;
 
             _mappedElements = new List<WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces.IConcreteElement>();
-            _concreteGeneticContainer = new GenericContainer();
+            _concreteGenericContainer = new GenericContainer();
             // The concrete container has to be in the mapped list before the client support check
             // below, because that check inspects the list.
-            _mappedElements.Add(_concreteGeneticContainer);
-             _concreteGeneticContainer.AssignAbstractElement(abstractElement);
+            _mappedElements.Add(_concreteGenericContainer);
+             _concreteGenericContainer.AssignAbstractElement(abstractElement);
 
             if (abstractElement.Restrictions != null && abstractElement.Restrictions.ContainsKey("welnetec.target"))
             {
@@ -69,7 +69,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
         {
             // Assigns only the parameter, so the caller's reference is not changed; the children
             // are laid out against this container.
-            containerReference = _concreteGeneticContainer;
+            containerReference = _concreteGenericContainer;
             _position = new Position();
             _position.X = available.X;
             _position.Y = available.Y;
@@ -94,16 +94,16 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                     }
                     if (!next)
                     {
-                        Position returnPostion = ((ILayoutable)element).Layout(usableSpace, context, final, containerReference);
+                        Position returnPosition = ((ILayoutable)element).Layout(usableSpace, context, final, containerReference);
                         // Each child is stacked below the previous one, and the remaining height
                         // shrinks by the child's height plus the padding.
-                        usableSpace = new Position(usableSpace.X, usableSpace.Y + returnPostion.Height + padding, usableSpace.Width, usableSpace.Height - returnPostion.Height - padding);
-                        if (returnPostion.Width > width)
+                        usableSpace = new Position(usableSpace.X, usableSpace.Y + returnPosition.Height + padding, usableSpace.Width, usableSpace.Height - returnPosition.Height - padding);
+                        if (returnPosition.Width > width)
                         {
-                            width = returnPostion.Width;
+                            width = returnPosition.Width;
                         }
 
-                        height += returnPostion.Height + padding;
+                        height += returnPosition.Height + padding;
                     }
                 }
             }

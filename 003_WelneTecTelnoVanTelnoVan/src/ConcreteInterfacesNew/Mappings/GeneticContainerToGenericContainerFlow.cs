@@ -23,7 +23,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
         private WelneTec.TelnoVan.TelnoVan.Context.Context _context;
         private IAbstractContainer _abstractContainer;
         private List<WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces.IConcreteElement> _mappedElements;
-        private GenericContainer _concreteGeneticContainer;
+        private GenericContainer _concreteGenericContainer;
         public bool CheckAndInit(WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces.IAbstractElement abstractElement, WelneTec.TelnoVan.TelnoVan.Context.Context context)
         {
             // Always returns false, so this mapping is never selected and its fields stay unset.
