@@ -64,13 +64,13 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			 {
 				// The image path comes from the model when the property is bound to a key, and
 				// from its literal value otherwise.
-				Property mpProp = (Property)_abstractElement.Properties["value"];
-				if (mpProp == null)
+				Property valueProperty = (Property)_abstractElement.Properties["value"];
+				if (valueProperty == null)
 					return false;
 
-				if (!string.IsNullOrEmpty(mpProp.Key))
+				if (!string.IsNullOrEmpty(valueProperty.Key))
 				 {
-					string path = context.ModelManager.ResolveKeyValue(mpProp.Key);
+					string path = context.ModelManager.ResolveKeyValue(valueProperty.Key);
 					// This is a case-sensitive substring match. "a.png" and "a.jpg.txt" both pass,
 					// while "a.JPG" fails.
 					if (!path.Contains(".jpg") && !path.Contains(".png") && !path.Contains(".gif"))
@@ -78,7 +78,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 				 }
 				else
 				 {
-					if (!mpProp.Value.Contains(".jpg") && !mpProp.Value.Contains(".png") && !mpProp.Value.Contains(".gif"))
+					if (!valueProperty.Value.Contains(".jpg") && !valueProperty.Value.Contains(".png") && !valueProperty.Value.Contains(".gif"))
 						return false;
 				 }
 			 }

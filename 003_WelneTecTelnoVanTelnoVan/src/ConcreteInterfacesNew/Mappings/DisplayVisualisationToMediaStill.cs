@@ -51,7 +51,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 
 			// The value property is read before the target check, but it is only tested after that
 			// check, so a target restriction alone decides the outcome.
-			Property mpProp = (Property)_abstractElement.Properties["value"];
+			Property valueProperty = (Property)_abstractElement.Properties["value"];
 
 			// An explicit target restriction overrides the image-path checks.
 			if (abstractElement.Restrictions.ContainsKey("welnetec.target"))
@@ -59,14 +59,14 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 				return SupportMethods.ResolveTargetMapping(abstractElement, "public.media.still");
 			 }
 
-			if (mpProp == null)
+			if (valueProperty == null)
 				return false;
 
 			// When the property is bound to a key, the path is resolved through the model.
 			// Otherwise the literal value is used.
-			if (!string.IsNullOrEmpty(mpProp.Key))
+			if (!string.IsNullOrEmpty(valueProperty.Key))
 			 {
-				string path = context.ModelManager.ResolveKeyValue(mpProp.Key);
+				string path = context.ModelManager.ResolveKeyValue(valueProperty.Key);
 				// This is a case-sensitive substring match on the extension, so "a.jpg.txt" also
 				// passes.
 				if (!path.Contains(".jpg") && !path.Contains(".png") && !path.Contains(".gif"))
@@ -74,7 +74,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			 }
 			else
 			 {
-				if (!mpProp.Value.Contains(".jpg") && !mpProp.Value.Contains(".png") && !mpProp.Value.Contains(".gif"))
+				if (!valueProperty.Value.Contains(".jpg") && !valueProperty.Value.Contains(".png") && !valueProperty.Value.Contains(".gif"))
 					return false;
 			 }
 

@@ -73,9 +73,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
                     hasSection = true;
                     // Only one level of nesting is allowed; a container inside a section rejects
                     // the mapping.
-                    foreach (IAbstractElement abstractElementChild2 in ((IAbstractContainer)abstractElementChild).Elements)
+                    foreach (IAbstractElement abstractElementGrandchild in ((IAbstractContainer)abstractElementChild).Elements)
                     {
-                        if (abstractElementChild2 is IAbstractContainer)
+                        if (abstractElementGrandchild is IAbstractContainer)
                             return false;
                     }
                 }
