@@ -33,9 +33,9 @@ namespace UIProtocol.Tests
                 new[] { new ModelItem("supported_elements", null, "public.scroll") }, ModelType.Client)), null, null, null, null);
             GenericAbstractContainer container = new GenericAbstractContainer(null, null, null, null, new List<IAbstractElement>());
             const string mappings = "WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers.";
-            Assert.False(Create<IMapping>(mappings + "GeneticContainerToFrameContainer").CheckAndInit(container, context));
-            Assert.True(Create<IMapping>(mappings + "GeneticContainerToScrollContainer").CheckAndInit(container, context));
-            Assert.True(Create<IMapping>("WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings.GeneticContainerToGenericContainer").CheckAndInit(container, context));
+            Assert.False(Create<IMapping>(mappings + "GenericContainerToFrameContainer").CheckAndInit(container, context));
+            Assert.True(Create<IMapping>(mappings + "GenericContainerToScrollContainer").CheckAndInit(container, context));
+            Assert.True(Create<IMapping>("WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings.GenericContainerToGenericContainer").CheckAndInit(container, context));
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
     /// Maps a generic container onto a table, for iOS clients only, when at least one child is a
     /// labelled container with no nested containers.
     /// </summary>
-    class GeneticContainerToTableContainer : IMapping, ILayoutable
+    class GenericContainerToTableContainer : IMapping, ILayoutable
     {
         private Context _context;
         private IAbstractContainer _abstractContainer;

@@ -19,7 +19,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
     /// CheckAndInit must succeed before Layout or AppendConcreteContent, since they use fields set
     /// there.
     /// </summary>
-    class GeneticContainerToScrollContainer : IMapping, ILayoutable
+    class GenericContainerToScrollContainer : IMapping, ILayoutable
     {
         private Context _context;
         private IAbstractContainer _abstractContainer;

@@ -14,7 +14,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
     /// <summary>
     /// Maps a container to tabs. Layout hands a reduced area to the concrete tabs container.
     /// </summary>
-    class GeneticContainerToTabsContainer : IMapping, ILayoutable
+    class GenericContainerToTabsContainer : IMapping, ILayoutable
     {
         private WelneTec.TelnoVan.TelnoVan.Context.Context _context;
         private IAbstractContainer _abstractContainer;

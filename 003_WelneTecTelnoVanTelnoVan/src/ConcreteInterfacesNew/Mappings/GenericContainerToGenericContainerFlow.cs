@@ -18,7 +18,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
     /// Flow layout: places children left to right and wraps to a new row when a child is wider than
     /// the width left in the current row.
     /// </summary>
-    class GeneticContainerToGenericContainerFlow : IMapping, ILayoutable
+    class GenericContainerToGenericContainerFlow : IMapping, ILayoutable
     {
         private WelneTec.TelnoVan.TelnoVan.Context.Context _context;
         private IAbstractContainer _abstractContainer;

@@ -16,7 +16,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
     /// <summary>
     /// Maps a generic abstract container that has label text to a frame container.
     /// </summary>
-    class GeneticContainerToFrameContainer : IMapping
+    class GenericContainerToFrameContainer : IMapping
     {
 
         private Context.Context _context;

@@ -18,7 +18,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
     /// Maps a GenericAbstractContainer without label text to a vertical stack, and places at most
     /// one "fill remaining" child to the right of that stack.
     /// </summary>
-    class GeneticContainerToGenericContainer : IMapping, ILayoutable
+    class GenericContainerToGenericContainer : IMapping, ILayoutable
     {
         private WelneTec.TelnoVan.TelnoVan.Context.Context _context;
         private IAbstractContainer _abstractContainer;
