@@ -18,12 +18,12 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
     /// Flow layout: places children left to right and wraps to a new row when a child is wider than
     /// the width left in the current row.
     /// </summary>
-    class GeneticContainerToGenericContainerFlow : IMapping, ILayoutable
+    class GenericContainerToGenericContainerFlow : IMapping, ILayoutable
     {
         private WelneTec.TelnoVan.TelnoVan.Context.Context _context;
         private IAbstractContainer _abstractContainer;
         private List<WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Interfaces.IConcreteElement> _mappedElements;
-        private GenericContainer _concreteGeneticContainer;
+        private GenericContainer _concreteGenericContainer;
         public bool CheckAndInit(WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces.IAbstractElement abstractElement, WelneTec.TelnoVan.TelnoVan.Context.Context context)
         {
             // Always returns false, so this mapping is never selected and its fields stay unset.
