@@ -74,16 +74,16 @@ namespace WelneTec.TelnoVan.TelnoVan
         /// be a data base of apropriate configurations for an interface elements mapping. </param>
         /// <returns>An artificial interface, which may contain both abstract and concrete interface components. A number of concrete interface components depend on 
         /// mapping configuration, which may contain one, or more (chained) abstract interface element.</returns>
-        public Interface GetInterace(string @class, Context.Context context)
+        public Interface GetInterface(string @class, Context.Context context)
         {
-            return GetInterace(@class, context, null);
+            return GetInterface(@class, context, null);
         }
 
         /// <summary>
         /// Any exception from the builder is logged and swallowed, so callers get null instead of
         /// an exception. The two-argument overload passes a null available space.
         /// </summary>
-        public Interface GetInterace(string @class, Context.Context context, Position availableSpace)
+        public Interface GetInterface(string @class, Context.Context context, Position availableSpace)
         {
             try
             {

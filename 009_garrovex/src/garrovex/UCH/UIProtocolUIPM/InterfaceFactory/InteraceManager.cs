@@ -286,7 +286,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
                     UserProperties userProperties = new UserProperties(userModel);
                     WelneTec.TelnoVan.TelnoVan.Context.Context context = new WelneTec.TelnoVan.TelnoVan.Context.Context(clientProperties, userProperties, null, xmlClient, galReference.ModelManager);
 
-                    Interface @interface = galReference.UIPM.TelnoVan.GetInterace(@class, context, availableSpace);
+                    Interface @interface = galReference.UIPM.TelnoVan.GetInterface(@class, context, availableSpace);
                     return @interface;
                 }
             }
