@@ -134,7 +134,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
         public void ComputeAvailableMappings(MappingsProvider mappingsProvider)
         {
-            _rootContainer.ComputeAvailableMappins(mappingsProvider);
+            _rootContainer.ComputeAvailableMappings(mappingsProvider);
         }
 
         /// <summary>

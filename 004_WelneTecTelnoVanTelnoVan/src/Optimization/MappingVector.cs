@@ -23,7 +23,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
             }
         }
 
-        public void AssingMappings(List<IAbstractElement> mappingsGenome)
+        public void AssignMappings(List<IAbstractElement> mappingsGenome)
         {
             // Restores only as many entries as were captured. A longer list keeps its extra
             // indices.

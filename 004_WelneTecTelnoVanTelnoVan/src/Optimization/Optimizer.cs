@@ -34,7 +34,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
             _heuristics = heuristics;
             _mappingsGenome = new List<IAbstractElement>();
             InitMappingSets(aui.RootContainer, _mappingsGenome);
-            AssignLocallyOptimalMappins();
+            AssignLocallyOptimalMappings();
             // The available size is the client's width and height. With the Position operators
             // only the size matters, so the offset 15,30 does not affect the comparison.
             Position availableSpace = new Position(15, 30, context.ClientProperties.AvailableWidth,
@@ -48,14 +48,14 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
                 // calls.
                 _bestCost = Double.PositiveInfinity;
                 _bestRendition = null;
-                PrepareUnassignedMappins();
+                PrepareUnassignedMappings();
                 try
                 {
                     Console.WriteLine(string.Format("Possible combinations: {0}", GetNumberOfCombinations()));
                     OptimumSearch(_mappingsGenome, context);
                     // If no legal complete assignment was found, _bestRendition is null. The
                     // resulting exception is logged here and the genome keeps its last state.
-                    _bestRendition.AssingMappings(_mappingsGenome);
+                    _bestRendition.AssignMappings(_mappingsGenome);
                 }
                 catch (Exception ex)
                 {
@@ -77,7 +77,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
             return numberOfCombinations;
         }
 
-        private void PrepareUnassignedMappins()
+        private void PrepareUnassignedMappings()
         {
             foreach (IAbstractElement element in _mappingsGenome)
             {
@@ -124,7 +124,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
                 MappingVector saveRendition = new MappingVector(variables);
                       
                 OptimumSearch(variables, context);
-                saveRendition.AssingMappings(variables);
+                saveRendition.AssignMappings(variables);
             }
 
            
@@ -245,7 +245,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
             }
         }
 
-        private void AssignLocallyOptimalMappins()
+        private void AssignLocallyOptimalMappings()
         {
             foreach (IAbstractElement element in _mappingsGenome)
             {

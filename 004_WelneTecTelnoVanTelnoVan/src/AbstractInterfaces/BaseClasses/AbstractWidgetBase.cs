@@ -36,7 +36,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 			get;
 		}
 
-		public abstract void ComputeAvailableMappins(MappingsProvider mappingsProvider);
+		public abstract void ComputeAvailableMappings(MappingsProvider mappingsProvider);
 
 		public Hashtable Restrictions
 		{

@@ -193,7 +193,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 		{
 			if(element.OwnerDocument != null)
 			{
-				// Mappings is null until ComputeAvailableMappins has run, so this throws before
+				// Mappings is null until ComputeAvailableMappings has run, so this throws before
 				// that call.
 				if(_mappings.Count == 0)
 				{
@@ -238,14 +238,14 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 			}
 		}
 
-		public void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+		public void ComputeAvailableMappings(MappingsProvider mappingsProvider)
 		{
 			// This container's mappings are computed before its children's. Each child keeps its
 			// own list.
 			_mappings = mappingsProvider.GetAvailableMappings(this);
 			foreach (IAbstractElement element in _elements)
 			{
-				element.ComputeAvailableMappins(mappingsProvider);
+				element.ComputeAvailableMappings(mappingsProvider);
 			}
 		}
 		#endregion

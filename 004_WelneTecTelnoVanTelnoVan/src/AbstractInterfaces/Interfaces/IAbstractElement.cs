@@ -12,7 +12,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces
 {
 	/// <summary>
 	/// Common contract for abstract widgets, containers and nested interfaces. Mappings stays null
-	/// until ComputeAvailableMappins runs. CurrentMappingIndex -1 means no mapping is chosen.
+	/// until ComputeAvailableMappings runs. CurrentMappingIndex -1 means no mapping is chosen.
 	/// </summary>
 	public interface IAbstractElement : ILayoutable
 	{
@@ -37,7 +37,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces
 			set;
 		}
 
-		void ComputeAvailableMappins(MappingsProvider mappingsProvider);
+		void ComputeAvailableMappings(MappingsProvider mappingsProvider);
 		void AppendConcreteContent(System.Xml.XmlElement element);
 
 		double EstimatedEffort {

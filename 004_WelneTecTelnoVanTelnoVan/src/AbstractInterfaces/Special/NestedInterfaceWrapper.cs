@@ -122,9 +122,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Special
 			}
 		}
 
-		public void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+		public void ComputeAvailableMappings(MappingsProvider mappingsProvider)
 		{
-			_nestedAbstractInterface.RootContainer.ComputeAvailableMappins(mappingsProvider);
+			_nestedAbstractInterface.RootContainer.ComputeAvailableMappings(mappingsProvider);
 		}
 
 		#endregion

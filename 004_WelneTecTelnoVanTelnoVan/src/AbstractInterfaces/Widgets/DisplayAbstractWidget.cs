@@ -27,7 +27,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets
         /// Replaces Mappings with the provider's current result. An empty result means the
         /// containers give this element no space.
         /// </summary>
-        public override void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+        public override void ComputeAvailableMappings(MappingsProvider mappingsProvider)
         {
             Mappings = mappingsProvider.GetAvailableMappings(this);
         }

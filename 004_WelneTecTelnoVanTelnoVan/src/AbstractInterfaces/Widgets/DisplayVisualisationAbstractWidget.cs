@@ -26,7 +26,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets
         /// <summary>
         /// Replaces Mappings with the provider's current result for this widget.
         /// </summary>
-        public override void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+        public override void ComputeAvailableMappings(MappingsProvider mappingsProvider)
         {
             Mappings = mappingsProvider.GetAvailableMappings(this);
         }

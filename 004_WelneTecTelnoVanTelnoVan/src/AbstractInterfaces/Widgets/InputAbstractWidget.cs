@@ -33,7 +33,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets
         /// Mappings are recomputed by the provider on each call. Containers skip elements with no
         /// mappings during layout.
         /// </summary>
-        public override void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+        public override void ComputeAvailableMappings(MappingsProvider mappingsProvider)
         {
             Mappings = mappingsProvider.GetAvailableMappings(this);
         }

@@ -31,7 +31,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Widgets
         {
             get { return "public.trigger"; }
         }
-        public override void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+        public override void ComputeAvailableMappings(MappingsProvider mappingsProvider)
         {
             Mappings = mappingsProvider.GetAvailableMappings(this);
         }
