@@ -101,7 +101,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
         }
 
 
-        public static Hashtable GetBahaviorsFromXml(XmlNode widgetNode)
+        public static Hashtable GetBehaviorsFromXml(XmlNode widgetNode)
         {
             Hashtable behaviors = new Hashtable();
             foreach (XmlNode behaviorNode in widgetNode.SelectNodes("behavior"))

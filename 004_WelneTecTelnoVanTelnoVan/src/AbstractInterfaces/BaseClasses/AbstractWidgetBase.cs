@@ -46,7 +46,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 		public void Initialize(XmlNode widgetNode)
 		{
 			_properties = SupportMethods.GetPropertiesFromXml(widgetNode);
-			_behaviors = SupportMethods.GetBahaviorsFromXml(widgetNode);
+			_behaviors = SupportMethods.GetBehaviorsFromXml(widgetNode);
 			_restrictions = SupportMethods.GetPropertiesFromXml(widgetNode.SelectSingleNode(TelnoVanConsts.XPathRestrictions));
 			_abstractLabel = new AbstractLabel(widgetNode);
 			_position = new Position();
@@ -140,7 +140,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 			}
 		}
 
-		public AbstractInterface AbstaractInterfaceReference {
+		public AbstractInterface AbstractInterfaceReference {
 			get {
 				return _abstractInterfaceReference;
 			}

@@ -88,7 +88,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 
 						if (aw != null)
 						{
-							aw.AbstaractInterfaceReference = this._abstractInterfaceReference;
+							aw.AbstractInterfaceReference = this._abstractInterfaceReference;
 							_elements.Add(aw);
 						}
 						else
@@ -106,7 +106,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 									// contains it.
 									ai.RootInterface = _abstractInterfaceReference;
 									NestedInterfaceWrapper nestedAiWrapper = new NestedInterfaceWrapper(ai);
-									nestedAiWrapper.AbstaractInterfaceReference = this._abstractInterfaceReference;
+									nestedAiWrapper.AbstractInterfaceReference = this._abstractInterfaceReference;
 									_elements.Add(nestedAiWrapper);
 								}
 							}
@@ -171,7 +171,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 			}
 		}
 
-		public AbstractInterface AbstaractInterfaceReference {
+		public AbstractInterface AbstractInterfaceReference {
 			get {
 				return _abstractInterfaceReference;
 			}

@@ -68,7 +68,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Interfaces
 			get;
 		}
 
-		AbstractInterface AbstaractInterfaceReference
+		AbstractInterface AbstractInterfaceReference
 		{
 			get;
 			set;

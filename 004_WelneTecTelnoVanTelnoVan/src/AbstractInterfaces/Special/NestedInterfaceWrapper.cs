@@ -93,7 +93,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Special
 		/// This reference is kept on the wrapper and is separate from the nested interface's own
 		/// root container reference.
 		/// </summary>
-		public AbstractInterface AbstaractInterfaceReference {
+		public AbstractInterface AbstractInterfaceReference {
 			get {
 				return _abstractInterfaceReference;
 			}

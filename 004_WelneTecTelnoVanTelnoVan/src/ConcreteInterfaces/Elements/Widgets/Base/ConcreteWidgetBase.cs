@@ -28,7 +28,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Widgets.Base
         /// Sends a "public.element.render" event to the client's IP on port 6789 and returns the
         /// reply properties; the call blocks on the reply, and the given properties are not sent.
         /// </summary>
-        protected Hashtable NegotiateDimensiosnWithClient(Context.Context context, List<Property> setProperties)
+        protected Hashtable NegotiateDimensionsWithClient(Context.Context context, List<Property> setProperties)
         {
             UIPEvent pEvent = new UIPEvent("public.element.render");
             pEvent.AddProperty("element.class", this.Class);
