@@ -298,7 +298,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
             }
         }
 
-        public List<String> SupporetedElements
+        public List<String> SupportedElements
         {
             get
             {

@@ -120,19 +120,19 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
         /// <summary>
         /// A support method used for heuristics estimating the conveniency of the UI for the client.
         /// </summary>
-        /// <param name="supporetedElements">Full list of supported ui components. However always some subset is reqired.</param>
+        /// <param name="supportedElements">Full list of supported ui components. However always some subset is reqired.</param>
         /// <param name="targetElements">A set of supported, or mapped element for the case under the evaluation.</param>
         /// <returns>
         /// true if all target elements are supported by the client.
         /// false if there is no corespondence between ui components required and ui components supported.
         /// </returns>
-        public static bool VerifyClientConveniency(List<string> supporetedElements, List<IConcreteElement> targetElements)
+        public static bool VerifyClientConveniency(List<string> supportedElements, List<IConcreteElement> targetElements)
         {
             foreach (IConcreteElement concreteElement in targetElements)
             {
                 // Elements with an empty class count as supported, so they never make the client
                 // check fail.
-                if (!supporetedElements.Contains(concreteElement.Class) && concreteElement.Class != "")
+                if (!supportedElements.Contains(concreteElement.Class) && concreteElement.Class != "")
                 {
                     return false;
                 }

@@ -73,7 +73,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
                 if (String.IsNullOrEmpty(((Property)abstractElement.Restrictions["option.0"]).Value))
                     return false;
 
-            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupporetedElements, _mappedElements))
+            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupportedElements, _mappedElements))
                 return true;
 
 

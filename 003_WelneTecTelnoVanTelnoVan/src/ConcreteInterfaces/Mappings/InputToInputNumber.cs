@@ -69,7 +69,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings
             if (!abstractElement.Properties.ContainsKey("value"))
                 return false;
 
-            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupporetedElements, _mappedElements))
+            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupportedElements, _mappedElements))
                 return true;
 
 

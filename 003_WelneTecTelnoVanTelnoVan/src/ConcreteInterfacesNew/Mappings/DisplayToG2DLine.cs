@@ -55,7 +55,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             }
             else
             {
-                if (!WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+                if (!WelneTec.TelnoVan.TelnoVan.Support.SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
                 {
                     return false;
                 }

@@ -84,7 +84,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			 }
 
 			// The mapping is accepted only if the client supports the elements in the mapped list.
-			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
 				return true;
 
 			return false;

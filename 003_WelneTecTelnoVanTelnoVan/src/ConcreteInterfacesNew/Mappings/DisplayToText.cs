@@ -67,7 +67,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			// capacity fails for this element in this context.
 			if (!SupportMethods.CheckUsersInformationProcessingCapacity(abstractElement, context))
 				return false;
-			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
 				return true;
 
 			return false;

@@ -79,7 +79,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			 }
 
 			// The mapping is declined unless the client supports the mapped elements.
-			if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+			if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
 				return false;
 
 			return true;

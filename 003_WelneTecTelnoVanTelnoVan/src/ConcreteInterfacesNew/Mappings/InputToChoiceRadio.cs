@@ -71,7 +71,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 				return SupportMethods.ResolveTargetMapping(abstractElement, "public.input.choice");
 			 }
 
-			if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupporetedElements, _mappedElements))
+			if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupportedElements, _mappedElements))
 				return true;
 
 			return false;

@@ -81,7 +81,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
 			if (_abstractElement.Restrictions.ContainsKey("option.0"))
 				return false;
 
-			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+			if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
 				return true;
 
 			return false;

@@ -72,7 +72,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
             if (abstractElement.Restrictions.ContainsKey("option.2"))
                 return false;
 
-            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupporetedElements, _mappedElements))
+            if (SupportMethods.VerifyClientConveniency(context.ClientProperties.SupportedElements, _mappedElements))
                 return true;
 
 

@@ -46,7 +46,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Mappings
                 return SupportMethods.ResolveTargetMapping(abstractElement, "public.button");
             }
 
-            if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+            if (SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
                 return true;
 
             return false;

@@ -54,7 +54,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
             }
 
 
-            if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+            if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
                 return false;
             
             return true;

@@ -49,7 +49,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Mappings.Containers
 
             // Client support is checked before the children are examined, so unsupported clients
             // are rejected without walking them.
-            if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupporetedElements, _mappedElements))
+            if (!SupportMethods.VerifyClientConveniency(_context.ClientProperties.SupportedElements, _mappedElements))
                 return false;
 
             bool noArtifacts = false;
