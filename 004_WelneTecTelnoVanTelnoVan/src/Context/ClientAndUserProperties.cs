@@ -859,7 +859,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
             }
         }
 
-        public double InfoBraileCode
+        public double InfoBrailleCode
         {
             get
             {
@@ -877,7 +877,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
             }
         }
 
-        public double ICQuocient
+        public double ICQuotient
         {
             get
             {

@@ -184,7 +184,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             if(abstractElement.Restrictions.ContainsKey("welnetec.ic"))
             {
                 double required = Double.Parse(((ConcreteInterfaces.Property)abstractElement.Restrictions["welnetec.ic"]).Value);
-                double given = context.UserProperties.ICQuocient;
+                double given = context.UserProperties.ICQuotient;
                 if (required > given)
                 {
                     return false;
