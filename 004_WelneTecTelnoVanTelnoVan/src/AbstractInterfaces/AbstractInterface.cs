@@ -28,7 +28,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
         private readonly string _class;
         private readonly Hashtable _properties;
         private IAbstractContainer _rootContainer;
-        private readonly AbstractInterfaceProvider _abstractInterfaceProviderRefernce;
+        private readonly AbstractInterfaceProvider _abstractInterfaceProviderReference;
         private AbstractInterface _rootAbstractInterface;
 
         private Position _position;
@@ -44,24 +44,24 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
         {
             _source = input.Source;
             _class = input.Class;
-            _abstractInterfaceProviderRefernce = input.AbstractInterfaceProvider;
+            _abstractInterfaceProviderReference = input.AbstractInterfaceProvider;
             _properties = input.Properties;
             _position = new Position();
         }
 
-        public AbstractInterface(XmlNode abstractIntefaceRootNode, AbstractInterfaceProvider abstractInterfaceProviderRefernce)
+        public AbstractInterface(XmlNode abstractInterfaceRootNode, AbstractInterfaceProvider abstractInterfaceProviderReference)
         {
-            _source = abstractIntefaceRootNode;
+            _source = abstractInterfaceRootNode;
 
             // Throws if the node has no "class" attribute. The constructing provider logs that
             // case and skips the interface.
-            _class = abstractIntefaceRootNode.Attributes["class"].Value;
-            _abstractInterfaceProviderRefernce = abstractInterfaceProviderRefernce;
+            _class = abstractInterfaceRootNode.Attributes["class"].Value;
+            _abstractInterfaceProviderReference = abstractInterfaceProviderReference;
 
-            _properties = SupportMethods.GetPropertiesFromXml(abstractIntefaceRootNode);
+            _properties = SupportMethods.GetPropertiesFromXml(abstractInterfaceRootNode);
             _position = new Position();
 
-            _rootContainer = new GenericAbstractContainer(abstractIntefaceRootNode.SelectSingleNode("container"), abstractInterfaceProviderRefernce, this);
+            _rootContainer = new GenericAbstractContainer(abstractInterfaceRootNode.SelectSingleNode("container"), abstractInterfaceProviderReference, this);
         }
 
         public AbstractInterface RootInterface
@@ -83,7 +83,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
         {
             get
             {
-                return _abstractInterfaceProviderRefernce;
+                return _abstractInterfaceProviderReference;
             }
         }
 

@@ -72,9 +72,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                 try
                 {
                     xmldoc.Load(fi.FullName);
-                    foreach (XmlNode intefaceNode in xmldoc.GetElementsByTagName("interface"))
+                    foreach (XmlNode interfaceNode in xmldoc.GetElementsByTagName("interface"))
                     {
-                        AbstractInterface newInterface = new AbstractInterface(intefaceNode, this);
+                        AbstractInterface newInterface = new AbstractInterface(interfaceNode, this);
 
                         _abstractInterfaces.Add(newInterface.Class, newInterface);
                     }
@@ -110,9 +110,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                 try
                 {
                     xmldoc.Load(fi.FullName);
-                    foreach (XmlNode intefaceNode in xmldoc.GetElementsByTagName("interface"))
+                    foreach (XmlNode interfaceNode in xmldoc.GetElementsByTagName("interface"))
                     {
-                        AbstractInterface newInterface = new AbstractInterface(intefaceNode, this);
+                        AbstractInterface newInterface = new AbstractInterface(interfaceNode, this);
 
                         _abstractInterfaces.Add(newInterface.Class, newInterface);
                     }
@@ -165,9 +165,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
             // The "//interface" search matches interface nodes anywhere in the document, not only
             // under documentRootElement.
-            foreach (XmlNode intefaceNode in documentRootElement.SelectNodes(string.Format("//{0}", "interface")))
+            foreach (XmlNode interfaceNode in documentRootElement.SelectNodes(string.Format("//{0}", "interface")))
             {
-                AbstractInterface updatedInterface = new AbstractInterface(intefaceNode, this);
+                AbstractInterface updatedInterface = new AbstractInterface(interfaceNode, this);
 
                 if (_abstractInterfaces.ContainsKey(updatedInterface.Class))
                 {

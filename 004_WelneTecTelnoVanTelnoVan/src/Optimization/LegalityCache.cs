@@ -45,13 +45,13 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
         private static string ConvertVariablesToGenome(List<IAbstractElement> variables)
         {
             string genome = "";
-            foreach (IAbstractElement alement in variables)
+            foreach (IAbstractElement element in variables)
             {
                 
                 // Encodes each mapping index as one character counting up from 'A', e.g. indices
                 // 0,2,1 give "ACB". An unassigned index of -1 gives '@'. The element identity is
                 // not in the key, so the list must keep the same order between calls.
-                genome += ((char)(65 + alement.CurrentMappingIndex)).ToString();
+                genome += ((char)(65 + element.CurrentMappingIndex)).ToString();
             }
             return genome;
         }

@@ -65,10 +65,10 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
                     propertyKeys = xmlAttribute.Value;
                 }
                 string separator = ",";
-                XmlAttribute separtatorAttribute = propertiesNode.Attributes["separator"];
-                if (separtatorAttribute != null)
+                XmlAttribute separatorAttribute = propertiesNode.Attributes["separator"];
+                if (separatorAttribute != null)
                 {
-                    separator = separtatorAttribute.Value;
+                    separator = separatorAttribute.Value;
                 }
                 // The separator is used as a regular expression, so characters such as "|" or "."
                 // act as regex syntax, not as literal characters.
@@ -193,11 +193,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             return true;
         }
 
-        public static bool ResolveTargetMapping(IAbstractElement abstractElemnetReference, string targetElement)
+        public static bool ResolveTargetMapping(IAbstractElement abstractElementReference, string targetElement)
         {
             // The element must carry a "welnetec.target" restriction, otherwise the cast or the Value
             // access fails.
-            ConcreteInterfaces.Property propertyWithTargetElementName = (ConcreteInterfaces.Property)abstractElemnetReference.Restrictions["welnetec.target"];
+            ConcreteInterfaces.Property propertyWithTargetElementName = (ConcreteInterfaces.Property)abstractElementReference.Restrictions["welnetec.target"];
             string value = propertyWithTargetElementName.Value;
             if (value == targetElement)
                     return true;

@@ -11,15 +11,15 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements
 {
     public class MappingsProvider
     {
-        ConcreteInterfaceBuilder _concreteInterfaceBuilderReferece;
+        ConcreteInterfaceBuilder _concreteInterfaceBuilderReference;
         private readonly Context.Context _context;
-        List<IMapping> _availableMapings;
+        List<IMapping> _availableMappings;
 
         public MappingsProvider(ConcreteInterfaceBuilder concreteInterfaceBuilder, Context.Context context)
         {
-            _concreteInterfaceBuilderReferece = concreteInterfaceBuilder;
+            _concreteInterfaceBuilderReference = concreteInterfaceBuilder;
             _context = context;
-            _availableMapings = new List<IMapping>();
+            _availableMappings = new List<IMapping>();
             // CreateDirectory returns the existing folder if there is one. The path is relative to
             // the current working directory, not to this assembly.
             DirectoryInfo dirInfo = Directory.CreateDirectory("Mappings");
@@ -36,7 +36,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements
                         {
                             // This needs a public parameterless constructor. Types that cannot be
                             // created, such as abstract ones, are logged and skipped.
-                            _availableMapings.Add((IMapping)Activator.CreateInstance(componentType));
+                            _availableMappings.Add((IMapping)Activator.CreateInstance(componentType));
                         }
                         catch (Exception ex)
                         {
@@ -50,7 +50,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements
         public List<IMapping> GetAvailableMappings(IAbstractElement abstractElement)
         {
             List<IMapping> returnValue = new List<IMapping>();
-            foreach (var mapping in _availableMapings)
+            foreach (var mapping in _availableMappings)
             {
                 // A fresh instance is made on every call, so CheckAndInit never changes the loaded
                 // prototypes and each result is bound to one element.

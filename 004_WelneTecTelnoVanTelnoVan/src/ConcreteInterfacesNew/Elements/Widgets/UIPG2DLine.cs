@@ -24,7 +24,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
         private AbstractInterfaces.Interfaces.IAbstractElement _correspondingAbstractElement;
         private garrovex.UCH.UIProtocolUIPM.TelnoVan.ConcreteInterfaces.Position _position;
         private WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property _sourceProperty;
-        private WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property _strokeThicknesProperty;
+        private WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Property _strokeThicknessProperty;
 
         public UIPG2DLine()
         {
@@ -46,7 +46,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
         }
         /// <summary>
         /// This method has to run before AppendConcreteContent, because that method reads
-        /// _strokeThicknesProperty set here. There is no try/catch, so a parse failure propagates
+        /// _strokeThicknessProperty set here. There is no try/catch, so a parse failure propagates
         /// to the caller.
         /// </summary>
         public Position Layout(Position available, Context.Context context, bool final, IConcreteContainer containerReference)
@@ -71,8 +71,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
             // Stroke width is client line width times user line width, formatted invariantly. For
             // example, 2 * 1.5 gives "3".
             double lineWidth = context.ClientProperties.LineWidth * context.UserProperties.LineWidth;
-            _strokeThicknesProperty = new Property("width", null, lineWidth.ToString(CultureInfo.InvariantCulture));
-            drawingRequest.AddProperty(_strokeThicknesProperty.Name, _strokeThicknesProperty.Value);
+            _strokeThicknessProperty = new Property("width", null, lineWidth.ToString(CultureInfo.InvariantCulture));
+            drawingRequest.AddProperty(_strokeThicknessProperty.Name, _strokeThicknessProperty.Value);
 
             // Colour and points are forwarded only when present. Without them the client measures
             // using its own defaults.
@@ -88,8 +88,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                 drawingRequest.AddProperty(points.Name, points.Value);
             }
 
-            var ipAdress = context.UIPClientReference.IPAddress;
-            EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
+            var ipAddress = context.UIPClientReference.IPAddress;
+            EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
             EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(drawingRequest);
 
             // The client reply carries "width" and "height" in en-US number format. Both are
@@ -121,7 +121,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
                 _position.AppendConcreteContent(objectElement);
 
-                _strokeThicknesProperty.AppendConcreteContent(style);
+                _strokeThicknessProperty.AppendConcreteContent(style);
 
                 if (_correspondingAbstractElement.Properties.ContainsKey("color"))
                 {

@@ -84,8 +84,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                     }
                 }
 
-                var ipAdress = context.UIPClientReference.IPAddress;
-                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
+                var ipAddress = context.UIPClientReference.IPAddress;
+                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
                 EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(optionEvent);
 
                 // Sizes are parsed with the en-US number format and rounded up, so a reply of

@@ -79,8 +79,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                     }
                 }
 
-                var ipAdress = context.UIPClientReference.IPAddress;
-                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
+                var ipAddress = context.UIPClientReference.IPAddress;
+                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
                 EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(optionEvent);
 
                 // If the client returns no answer, a default of 100 x 20 is used as the measured

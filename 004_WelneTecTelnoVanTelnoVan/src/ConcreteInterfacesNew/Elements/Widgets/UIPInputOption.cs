@@ -71,8 +71,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                     }
                 }
 
-                var ipAdress = context.UIPClientReference.IPAddress;
-                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
+                var ipAddress = context.UIPClientReference.IPAddress;
+                EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
                 EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(optionEvent);
 
                 int widgetWidth =

@@ -70,8 +70,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                 objectEvent.AddProperty("source", valueString);
             }
 
-            var ipAdress = context.UIPClientReference.IPAddress;
-            EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAdress, 6789);
+            var ipAddress = context.UIPClientReference.IPAddress;
+            EventProtocolCommunicator.EventProtocolClient clientProxy = new EventProtocolCommunicator.EventProtocolClient(ipAddress, 6789);
             EventProtocolCommunicator.UIPEvent answer = clientProxy.SendEvent(objectEvent);
             // Without a reply that carries width and height, a default of 100 x 20 is used.
             int widgetWidth = 100, widgetHeight = 20;
