@@ -129,9 +129,9 @@ namespace WelneTec.TelnoVan.TelnoVan
             AbstractInterface queryResult = _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
         }
 
-        public void AddAbstractInterface(XmlElement getRootElement)
+        public void AddAbstractInterface(XmlElement rootElement)
         {
-            _abstractInterfaceProvider.AddAbstractInterface(getRootElement);
+            _abstractInterfaceProvider.AddAbstractInterface(rootElement);
         }
 
 

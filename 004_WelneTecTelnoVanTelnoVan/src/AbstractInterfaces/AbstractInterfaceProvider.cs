@@ -144,11 +144,11 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                
                 if (heuristics != null)
                 {
-                    foreach (IHeuristic h in heuristics)
+                    foreach (IHeuristic heuristic in heuristics)
                     {
-                        AbstractInterface interReference = (AbstractInterface)h.TransformAUI(interfaceReference);
-                       if( interReference != null)
-                            interfaceReference = interReference;
+                        AbstractInterface transformedInterface = (AbstractInterface)heuristic.TransformAUI(interfaceReference);
+                       if( transformedInterface != null)
+                            interfaceReference = transformedInterface;
                     
                     }
                 }
@@ -179,18 +179,18 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
                     updatedRootInterface = GetRootInterfaceFromClient(context);
                     // Throws if the model's root key names no cached interface.
-                    AbstractInterface test = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
+                    AbstractInterface reparsedRootInterface = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
 
-                    _abstractInterfaces[test.Class] = test;
+                    _abstractInterfaces[reparsedRootInterface.Class] = reparsedRootInterface;
                 }
                 else
                 {
                     _abstractInterfaces.Add(updatedInterface.Class, updatedInterface);
 
                     updatedRootInterface = GetRootInterfaceFromClient(context);
-                    AbstractInterface test = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
+                    AbstractInterface reparsedRootInterface = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
 
-                    _abstractInterfaces[test.Class] = test;
+                    _abstractInterfaces[reparsedRootInterface.Class] = reparsedRootInterface;
                 }
             }
 

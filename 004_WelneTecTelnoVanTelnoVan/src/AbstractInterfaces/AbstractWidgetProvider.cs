@@ -33,12 +33,12 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                         // Get the public constructors
                         if (!t.IsAbstract)
                         {
-                            ConstructorInfo[] ctor = t.GetConstructors();
+                            ConstructorInfo[] constructors = t.GetConstructors();
 
                             // Cycle each one to determine if it takes the required parameters
-                            foreach (ConstructorInfo inf in ctor)
+                            foreach (ConstructorInfo constructor in constructors)
                             {
-                                ParameterInfo[] parms = inf.GetParameters();
+                                ParameterInfo[] parms = constructor.GetParameters();
 
                                 if (parms.Length == 0)
                                 {

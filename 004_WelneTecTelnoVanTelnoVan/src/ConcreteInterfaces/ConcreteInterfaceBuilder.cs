@@ -45,13 +45,13 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces
 
             List<WelneTec.TelnoVan.Interfaces.IHeuristic> heuristicsToProcess = Support.HeuristicProvider.GetAllHeuristics();
             List<WelneTec.TelnoVan.Interfaces.IHeuristic> heuristicsToConsider = new List<WelneTec.TelnoVan.Interfaces.IHeuristic>();
-            foreach (WelneTec.TelnoVan.Interfaces.IHeuristic h in heuristicsToProcess)
+            foreach (WelneTec.TelnoVan.Interfaces.IHeuristic heuristic in heuristicsToProcess)
             {
                 // Only heuristics whose CheckAndInit succeeds for this context are passed on to
                 // the provider and the optimizer.
-                if (h.CheckAndInit(context))
+                if (heuristic.CheckAndInit(context))
                 {
-                    heuristicsToConsider.Add(h);
+                    heuristicsToConsider.Add(heuristic);
                 }
             }
             abstractInterface = _telnovanReference.AbstractInterfaceProvider.GetAbstractInterface(@class,

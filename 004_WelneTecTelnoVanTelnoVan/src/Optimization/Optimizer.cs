@@ -176,11 +176,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
         private static void SetValue(IAbstractElement unassignedElement, IMapping mapping)
         {
             int index = -1, j = 0;
-            foreach (IMapping concreteElement in unassignedElement.Mappings)
+            foreach (IMapping candidate in unassignedElement.Mappings)
             {
                 // Matches by reference. If the mapping is not found, the index stays -1 and the
                 // element counts as unassigned again.
-                if (concreteElement == mapping)
+                if (candidate == mapping)
                 {
                     index = j;
                     break;
@@ -255,11 +255,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Optimization
                 {
                     IMapping minimal = element.Mappings[0];
                     int optimumElementIndex = 0, index = 0;
-                    foreach (IMapping concreteElement in element.Mappings)
+                    foreach (IMapping mapping in element.Mappings)
                     {
-                        if (concreteElement.EstimatedEffort < minimal.EstimatedEffort)
+                        if (mapping.EstimatedEffort < minimal.EstimatedEffort)
                         {
-                            minimal = concreteElement;
+                            minimal = mapping;
                             optimumElementIndex = index;
                         }
                         index++;

@@ -24,8 +24,8 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             // CreateDirectory returns the existing Mappings folder, relative to the working
             // directory, or creates an empty one. A first run therefore finds no heuristics rather
             // than failing.
-            DirectoryInfo di = Directory.CreateDirectory("Mappings");
-            foreach (FileInfo fileInfo in di.GetFiles("*WelneTec.Mappings.dll"))
+            DirectoryInfo mappingsDirectory = Directory.CreateDirectory("Mappings");
+            foreach (FileInfo fileInfo in mappingsDirectory.GetFiles("*WelneTec.Mappings.dll"))
             {
                 Assembly assembly = Assembly.LoadFrom(fileInfo.FullName);
                 System.Type[] coreTypes = assembly.GetTypes();

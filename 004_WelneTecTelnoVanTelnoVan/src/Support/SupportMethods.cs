@@ -168,11 +168,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             }
         }
 
-        public static void AppendBehaviors(Hashtable behaviors, string action, XmlElement buttonElement)
+        public static void AppendBehaviors(Hashtable behaviors, string concreteTrigger, XmlElement element)
         {
             foreach (Behavior behavior in behaviors.Values)
             {
-                behavior.AppendConcreteContent(buttonElement, action);
+                behavior.AppendConcreteContent(element, concreteTrigger);
             }
         }
 

@@ -60,15 +60,15 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 				// there are none. Mappings must not be null.
 				if(CurrentMappingIndex == -1 || Mappings.Count == 0)
 				{
-					double d = Mappings.Count > 0 ? Mappings[0].EstimatedEffort : 0;
+					double lowestEffort = Mappings.Count > 0 ? Mappings[0].EstimatedEffort : 0;
 					foreach (IMapping map in Mappings)
 					{
-						if(map.EstimatedEffort < d)
+						if(map.EstimatedEffort < lowestEffort)
 						{
-							d = map.EstimatedEffort;
+							lowestEffort = map.EstimatedEffort;
 						}
 					}
-					return d;
+					return lowestEffort;
 				}
 				return Mappings[CurrentMappingIndex].EstimatedEffort;
 			}

@@ -77,35 +77,35 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 			{
 				// Child order is kept in Elements. Nodes other than "element" or "container" are
 				// skipped.
-				foreach (XmlNode consumableGroupChilde in containerRootNode.ChildNodes)
+				foreach (XmlNode childNode in containerRootNode.ChildNodes)
 				{
-					if (consumableGroupChilde.Name == "element")
+					if (childNode.Name == "element")
 					{
 						// When no abstract widget matches, the element is tried as a nested
 						// interface named by its "class" attribute. If that also fails, it is
 						// dropped without notice.
-						IAbstractWidget aw = abstractInterfaceProviderReference.AbstractWidgetProvider.GetAbstractWidget(consumableGroupChilde);
+						IAbstractWidget abstractWidget = abstractInterfaceProviderReference.AbstractWidgetProvider.GetAbstractWidget(childNode);
 
-						if (aw != null)
+						if (abstractWidget != null)
 						{
-							aw.AbstractInterfaceReference = this._abstractInterfaceReference;
-							_elements.Add(aw);
+							abstractWidget.AbstractInterfaceReference = this._abstractInterfaceReference;
+							_elements.Add(abstractWidget);
 						}
 						else
 						{
-							XmlAttribute classAttribute = consumableGroupChilde.Attributes["class"];
+							XmlAttribute classAttribute = childNode.Attributes["class"];
 
 							if (classAttribute != null)
 							{
 								string nestedInterfaceName = classAttribute.Value;
-								AbstractInterface ai = abstractInterfaceProviderReference.GetAbstractInterface(nestedInterfaceName, null);
+								AbstractInterface nestedInterface = abstractInterfaceProviderReference.GetAbstractInterface(nestedInterfaceName, null);
 
-								if (ai != null)
+								if (nestedInterface != null)
 								{
 									// Links the nested interface back to the interface that
 									// contains it.
-									ai.RootInterface = _abstractInterfaceReference;
-									NestedInterfaceWrapper nestedAiWrapper = new NestedInterfaceWrapper(ai);
+									nestedInterface.RootInterface = _abstractInterfaceReference;
+									NestedInterfaceWrapper nestedAiWrapper = new NestedInterfaceWrapper(nestedInterface);
 									nestedAiWrapper.AbstractInterfaceReference = this._abstractInterfaceReference;
 									_elements.Add(nestedAiWrapper);
 								}
@@ -113,12 +113,12 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 						}
 					}
 
-					if (consumableGroupChilde.Name == "container")
+					if (childNode.Name == "container")
 					{
-						IAbstractContainer ac = new GenericAbstractContainer(consumableGroupChilde, abstractInterfaceProviderReference, _abstractInterfaceReference);
-						if (ac != null)
+						IAbstractContainer childContainer = new GenericAbstractContainer(childNode, abstractInterfaceProviderReference, _abstractInterfaceReference);
+						if (childContainer != null)
 						{
-							_elements.Add(ac);
+							_elements.Add(childContainer);
 						}
 					}
 				}
@@ -216,11 +216,11 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Containers
 				if(this.CurrentMappingIndex == -1 || this.Mappings.Count == 0)
 				{
 					double min = this.Mappings.Count > 0 ? this.Mappings[0].EstimatedEffort : 0;
-					foreach (IMapping im in this.Mappings)
+					foreach (IMapping mapping in this.Mappings)
 					{
-						if(im.EstimatedEffort < min)
+						if(mapping.EstimatedEffort < min)
 						{
-							min = im.EstimatedEffort;
+							min = mapping.EstimatedEffort;
 						}
 					}
 					estimatedEffortOfMapping = min;

@@ -143,8 +143,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Containers
             }
 
             // Children are appended even if they had no mappings during layout.
-            foreach (IAbstractElement element2 in ((IAbstractContainer)_correspondingAbstractElement).Elements)
-                element2.AppendConcreteContent(containerElement);
+            foreach (IAbstractElement childElement in ((IAbstractContainer)_correspondingAbstractElement).Elements)
+                childElement.AppendConcreteContent(containerElement);
 
             element.AppendChild(containerElement);
         }

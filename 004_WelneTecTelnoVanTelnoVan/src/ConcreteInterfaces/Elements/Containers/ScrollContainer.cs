@@ -103,8 +103,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Containers
             containerElement.SetAttribute("class", Class);
             _position.AppendConcreteContent(containerElement);
 
-            foreach (IAbstractElement element2 in ((IAbstractContainer)_correspondingAbstractElement).Elements)
-                element2.AppendConcreteContent(containerElement);
+            foreach (IAbstractElement childElement in ((IAbstractContainer)_correspondingAbstractElement).Elements)
+                childElement.AppendConcreteContent(containerElement);
 
             element.AppendChild(containerElement);
         }

@@ -84,20 +84,20 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
         {
             System.Xml.XmlElement tableElement = element.OwnerDocument.CreateElement("container");
             tableElement.SetAttribute("class", Class);
-            foreach (IAbstractElement element2 in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
+            foreach (IAbstractElement childElement in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
             {
                 System.Xml.XmlElement cellElement = tableElement.OwnerDocument.CreateElement("container");
                 cellElement.SetAttribute("class", "public.table.group");
                 // Container children become titled groups whose rows are built by hand; any other
                 // child renders itself straight into the cell.
-                if (element2 is IAbstractContainer)
+                if (childElement is IAbstractContainer)
                 {
-                    if (element2.Label != null && element2.Label.Text != null)
+                    if (childElement.Label != null && childElement.Label.Text != null)
                     {
-                        Property titleProp = new Property("text", element2.Label.Text.Key, element2.Label.Text.Value);
+                        Property titleProp = new Property("text", childElement.Label.Text.Key, childElement.Label.Text.Value);
                         titleProp.AppendConcreteContent(cellElement);
                     }
-                    IAbstractContainer groupElem = ((IAbstractContainer)element2);
+                    IAbstractContainer groupElem = ((IAbstractContainer)childElement);
                     foreach (IAbstractElement aElement in ((GenericAbstractContainer)groupElem).Elements)
                         {
 
@@ -116,8 +116,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                     Property labelProp = new Property("ios.table.purpose", null, "label");
                                     labelProp.AppendConcreteContent(elemContainer);
                                     aElement.Label.Text.AppendConcreteContent(elemContainer);
-                                    Property title2Prop = new Property("text", aElement.Label.Text.Key, aElement.Label.Text.Value);
-                                    title2Prop.AppendConcreteContent(elemContainer);
+                                    Property labelTextProp = new Property("text", aElement.Label.Text.Key, aElement.Label.Text.Value);
+                                    labelTextProp.AppendConcreteContent(elemContainer);
                                     containerElement.AppendChild(elemContainer);
                                 }
 
@@ -160,8 +160,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                         purpose = "input.text.password";
                                     }
                                     widgetContainer.SetAttribute("class", "public.input.text");
-                                    Property pProp = new Property("ios.table.purpose", null, purpose);
-                                    pProp.AppendConcreteContent(widgetContainer);
+                                    Property purposeProp = new Property("ios.table.purpose", null, purpose);
+                                    purposeProp.AppendConcreteContent(widgetContainer);
                                     SupportMethods.AppendBehaviors(((IAbstractWidget) aElement).Behaviors, "input", widgetContainer);
                                     containerElement.AppendChild(widgetContainer);
 
@@ -170,8 +170,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                     // "validation.notify" property; either is left out when absent.
                                     System.Xml.XmlElement validationErrorContainer = element.OwnerDocument.CreateElement("element");
                                     validationErrorContainer.SetAttribute("class", "public.text");
-                                    pProp = new Property("ios.table.purpose", null, "validationWarning");
-                                    pProp.AppendConcreteContent(validationErrorContainer);
+                                    purposeProp = new Property("ios.table.purpose", null, "validationWarning");
+                                    purposeProp.AppendConcreteContent(validationErrorContainer);
                                     Property validationErrorValue = aElement.Label == null ? null : (Property) aElement.Label.Properties["validation"];
                                     if (validationErrorValue != null)
                                     {
@@ -191,8 +191,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                     System.Xml.XmlElement widgetContainer = element.OwnerDocument.CreateElement("element");
                                     widgetContainer.SetAttribute("class", "public.input.text");
                                     String purpose = "input.choice";
-                                    Property pPropp = new Property("ios.table.purpose", null, purpose);
-                                    pPropp.AppendConcreteContent(widgetContainer);
+                                    Property purposeProp = new Property("ios.table.purpose", null, purpose);
+                                    purposeProp.AppendConcreteContent(widgetContainer);
                                     // Copies every restriction whose name starts with "option" or
                                     // "selected", in the hashtable's enumeration order, which is
                                     // not guaranteed to match option order.
@@ -213,8 +213,8 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                                 System.Xml.XmlElement widgetContainer = element.OwnerDocument.CreateElement("element");
                                 widgetContainer.SetAttribute("class", "public.button");
                                 String purpose = "trigger";
-                                Property pProp = new Property("ios.table.purpose", null, purpose);
-                                pProp.AppendConcreteContent(widgetContainer);
+                                Property purposeProp = new Property("ios.table.purpose", null, purpose);
+                                purposeProp.AppendConcreteContent(widgetContainer);
                                 containerElement.AppendChild(widgetContainer);
                             }
 
@@ -224,13 +224,13 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                     }
                     else
                     {
-                        element2.AppendConcreteContent(cellElement);
+                        childElement.AppendConcreteContent(cellElement);
                     }
 
                     tableElement.AppendChild(cellElement);
 
                 }
-            // end foreach (IAbstractElement element2 in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
+            // end foreach (IAbstractElement childElement in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
 
             element.AppendChild(tableElement);
         }

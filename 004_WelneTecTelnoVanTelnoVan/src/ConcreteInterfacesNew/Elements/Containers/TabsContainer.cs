@@ -62,14 +62,14 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
             {
                 if (element.Mappings.Count > 0)
                 {
-                    Position pa = element.Layout(new Position(0, -size, width - size, height), context, final, this);
-                    if (pa.Width > maxWidth)
+                    Position childPosition = element.Layout(new Position(0, -size, width - size, height), context, final, this);
+                    if (childPosition.Width > maxWidth)
                     {
-                        maxWidth = pa.Width;
+                        maxWidth = childPosition.Width;
                     }
-                    if (pa.Height > maxHeight)
+                    if (childPosition.Height > maxHeight)
                     {
-                        maxHeight = pa.Height;
+                        maxHeight = childPosition.Height;
                     }
                 }
 
@@ -84,43 +84,43 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
 
         public void AppendConcreteContent(System.Xml.XmlElement element)
         {
-            System.Xml.XmlElement tabConcrevct = element.OwnerDocument.CreateElement("container");
-            tabConcrevct.SetAttribute("class", Class);
+            System.Xml.XmlElement tabsElement = element.OwnerDocument.CreateElement("container");
+            tabsElement.SetAttribute("class", Class);
             int currentIndex = 0;
             // The tab index is zero-based and written before the increment; the fallback name uses
             // the incremented value, so the first untitled tab is named "1" while its index is
             // "0".
-            foreach (IAbstractElement abstrEle in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
+            foreach (IAbstractElement childElement in ((GenericAbstractContainer)_correspondingAbstractElement).Elements)
             {
 
-                System.Xml.XmlElement cellPos = tabConcrevct.OwnerDocument.CreateElement("container");
+                System.Xml.XmlElement tabElement = tabsElement.OwnerDocument.CreateElement("container");
                 {
-                    System.Xml.XmlElement position = cellPos.OwnerDocument.CreateElement("position");
-                    System.Xml.XmlElement prop = cellPos.OwnerDocument.CreateElement("property");
+                    System.Xml.XmlElement position = tabElement.OwnerDocument.CreateElement("position");
+                    System.Xml.XmlElement prop = tabElement.OwnerDocument.CreateElement("property");
                     prop.SetAttribute("name", "tab.index");
                     prop.SetAttribute("value", currentIndex++.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     position.AppendChild(prop);
-                    cellPos.AppendChild(position);
+                    tabElement.AppendChild(position);
 
                     String name = currentIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     // A missing "title" yields null from the hashtable, which falls back to the
                     // numeric name.
-                    Property titleConc = (Property)abstrEle.Properties["title"];
-                    if (titleConc != null)
+                    Property titleProperty = (Property)childElement.Properties["title"];
+                    if (titleProperty != null)
                     {
-                        name = titleConc.Value;
+                        name = titleProperty.Value;
                     }
-                    System.Xml.XmlElement nameNode = cellPos.OwnerDocument.CreateElement("property");
+                    System.Xml.XmlElement nameNode = tabElement.OwnerDocument.CreateElement("property");
                     nameNode.SetAttribute("name", "name");
                     nameNode.SetAttribute("value", name);
-                    cellPos.AppendChild(nameNode);
+                    tabElement.AppendChild(nameNode);
                 }
 
-                abstrEle.AppendConcreteContent(cellPos);
-                tabConcrevct.AppendChild(cellPos);
+                childElement.AppendConcreteContent(tabElement);
+                tabsElement.AppendChild(tabElement);
 
             }
-            element.AppendChild(tabConcrevct);
+            element.AppendChild(tabsElement);
         }
 
         public bool CompliesToAbstractElement(IAbstractElement abstractElement)

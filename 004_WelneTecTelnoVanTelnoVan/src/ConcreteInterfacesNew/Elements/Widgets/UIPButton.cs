@@ -120,7 +120,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 				var pixelsPerChar = (int)Math.Ceiling(0.5 * fontSize);
 				// The default estimated label length is 20 characters when the label has no
 				// literal text.
-				var ISLabelLength = 20;
+				var labelLength = 20;
 				if (_correspondingAbstractElement.Label != null && _correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value != null)
 				{
 					Property textProperty = _correspondingAbstractElement.Label.Text;
@@ -133,7 +133,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 					if (string.IsNullOrEmpty(text) && (!string.IsNullOrEmpty(textProperty.Value)))
 						text = textProperty.Value;
 
-					ISLabelLength = (text).Length;
+					labelLength = (text).Length;
 				}
 
 				switch (context.ClientProperties.Id)
@@ -145,7 +145,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 					case "cz.brabevo.uip.client.ios.iphone":
 						// iPhone buttons are at least 150 wide and always 50 high, e.g. 12 chars
 						// at 8 px gives 96, so 150.
-						_position.Width = (int) Math.Max(150, Math.Ceiling(pixelsPerChar*ISLabelLength*1.0));
+						_position.Width = (int) Math.Max(150, Math.Ceiling(pixelsPerChar*labelLength*1.0));
 						_position.Height = 50;
 						_fontHeightProperty = new Property("font.size", null, fontSize.ToString(CultureInfo.InvariantCulture));
 						_fontColorProperty = new Property("font.color", null, "FFFFFF");

@@ -160,31 +160,31 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                 if (_correspondingAbstractElement.Label.Properties.ContainsKey("description"))
                 {
                     Property property = (Property)_correspondingAbstractElement.Label.Properties["description"];
-                    Property elem = new Property("message", property.Key, property.Value);
-                    elem.AppendConcreteContent(elementNode);
+                    Property messageProperty = new Property("message", property.Key, property.Value);
+                    messageProperty.AppendConcreteContent(elementNode);
                 }
 
                 if (_correspondingAbstractElement.Properties.ContainsKey("validation.notify"))
                 {
                     Property property = (Property)_correspondingAbstractElement.Properties["validation.notify"];
-                    Property elem = new Property("notify", property.Key, property.Value);
-                    elem.AppendConcreteContent(elementNode);
+                    Property notifyProperty = new Property("notify", property.Key, property.Value);
+                    notifyProperty.AppendConcreteContent(elementNode);
                 }
 
                 // The Hashtable indexer returns null for a missing key, so "value" and
                 // "lenght.max" are optional. The key "lenght.max" must keep this exact spelling to
                 // match.
-                Property prop2 = (Property)_correspondingAbstractElement.Properties["value"];
-                if (prop2 != null)
+                Property valueProperty = (Property)_correspondingAbstractElement.Properties["value"];
+                if (valueProperty != null)
                 {
-                    Property elem2 = new Property("text", prop2.Key, prop2.Value);
-                    elem2.AppendConcreteContent(elementNode);
+                    Property textValue = new Property("text", valueProperty.Key, valueProperty.Value);
+                    textValue.AppendConcreteContent(elementNode);
                 }
 
-                Property prop3 = (Property)_correspondingAbstractElement.Restrictions["lenght.max"];
-                if (prop3 != null)
+                Property maxLengthProperty = (Property)_correspondingAbstractElement.Restrictions["lenght.max"];
+                if (maxLengthProperty != null)
                 {
-                    prop3.AppendConcreteContent(elementNode);
+                    maxLengthProperty.AppendConcreteContent(elementNode);
                 }
 
                 // Behaviours are written with the "input" kind. The abstract element must

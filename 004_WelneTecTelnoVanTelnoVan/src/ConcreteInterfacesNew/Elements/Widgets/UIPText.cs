@@ -175,9 +175,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
 			// Reached only when measuring threw; the size is estimated from the label length, or
 			// 30 characters when there is no label.
-			int ISLabelLength = 30;
+			int labelLength = 30;
 			if (_correspondingAbstractElement.Label.Text != null && _correspondingAbstractElement.Label.Text.Value!=null)
-				ISLabelLength = _correspondingAbstractElement.Label.Text.Value.ToString(CultureInfo.InvariantCulture).Length;
+				labelLength = _correspondingAbstractElement.Label.Text.Value.ToString(CultureInfo.InvariantCulture).Length;
 
 			int fontSize = (int)Math.Ceiling(context.ClientProperties.FontHeight*context.UserProperties.FontHeight);
 
@@ -185,7 +185,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 			// truncating, e.g. size 20 gives 14 and 10.
 			int pixelsPerChar = (int)Math.Ceiling(0.5 * fontSize);
 
-			_position.Width = (ISLabelLength * (int)Math.Ceiling(0.7 * fontSize));
+			_position.Width = (labelLength * (int)Math.Ceiling(0.7 * fontSize));
 			_position.Height = (int)Math.Ceiling(1.3 * fontSize);
 			
 
@@ -261,15 +261,15 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 			if (element.OwnerDocument != null)
 			{
 
-				var text = element.OwnerDocument.CreateElement("element");
-				text.SetAttribute("class", Class);
+				var textElement = element.OwnerDocument.CreateElement("element");
+				textElement.SetAttribute("class", Class);
 				var style = element.OwnerDocument.CreateElement("style");
 
-				_position.AppendConcreteContent(text);
+				_position.AppendConcreteContent(textElement);
 			    // _textProperty comes from the constructor or AssignAbstractElement; it is null when
 			    // the element has no label text, and then no text is written.
 			    if (_textProperty != null)
-			        _textProperty.AppendConcreteContent("text", text);
+			        _textProperty.AppendConcreteContent("text", textElement);
 
 
 			    if (_fontSizeProperty != null)
@@ -280,10 +280,10 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 					_fontFamilyProperty.AppendConcreteContent(style);
 
 				foreach (Property property in Properties.Values)
-					property.AppendConcreteContent(text);
+					property.AppendConcreteContent(textElement);
 
-				text.AppendChild(style);
-				element.AppendChild(text);
+				textElement.AppendChild(style);
+				element.AppendChild(textElement);
 
 			}
 		}
