@@ -111,8 +111,7 @@ namespace WelneTec.TelnoVan.TelnoVan
             try
             {
                 AbstractInterface queryResult = _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
-                Interface result = _concreteInterfaceBuilder.GetInterface(queryResult.Class, context);
-                return result;
+                return _concreteInterfaceBuilder.GetInterface(queryResult.Class, context);
             }
             finally
             {
@@ -126,7 +125,7 @@ namespace WelneTec.TelnoVan.TelnoVan
         /// </summary>
         public void PrepareAbstractInterface(XmlElement documentRootElement, Context.Context context)
         {
-            AbstractInterface queryResult = _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
+            _abstractInterfaceProvider.UpdateAbstractInterface(documentRootElement, context);
         }
 
         public void AddAbstractInterface(XmlElement rootElement)

@@ -182,9 +182,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
             concreteInterface.WriteTo(xtw);
 
-            string result = sb.ToString();
-            
-            return new Interface(_class, result, null);
+            return new Interface(_class, sb.ToString(), null);
         }
 
         //This method is just for layouting an abstract interface to have a concrete representation of it

@@ -82,8 +82,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
             {
                 // Client values are scaled by user factors, e.g. a client line width of 2 times a
                 // user factor of 1.5 gives 3.
-                double lineWidth = _clientProperties.LineWidth*_userProperties.LineWidth;
-                return lineWidth;
+                return _clientProperties.LineWidth*_userProperties.LineWidth;
             }
         }
 
@@ -93,9 +92,8 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
             {
                 // Both dimensions are scaled by the same single user factor, e.g. a 40x30 target
                 // times 1.5 gives 60x45.
-                Size targetSize = new Size(_clientProperties.TargetSize.Width*_userProperties.TargetSize,
+                return new Size(_clientProperties.TargetSize.Width*_userProperties.TargetSize,
                                            _clientProperties.TargetSize.Height*_userProperties.TargetSize);
-                return targetSize;
             }
         }
 
@@ -103,16 +101,14 @@ namespace WelneTec.TelnoVan.TelnoVan.Context
         {
             get
             {
-                double fontHeightResolved = _clientProperties.FontHeight*_userProperties.FontHeight;
-                return fontHeightResolved;
+                return _clientProperties.FontHeight*_userProperties.FontHeight;
             }
         }
 
         public double KeySizeResolved
         {
             get {
-                double keySizeResolved = _clientProperties.KeySize*_userProperties.KeySize;
-                return keySizeResolved;
+                return _clientProperties.KeySize*_userProperties.KeySize;
             }
         }
     }

@@ -63,7 +63,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Containers
                     {
                         foreach (IAbstractElement subElement in ((GenericAbstractContainer) element).Elements)
                         {
-                            Position tableCellDim = subElement.Layout(new Position(0, 0, available.Width, 100), context, final, this);
+                            subElement.Layout(new Position(0, 0, available.Width, 100), context, final, this);
                         }
                     }
 
