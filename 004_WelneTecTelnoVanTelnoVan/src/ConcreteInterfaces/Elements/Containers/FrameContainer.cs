@@ -65,9 +65,9 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Containers
             // example, 1.5 * 2 gives "3".
             _borderWidthProperty = new Property("border.width", null, (context.ClientProperties.LineWidth * context.UserProperties.LineWidth).ToString(CultureInfo.InvariantCulture));
             // The font height is rounded up, so 12 * 1.1 = 13.2 becomes 13.2 rounded up to 14.
-            int height = (int)Math.Ceiling((context.ClientProperties.FontHeight * context.UserProperties.FontHeight));
+            int fontHeight = (int)Math.Ceiling((context.ClientProperties.FontHeight * context.UserProperties.FontHeight));
 
-            _fontSizeProperty = new Property("font.size", null, height.ToString(CultureInfo.InvariantCulture));
+            _fontSizeProperty = new Property("font.size", null, fontHeight.ToString(CultureInfo.InvariantCulture));
 
             _position = new Position();
             _position.X = available.X;
@@ -104,7 +104,7 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfaces.Elements.Containers
                 _position.Width = Math.Max(available.Width, maxWidth) + keySize;
 
             // Compute height to be summary of element heights + paddings + one path above and below (+0.5 character heigh above for titel)
-            _position.Height = maxHeight + (int)(2 * context.KeySizeResolved) + (int)Math.Ceiling(height * 1.5);
+            _position.Height = maxHeight + (int)(2 * context.KeySizeResolved) + (int)Math.Ceiling(fontHeight * 1.5);
 
 
             return _position;

@@ -82,20 +82,20 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
             // Sample text used only to estimate the width. Sixteen "m" characters are sent when no
             // preferred length is given, since "m" is one of the widest glyphs.
-            String valueLength = "mmmmmmmmmmmmmmmm";
+            String sampleText = "mmmmmmmmmmmmmmmm";
             // A "length.prefered" value that is not an integer makes Int32.Parse throw, and
             // nothing here catches it. A value of zero or less leaves the sample text empty.
             if (_correspondingAbstractElement.Restrictions.ContainsKey("length.prefered"))
             {
-                int lengthProp = Int32.Parse(((Property)_correspondingAbstractElement.Restrictions["length.prefered"]).Value);
-                valueLength = "";
-                for (int i = 0; i < lengthProp; i++)
+                int preferredLength = Int32.Parse(((Property)_correspondingAbstractElement.Restrictions["length.prefered"]).Value);
+                sampleText = "";
+                for (int i = 0; i < preferredLength; i++)
                 {
-                    valueLength += "m";
+                    sampleText += "m";
                 }
             }
 
-            evtCreate.AddProperty("text", valueLength);
+            evtCreate.AddProperty("text", sampleText);
 
             String ipAddress = context.UIPClientReference.IPAddress;
             // Asks the size estimator on the client's own address, port 6789. Unlike
