@@ -72,9 +72,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                 try
                 {
                     xmldoc.Load(fi.FullName);
-                    foreach (XmlNode intefaceNode in xmldoc.GetElementsByTagName("interface"))
+                    foreach (XmlNode interfaceNode in xmldoc.GetElementsByTagName("interface"))
                     {
-                        AbstractInterface newInterface = new AbstractInterface(intefaceNode, this);
+                        AbstractInterface newInterface = new AbstractInterface(interfaceNode, this);
 
                         _abstractInterfaces.Add(newInterface.Class, newInterface);
                     }
@@ -110,9 +110,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                 try
                 {
                     xmldoc.Load(fi.FullName);
-                    foreach (XmlNode intefaceNode in xmldoc.GetElementsByTagName("interface"))
+                    foreach (XmlNode interfaceNode in xmldoc.GetElementsByTagName("interface"))
                     {
-                        AbstractInterface newInterface = new AbstractInterface(intefaceNode, this);
+                        AbstractInterface newInterface = new AbstractInterface(interfaceNode, this);
 
                         _abstractInterfaces.Add(newInterface.Class, newInterface);
                     }
@@ -144,11 +144,11 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
                
                 if (heuristics != null)
                 {
-                    foreach (IHeuristic h in heuristics)
+                    foreach (IHeuristic heuristic in heuristics)
                     {
-                        AbstractInterface interReference = (AbstractInterface)h.TransformAUI(interfaceReference);
-                       if( interReference != null)
-                            interfaceReference = interReference;
+                        AbstractInterface transformedInterface = (AbstractInterface)heuristic.TransformAUI(interfaceReference);
+                       if( transformedInterface != null)
+                            interfaceReference = transformedInterface;
                     
                     }
                 }
@@ -165,9 +165,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
             // The "//interface" search matches interface nodes anywhere in the document, not only
             // under documentRootElement.
-            foreach (XmlNode intefaceNode in documentRootElement.SelectNodes(string.Format("//{0}", "interface")))
+            foreach (XmlNode interfaceNode in documentRootElement.SelectNodes(string.Format("//{0}", "interface")))
             {
-                AbstractInterface updatedInterface = new AbstractInterface(intefaceNode, this);
+                AbstractInterface updatedInterface = new AbstractInterface(interfaceNode, this);
 
                 if (_abstractInterfaces.ContainsKey(updatedInterface.Class))
                 {
@@ -179,18 +179,18 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces
 
                     updatedRootInterface = GetRootInterfaceFromClient(context);
                     // Throws if the model's root key names no cached interface.
-                    AbstractInterface test = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
+                    AbstractInterface reparsedRootInterface = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
 
-                    _abstractInterfaces[test.Class] = test;
+                    _abstractInterfaces[reparsedRootInterface.Class] = reparsedRootInterface;
                 }
                 else
                 {
                     _abstractInterfaces.Add(updatedInterface.Class, updatedInterface);
 
                     updatedRootInterface = GetRootInterfaceFromClient(context);
-                    AbstractInterface test = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
+                    AbstractInterface reparsedRootInterface = new AbstractInterface(updatedRootInterface.Source, updatedRootInterface.AbstractInterfaceProvider);
 
-                    _abstractInterfaces[test.Class] = test;
+                    _abstractInterfaces[reparsedRootInterface.Class] = reparsedRootInterface;
                 }
             }
 

@@ -65,10 +65,10 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
                     propertyKeys = xmlAttribute.Value;
                 }
                 string separator = ",";
-                XmlAttribute separtatorAttribute = propertiesNode.Attributes["separator"];
-                if (separtatorAttribute != null)
+                XmlAttribute separatorAttribute = propertiesNode.Attributes["separator"];
+                if (separatorAttribute != null)
                 {
-                    separator = separtatorAttribute.Value;
+                    separator = separatorAttribute.Value;
                 }
                 // The separator is used as a regular expression, so characters such as "|" or "."
                 // act as regex syntax, not as literal characters.
@@ -101,7 +101,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
         }
 
 
-        public static Hashtable GetBahaviorsFromXml(XmlNode widgetNode)
+        public static Hashtable GetBehaviorsFromXml(XmlNode widgetNode)
         {
             Hashtable behaviors = new Hashtable();
             foreach (XmlNode behaviorNode in widgetNode.SelectNodes("behavior"))
@@ -120,19 +120,19 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
         /// <summary>
         /// A support method used for heuristics estimating the conveniency of the UI for the client.
         /// </summary>
-        /// <param name="supporetedElements">Full list of supported ui components. However always some subset is reqired.</param>
+        /// <param name="supportedElements">Full list of supported ui components. However always some subset is reqired.</param>
         /// <param name="targetElements">A set of supported, or mapped element for the case under the evaluation.</param>
         /// <returns>
         /// true if all target elements are supported by the client.
         /// false if there is no corespondence between ui components required and ui components supported.
         /// </returns>
-        public static bool VerifyClientConveniency(List<string> supporetedElements, List<IConcreteElement> targetElements)
+        public static bool VerifyClientConveniency(List<string> supportedElements, List<IConcreteElement> targetElements)
         {
             foreach (IConcreteElement concreteElement in targetElements)
             {
                 // Elements with an empty class count as supported, so they never make the client
                 // check fail.
-                if (!supporetedElements.Contains(concreteElement.Class) && concreteElement.Class != "")
+                if (!supportedElements.Contains(concreteElement.Class) && concreteElement.Class != "")
                 {
                     return false;
                 }
@@ -168,11 +168,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             }
         }
 
-        public static void AppendBehaviors(Hashtable behaviors, string action, XmlElement buttonElement)
+        public static void AppendBehaviors(Hashtable behaviors, string concreteTrigger, XmlElement element)
         {
             foreach (Behavior behavior in behaviors.Values)
             {
-                behavior.AppendConcreteContent(buttonElement, action);
+                behavior.AppendConcreteContent(element, concreteTrigger);
             }
         }
 
@@ -184,7 +184,7 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             if(abstractElement.Restrictions.ContainsKey("welnetec.ic"))
             {
                 double required = Double.Parse(((ConcreteInterfaces.Property)abstractElement.Restrictions["welnetec.ic"]).Value);
-                double given = context.UserProperties.ICQuocient;
+                double given = context.UserProperties.ICQuotient;
                 if (required > given)
                 {
                     return false;
@@ -193,11 +193,11 @@ namespace WelneTec.TelnoVan.TelnoVan.Support
             return true;
         }
 
-        public static bool ResolveTargetMapping(IAbstractElement abstractElemnetReference, string targetElement)
+        public static bool ResolveTargetMapping(IAbstractElement abstractElementReference, string targetElement)
         {
             // The element must carry a "welnetec.target" restriction, otherwise the cast or the Value
             // access fails.
-            ConcreteInterfaces.Property propertyWithTargetElementName = (ConcreteInterfaces.Property)abstractElemnetReference.Restrictions["welnetec.target"];
+            ConcreteInterfaces.Property propertyWithTargetElementName = (ConcreteInterfaces.Property)abstractElementReference.Restrictions["welnetec.target"];
             string value = propertyWithTargetElementName.Value;
             if (value == targetElement)
                     return true;

@@ -36,7 +36,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 			get;
 		}
 
-		public abstract void ComputeAvailableMappins(MappingsProvider mappingsProvider);
+		public abstract void ComputeAvailableMappings(MappingsProvider mappingsProvider);
 
 		public Hashtable Restrictions
 		{
@@ -46,7 +46,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 		public void Initialize(XmlNode widgetNode)
 		{
 			_properties = SupportMethods.GetPropertiesFromXml(widgetNode);
-			_behaviors = SupportMethods.GetBahaviorsFromXml(widgetNode);
+			_behaviors = SupportMethods.GetBehaviorsFromXml(widgetNode);
 			_restrictions = SupportMethods.GetPropertiesFromXml(widgetNode.SelectSingleNode(TelnoVanConsts.XPathRestrictions));
 			_abstractLabel = new AbstractLabel(widgetNode);
 			_position = new Position();
@@ -60,15 +60,15 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 				// there are none. Mappings must not be null.
 				if(CurrentMappingIndex == -1 || Mappings.Count == 0)
 				{
-					double d = Mappings.Count > 0 ? Mappings[0].EstimatedEffort : 0;
+					double lowestEffort = Mappings.Count > 0 ? Mappings[0].EstimatedEffort : 0;
 					foreach (IMapping map in Mappings)
 					{
-						if(map.EstimatedEffort < d)
+						if(map.EstimatedEffort < lowestEffort)
 						{
-							d = map.EstimatedEffort;
+							lowestEffort = map.EstimatedEffort;
 						}
 					}
-					return d;
+					return lowestEffort;
 				}
 				return Mappings[CurrentMappingIndex].EstimatedEffort;
 			}
@@ -140,7 +140,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.BaseClasses
 			}
 		}
 
-		public AbstractInterface AbstaractInterfaceReference {
+		public AbstractInterface AbstractInterfaceReference {
 			get {
 				return _abstractInterfaceReference;
 			}

@@ -93,7 +93,7 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Special
 		/// This reference is kept on the wrapper and is separate from the nested interface's own
 		/// root container reference.
 		/// </summary>
-		public AbstractInterface AbstaractInterfaceReference {
+		public AbstractInterface AbstractInterfaceReference {
 			get {
 				return _abstractInterfaceReference;
 			}
@@ -122,9 +122,9 @@ namespace WelneTec.TelnoVan.TelnoVan.AbstractInterfaces.Special
 			}
 		}
 
-		public void ComputeAvailableMappins(MappingsProvider mappingsProvider)
+		public void ComputeAvailableMappings(MappingsProvider mappingsProvider)
 		{
-			_nestedAbstractInterface.RootContainer.ComputeAvailableMappins(mappingsProvider);
+			_nestedAbstractInterface.RootContainer.ComputeAvailableMappings(mappingsProvider);
 		}
 
 		#endregion

@@ -82,20 +82,20 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
 
             // Sample text used only to estimate the width. Sixteen "m" characters are sent when no
             // preferred length is given, since "m" is one of the widest glyphs.
-            String valueLength = "mmmmmmmmmmmmmmmm";
+            String sampleText = "mmmmmmmmmmmmmmmm";
             // A "length.prefered" value that is not an integer makes Int32.Parse throw, and
             // nothing here catches it. A value of zero or less leaves the sample text empty.
             if (_correspondingAbstractElement.Restrictions.ContainsKey("length.prefered"))
             {
-                int lengthProp = Int32.Parse(((Property)_correspondingAbstractElement.Restrictions["length.prefered"]).Value);
-                valueLength = "";
-                for (int i = 0; i < lengthProp; i++)
+                int preferredLength = Int32.Parse(((Property)_correspondingAbstractElement.Restrictions["length.prefered"]).Value);
+                sampleText = "";
+                for (int i = 0; i < preferredLength; i++)
                 {
-                    valueLength += "m";
+                    sampleText += "m";
                 }
             }
 
-            evtCreate.AddProperty("text", valueLength);
+            evtCreate.AddProperty("text", sampleText);
 
             String ipAddress = context.UIPClientReference.IPAddress;
             // Asks the size estimator on the client's own address, port 6789. Unlike
@@ -160,31 +160,31 @@ namespace WelneTec.TelnoVan.TelnoVan.ConcreteInterfacesNew.Elements.Widgets
                 if (_correspondingAbstractElement.Label.Properties.ContainsKey("description"))
                 {
                     Property property = (Property)_correspondingAbstractElement.Label.Properties["description"];
-                    Property elem = new Property("message", property.Key, property.Value);
-                    elem.AppendConcreteContent(elementNode);
+                    Property messageProperty = new Property("message", property.Key, property.Value);
+                    messageProperty.AppendConcreteContent(elementNode);
                 }
 
                 if (_correspondingAbstractElement.Properties.ContainsKey("validation.notify"))
                 {
                     Property property = (Property)_correspondingAbstractElement.Properties["validation.notify"];
-                    Property elem = new Property("notify", property.Key, property.Value);
-                    elem.AppendConcreteContent(elementNode);
+                    Property notifyProperty = new Property("notify", property.Key, property.Value);
+                    notifyProperty.AppendConcreteContent(elementNode);
                 }
 
                 // The Hashtable indexer returns null for a missing key, so "value" and
                 // "lenght.max" are optional. The key "lenght.max" must keep this exact spelling to
                 // match.
-                Property prop2 = (Property)_correspondingAbstractElement.Properties["value"];
-                if (prop2 != null)
+                Property valueProperty = (Property)_correspondingAbstractElement.Properties["value"];
+                if (valueProperty != null)
                 {
-                    Property elem2 = new Property("text", prop2.Key, prop2.Value);
-                    elem2.AppendConcreteContent(elementNode);
+                    Property textValue = new Property("text", valueProperty.Key, valueProperty.Value);
+                    textValue.AppendConcreteContent(elementNode);
                 }
 
-                Property prop3 = (Property)_correspondingAbstractElement.Restrictions["lenght.max"];
-                if (prop3 != null)
+                Property maxLengthProperty = (Property)_correspondingAbstractElement.Restrictions["lenght.max"];
+                if (maxLengthProperty != null)
                 {
-                    prop3.AppendConcreteContent(elementNode);
+                    maxLengthProperty.AppendConcreteContent(elementNode);
                 }
 
                 // Behaviours are written with the "input" kind. The abstract element must
