@@ -24,7 +24,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
     class MediaVideo : IConcreteWidget
     {
         IWidget _widget;
-        MediaElement _framworkMediaElement;
+        MediaElement _frameworkMediaElement;
         List<BoundProperty> _boundProperties;
         WPFElementRenderArgs _wpfElementArgs;
 
@@ -49,28 +49,28 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
                 return;
             }
             _widget = widget;
-            _framworkMediaElement = new MediaElement();
+            _frameworkMediaElement = new MediaElement();
             _boundProperties = new List<BoundProperty>();
 
             // The converter gets the client manager so the source string from the server can be
             // turned into a URI for the media element.
             _boundProperties.Add(
                 new BoundProperty(
-                    _framworkMediaElement, 
+                    _frameworkMediaElement, 
                     (UIProtocol.IUIProtocolClientRenderer.IProperty)_widget.Properties["source"], 
                     MediaElement.SourceProperty,
                     new StringToSourceURIConverter(_wpfElementArgs.Renderer.ModelManagerReference.ClientManagerReference)));
 
             _boundProperties.Add(
                 new BoundProperty(
-                    _framworkMediaElement,
+                    _frameworkMediaElement,
                     (UIProtocol.IUIProtocolClientRenderer.IProperty)_widget.Properties["visible"], 
                     MediaElement.VisibilityProperty,
                     new StringToVisibilityConverter()));
 
             _boundProperties.Add(
                 new BoundProperty(
-                    _framworkMediaElement,
+                    _frameworkMediaElement,
                     (UIProtocol.IUIProtocolClientRenderer.IProperty)_widget.Style["opacity"],
                     MediaElement.OpacityProperty,
                     new StringToDoubleConverter()));
@@ -82,24 +82,24 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
 
                 _boundProperties.Add(
                     new BoundProperty(
-                        _framworkMediaElement,
+                        _frameworkMediaElement,
                         (UIProtocol.IUIProtocolClientRenderer.IProperty)_widget.Position.Properties["width"],
                         MediaElement.WidthProperty,
                         new StringToDoubleConverter()));
                 _boundProperties.Add(
                     new BoundProperty(
-                        _framworkMediaElement,
+                        _frameworkMediaElement,
                         (UIProtocol.IUIProtocolClientRenderer.IProperty)_widget.Position.Properties["height"],
                         MediaElement.HeightProperty,
                         new StringToDoubleConverter()));
             }
 
 
-            _framworkMediaElement.MediaOpened += new RoutedEventHandler(_framworkMediaElement_MediaOpened);
+            _frameworkMediaElement.MediaOpened += new RoutedEventHandler(_frameworkMediaElement_MediaOpened);
             // LoadedBehavior is Play, so playback starts on its own as soon as the element is
             // loaded into the tree.
-            _framworkMediaElement.LoadedBehavior = MediaState.Play;
-            _framworkMediaElement.MediaEnded += new RoutedEventHandler(_framworkMediaElement_MediaEnded);
+            _frameworkMediaElement.LoadedBehavior = MediaState.Play;
+            _frameworkMediaElement.MediaEnded += new RoutedEventHandler(_frameworkMediaElement_MediaEnded);
 
 
             
@@ -108,18 +108,18 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             GenericClientSupportMethods.SetBindingToBoundProperties(_boundProperties, _wpfElementArgs.Renderer.ModelManagerReference);
 
             GenericClientSupportMethods.PlaceWidget(
-                _framworkMediaElement,
+                _frameworkMediaElement,
                 _wpfElementArgs.TargetElement,
                 _widget.Position,
                 _wpfElementArgs.Layout,
                 _wpfElementArgs.Renderer.ModelManagerReference);
         }
 
-        void _framworkMediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        void _frameworkMediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {
         }
 
-        void _framworkMediaElement_MediaOpened(object sender, RoutedEventArgs e)
+        void _frameworkMediaElement_MediaOpened(object sender, RoutedEventArgs e)
         {
         }
 
@@ -152,8 +152,8 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             {
                 // A zero ActualWidth or ActualHeight makes this constructor throw; the catch below
                 // logs it and the response then carries an empty base64 string.
-                System.Windows.Media.Imaging.RenderTargetBitmap rtb = new System.Windows.Media.Imaging.RenderTargetBitmap((int)_framworkMediaElement.ActualWidth, (int)_framworkMediaElement.ActualHeight, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
-                rtb.Render(_framworkMediaElement);
+                System.Windows.Media.Imaging.RenderTargetBitmap rtb = new System.Windows.Media.Imaging.RenderTargetBitmap((int)_frameworkMediaElement.ActualWidth, (int)_frameworkMediaElement.ActualHeight, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+                rtb.Render(_frameworkMediaElement);
                 encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(rtb));
                 encoder.Save(ms);
             }
@@ -170,8 +170,8 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             eventResponse.AddProperty("base64content", base64String);
             // en-US number format keeps a dot as the decimal separator whatever the machine
             // culture, e.g. 320.5 and never 320,5.
-            eventResponse.AddProperty("width", _framworkMediaElement.ActualWidth.ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat));
-            eventResponse.AddProperty("height", _framworkMediaElement.ActualHeight.ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            eventResponse.AddProperty("width", _frameworkMediaElement.ActualWidth.ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat));
+            eventResponse.AddProperty("height", _frameworkMediaElement.ActualHeight.ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat));
             return eventResponse;
         }
 
@@ -186,7 +186,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
         public void Dispose()
         {
             GenericClientSupportMethods.ClearBinding(_boundProperties);
-            GenericClientSupportMethods.RemoveWidget(_framworkMediaElement, _wpfElementArgs.TargetElement);
+            GenericClientSupportMethods.RemoveWidget(_frameworkMediaElement, _wpfElementArgs.TargetElement);
         }
     }
 }
