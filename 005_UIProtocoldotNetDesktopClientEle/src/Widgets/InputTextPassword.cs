@@ -140,7 +140,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
 
                 
                 // The password is sent on LostFocus only, not on every keystroke.
-                _passwordBox.LostFocus += new RoutedEventHandler(_textBox_LostFocus);
+                _passwordBox.LostFocus += new RoutedEventHandler(_passwordBox_LostFocus);
 
             }
 
@@ -148,7 +148,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             /// Sends a copy of the "input" behaviour carrying the current password as its "text"
             /// property; without that behaviour nothing is sent.
             /// </summary>
-            void _textBox_LostFocus(object sender, RoutedEventArgs e)
+            void _passwordBox_LostFocus(object sender, RoutedEventArgs e)
             {
                 if (_behaviors != null && _behaviors.Contains("input"))
                 {
