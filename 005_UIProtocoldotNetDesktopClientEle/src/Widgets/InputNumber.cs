@@ -81,12 +81,12 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
                     {
                         // Example: font.size 12 gives height ceil(12*1.7)=21 and width
                         // ceil(12*25)=300; a non-integer size like "12.5" is rounded up to 13 first.
-                        int s = (int)Math.Ceiling(
+                        int fontSize = (int)Math.Ceiling(
                             double.Parse(((UiTv.Renderer.Property)widget.Style["font.size"]).Value.ToString(), CultureInfo.InvariantCulture));
                         ((UiTv.Renderer.Property)_widget.Position.Properties["height"]).Value =
-                            ((int)Math.Ceiling(s * 1.7)).ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat);
+                            ((int)Math.Ceiling(fontSize * 1.7)).ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat);
                         ((UiTv.Renderer.Property)_widget.Position.Properties["width"]).Value =
-                            ((int)Math.Ceiling(s * 25.0)).ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat);
+                            ((int)Math.Ceiling(fontSize * 25.0)).ToString(CultureInfo.GetCultureInfo("en-US").NumberFormat);
                     }
                 }
             }
@@ -210,10 +210,10 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             if (_behaviors != null && _behaviors.Contains("action"))
             {
                 
-                UiTv.Renderer.Behavior b = 
+                UiTv.Renderer.Behavior behavior = 
                     new UiTv.Renderer.Behavior((UiTv.Renderer.Behavior)_behaviors["action"]);
-                b.Properties.Add(new UiTv.Renderer.Property("text", e.NewValue.ToString(CultureInfo.InvariantCulture)));
-                GenericClientSupportMethods.ManageBehaviour(b, _widget, _clientManagerReference);
+                behavior.Properties.Add(new UiTv.Renderer.Property("text", e.NewValue.ToString(CultureInfo.InvariantCulture)));
+                GenericClientSupportMethods.ManageBehaviour(behavior, _widget, _clientManagerReference);
             }
         }
 

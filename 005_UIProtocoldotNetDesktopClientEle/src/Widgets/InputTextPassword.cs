@@ -155,12 +155,12 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
 
                     // Cloning keeps the stored behaviour free of "text" entries piling up across
                     // repeated focus losses.
-                    UiTv.Renderer.Behavior b =
+                    UiTv.Renderer.Behavior behavior =
                         new UiTv.Renderer.Behavior((UiTv.Renderer.Behavior)_behaviors["input"]);
 
                     string value = ((PasswordBox)sender).Password;
-                    b.Properties.Add(new UiTv.Renderer.Property("text", value));
-                    GenericClientSupportMethods.ManageBehaviour(b, _widget, _clientManagerReference);
+                    behavior.Properties.Add(new UiTv.Renderer.Property("text", value));
+                    GenericClientSupportMethods.ManageBehaviour(behavior, _widget, _clientManagerReference);
                 }
             }
 
