@@ -91,7 +91,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Containers
             {
                 // Children get the inner grid as target and this container's own layout and
                 // position, not the parent's.
-                WPFElementRenderArgs cragsContainer = new WPFElementRenderArgs(grid, container.Layout, _container.Position,_wpfContainerRenderArgs.Renderer);
+                WPFElementRenderArgs childArgs = new WPFElementRenderArgs(grid, container.Layout, _container.Position,_wpfContainerRenderArgs.Renderer);
                 
                 // An element shows either a nested interface or a widget; the interface wins when
                 // both are set, and an element with neither is skipped.
@@ -99,16 +99,16 @@ namespace UIProtocol.dotNet.DesktopClientElements.Containers
                 {
                     if (((Element) element).ContentInterface != null)
                     {
-                        _wpfContainerRenderArgs.Renderer.Render((IUIProtocolInterface)((Element) element).ContentInterface, cragsContainer);
+                        _wpfContainerRenderArgs.Renderer.Render((IUIProtocolInterface)((Element) element).ContentInterface, childArgs);
                     }
                     else if (((Element) element).ContentWidget != null)
                     {
-                        _wpfContainerRenderArgs.Renderer.RenderWidget(((Element) element).ContentWidget, cragsContainer);
+                        _wpfContainerRenderArgs.Renderer.RenderWidget(((Element) element).ContentWidget, childArgs);
                     }
                 }
                 else if (element is IContainer)
                 {
-                    _wpfContainerRenderArgs.Renderer.RenderContainer((IContainer)element, cragsContainer);
+                    _wpfContainerRenderArgs.Renderer.RenderContainer((IContainer)element, childArgs);
                 }
             }
 
