@@ -99,7 +99,7 @@ namespace UIProtocol.dotNet.DesktopClientElements.Containers
                 {
                     if (((Element) element).ContentInterface != null)
                     {
-                        _wpfContainerRenderArgs.Renderer.Render((IUIProtocolInterface)((Element) element).ContentInterface, childArgs);
+                        _wpfContainerRenderArgs.Renderer.Render(((Element) element).ContentInterface, childArgs);
                     }
                     else if (((Element) element).ContentWidget != null)
                     {
