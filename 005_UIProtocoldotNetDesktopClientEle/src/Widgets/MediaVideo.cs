@@ -161,11 +161,9 @@ namespace UIProtocol.dotNet.DesktopClientElements.Widgets
             {
                 UiTv.Utils.Log.WriteException(exc);
             }
-            byte[] byteArray = null;
-            byteArray = ms.ToArray();
             // The stream is read even after a failure, so the result is always an event, never an
             // exception from encoding.
-            string base64String = Convert.ToBase64String(byteArray);
+            string base64String = Convert.ToBase64String(ms.ToArray());
             EventProtocolCommunicator.UIPEvent eventResponse = new EventProtocolCommunicator.UIPEvent("public.element.render.response");
             eventResponse.AddProperty("base64content", base64String);
             // en-US number format keeps a dot as the decimal separator whatever the machine
