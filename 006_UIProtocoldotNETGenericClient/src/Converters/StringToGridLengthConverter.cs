@@ -10,7 +10,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
     /// <summary>
     /// Turns a numeric string into a GridLength of that many pixels.
     /// </summary>
-    public class StringToGridLenghtConverter : IValueConverter
+    public class StringToGridLengthConverter : IValueConverter
     {
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
