@@ -12,13 +12,13 @@ namespace UIProtocol.dotNET.GenericClient.Converters
     {
         private readonly DependencyProperty _dependencyProperty;
         private readonly FrameworkElement _border;
-        private readonly ThicknessPossition _thicknessPostion;
+        private readonly ThicknessPosition _thicknessPosition;
 
-        public StringToThicknessConverter(FrameworkElement border, DependencyProperty dependencyProperty, ThicknessPossition thicknessPossition)
+        public StringToThicknessConverter(FrameworkElement border, DependencyProperty dependencyProperty, ThicknessPosition thicknessPosition)
         {
             _border = border;
             _dependencyProperty = dependencyProperty;
-            _thicknessPostion = thicknessPossition;
+            _thicknessPosition = thicknessPosition;
         }
 
         #region IValueConverter Members
@@ -44,17 +44,17 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 // Negative widths are ignored and the current thickness is returned unchanged.
                 if (bordertThickness >= 0)
                 {
-                    switch (_thicknessPostion)
+                    switch (_thicknessPosition)
                     {
-                        case ThicknessPossition.Left:
+                        case ThicknessPosition.Left:
                             newBorderThickness = new Thickness(bordertThickness, currentBorderThickness.Top, currentBorderThickness.Right, currentBorderThickness.Bottom);
                             break;
 
-                        case ThicknessPossition.Top:
+                        case ThicknessPosition.Top:
                             newBorderThickness = new Thickness(currentBorderThickness.Left, bordertThickness, currentBorderThickness.Right, currentBorderThickness.Bottom);
                             break;
 
-                        case ThicknessPossition.Right:
+                        case ThicknessPosition.Right:
                             newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, bordertThickness, currentBorderThickness.Bottom);
                             break;
 

@@ -3,7 +3,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
     /// <summary>
     /// Names the four sides of a Thickness.
     /// </summary>
-    public enum ThicknessPossition
+    public enum ThicknessPosition
     {
         Left,
         Right,
