@@ -18,7 +18,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
     /// </summary>
     public struct BoundProperty
     {
-        private readonly DependencyObject _elemnent;
+        private readonly DependencyObject _element;
         private readonly IProperty _property;
         private readonly DependencyProperty _dp;
         private readonly IValueConverter _converter;
@@ -28,15 +28,15 @@ namespace UIProtocol.dotNET.GenericClient.Support
         /// null or absent converter passes values through. The property comes as the IProperty
         /// that the node's tables hold.
         /// </summary>
-        public BoundProperty(DependencyObject elemnent, object property, DependencyProperty dp, IValueConverter converter = null)
+        public BoundProperty(DependencyObject element, object property, DependencyProperty dp, IValueConverter converter = null)
         {
-            _elemnent = elemnent;
+            _element = element;
             _property = (IProperty)property;
             _dp = dp;
             _converter = converter;
         }
 
-        public IValueConverter Converter1
+        public IValueConverter Converter
         {
             get { return _converter; }
         }
@@ -46,14 +46,14 @@ namespace UIProtocol.dotNET.GenericClient.Support
             get { return _dp; }
         }
 
-        public IProperty Property1
+        public IProperty Property
         {
             get { return _property; }
         }
 
-        public DependencyObject Elemnent
+        public DependencyObject Element
         {
-            get { return _elemnent; }
+            get { return _element; }
         }
     }
 }

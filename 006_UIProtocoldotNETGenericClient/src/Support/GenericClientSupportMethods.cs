@@ -36,7 +36,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
         {
             foreach (var boundProperty in boundProperties)
             {
-                SetBindingToProperty(boundProperty.Elemnent, boundProperty.Property1, boundProperty.Dp, boundProperty.Converter1, modelManagerReference);
+                SetBindingToProperty(boundProperty.Element, boundProperty.Property, boundProperty.Dp, boundProperty.Converter, modelManagerReference);
             }   
         }
 
@@ -336,14 +336,14 @@ namespace UIProtocol.dotNET.GenericClient.Support
             {
                 // Tests the first element's thread and, when it differs, hands the whole list to
                 // that dispatcher; so all elements are assumed to share one dispatcher.
-                if (boundProperty.Elemnent.Dispatcher.Thread == Thread.CurrentThread)
+                if (boundProperty.Element.Dispatcher.Thread == Thread.CurrentThread)
                 {
-                    BindingOperations.ClearBinding(boundProperty.Elemnent, boundProperty.Dp);
+                    BindingOperations.ClearBinding(boundProperty.Element, boundProperty.Dp);
                 }
                 else
                 {
                     //we are not on the right thread, going recourse
-                    boundProperty.Elemnent.Dispatcher.Invoke(new ClearBindingDelegate(ClearBinding), boundProperties);
+                    boundProperty.Element.Dispatcher.Invoke(new ClearBindingDelegate(ClearBinding), boundProperties);
                 }
             }
         }
