@@ -343,8 +343,8 @@ namespace UIProtocol.dotNET.GenericClient
 
         }
 
-        public IClientInfo ClientInfo{get{ return this._clintInfo; }}
-        private IClientInfo _clintInfo;
+        public IClientInfo ClientInfo{get{ return this._clientInfo; }}
+        private IClientInfo _clientInfo;
         public Panel RootPanel
         {
             get

@@ -20,9 +20,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 
         private StringSelectedToVisibilityConverter() {}
 
-        public StringSelectedToVisibilityConverter(ClientManager clientManagerReferece, IProperty optionProperty)
+        public StringSelectedToVisibilityConverter(ClientManager clientManagerReference, IProperty optionProperty)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
             _optionProperty = optionProperty;
         }
 

@@ -20,9 +20,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 
         private StringToBitmapConverter() { }
 
-        public StringToBitmapConverter(ClientManager clientManagerReferece)
+        public StringToBitmapConverter(ClientManager clientManagerReference)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
         }
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -20,9 +20,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
         {
         }
 
-        public StringToImageConverter(ClientManager clientManagerReferece)
+        public StringToImageConverter(ClientManager clientManagerReference)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
         }
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

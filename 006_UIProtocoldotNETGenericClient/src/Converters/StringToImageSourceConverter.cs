@@ -29,9 +29,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
         {
         }
 
-        public StringToImageSourceConverter(ClientManager clientManagerReferece)
+        public StringToImageSourceConverter(ClientManager clientManagerReference)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
         }
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

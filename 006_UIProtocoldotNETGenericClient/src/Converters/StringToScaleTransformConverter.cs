@@ -31,7 +31,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 // parse as 1.5 under the invariant culture and falls into the catch.
                 double desiredValue = Double.Parse(valueTmp, myNFI);
 
-                ScaleTransform scaleTransorm;
+                ScaleTransform scaleTransform;
 
                
 
@@ -40,19 +40,19 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 switch (_scaleType)
                 {
                     case "x":
-                        scaleTransorm = new ScaleTransform(desiredValue, 1);
+                        scaleTransform = new ScaleTransform(desiredValue, 1);
                         break;
                     case "y":
-                        scaleTransorm = new ScaleTransform(1, desiredValue);
+                        scaleTransform = new ScaleTransform(1, desiredValue);
                         break;
 
                     default:
-                        scaleTransorm = new ScaleTransform(desiredValue, desiredValue);
+                        scaleTransform = new ScaleTransform(desiredValue, desiredValue);
                         break;
                 }
 
 
-                return scaleTransorm;
+                return scaleTransform;
             }
             catch (Exception ex)
             {

@@ -21,9 +21,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
 
         private StringToSelectedConverter() { }
 
-        public StringToSelectedConverter(ClientManager clientManagerReferece, IProperty optionProperty)
+        public StringToSelectedConverter(ClientManager clientManagerReference, IProperty optionProperty)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
             _optionProperty = optionProperty;
         }
 

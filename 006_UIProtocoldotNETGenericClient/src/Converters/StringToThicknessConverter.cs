@@ -34,7 +34,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 string valueNormalized = value.ToString();
                 valueNormalized = valueNormalized.Replace(",", ".");
                 // Commas become dots, so "2,5" parses as 2.5 with the invariant culture.
-                double bordertThickness = Double.Parse(valueNormalized, provider);
+                double borderThickness = Double.Parse(valueNormalized, provider);
 
                 // Read at conversion time, so sides set by earlier conversions are kept; the
                 // property must hold a Thickness.
@@ -42,25 +42,25 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 Thickness newBorderThickness = currentBorderThickness;
 
                 // Negative widths are ignored and the current thickness is returned unchanged.
-                if (bordertThickness >= 0)
+                if (borderThickness >= 0)
                 {
                     switch (_thicknessPosition)
                     {
                         case ThicknessPosition.Left:
-                            newBorderThickness = new Thickness(bordertThickness, currentBorderThickness.Top, currentBorderThickness.Right, currentBorderThickness.Bottom);
+                            newBorderThickness = new Thickness(borderThickness, currentBorderThickness.Top, currentBorderThickness.Right, currentBorderThickness.Bottom);
                             break;
 
                         case ThicknessPosition.Top:
-                            newBorderThickness = new Thickness(currentBorderThickness.Left, bordertThickness, currentBorderThickness.Right, currentBorderThickness.Bottom);
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, borderThickness, currentBorderThickness.Right, currentBorderThickness.Bottom);
                             break;
 
                         case ThicknessPosition.Right:
-                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, bordertThickness, currentBorderThickness.Bottom);
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, borderThickness, currentBorderThickness.Bottom);
                             break;
 
                         // Any position other than Left, Top or Right sets the bottom side.
                         default:
-                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, currentBorderThickness.Right, bordertThickness);
+                            newBorderThickness = new Thickness(currentBorderThickness.Left, currentBorderThickness.Top, currentBorderThickness.Right, borderThickness);
                             break;
                     }
                 }

@@ -238,7 +238,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                         //Directly binding to ModelItem is (should be) more efficient as the XAML engine is able to 
                         //avoid the boxing/unboxing issues (double <-> double?), but we wouldn't 
                         //gain too much using it with a converter involved anyway
-                        bool directlyBindedToModelItem = false;
+                        bool directlyBoundToModelItem = false;
                         if (!(converter is StringToMarginTopConverter) && !(converter is StringToMarginLeftConverter))
                         {
                             try
@@ -247,7 +247,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                                 // scope or item throws and falls back to the path binding.
                                 ModelItem item = (ModelItem)modelManagerReference[modelScope].Values[modelItem];
                                 binding = new Binding("Value") { Source = item };
-                                directlyBindedToModelItem = true;
+                                directlyBoundToModelItem = true;
                             }
                             catch (System.Exception e)
                             {
@@ -256,7 +256,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                             }
                         }
 
-                        if (!directlyBindedToModelItem)
+                        if (!directlyBoundToModelItem)
                         {
                             //The XAML engine will include this line in the visual tree  - simulates: "Model[scope][item]" 
                             binding = new Binding(string.Format("Model[{0}][{1}]", modelScope, modelItem)) { Source = modelManagerReference };
