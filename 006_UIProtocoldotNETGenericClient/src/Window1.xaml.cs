@@ -473,19 +473,19 @@ namespace UIProtocol.dotNET.GenericClient
 		private EventProtocolCommunicator.UIPEvent RenderElementBitmapJob(object args)
 		{
 		    EventProtocolCommunicator.EventHandlingObjects.Event requestObj = (EventProtocolCommunicator.EventHandlingObjects.Event) args;
-		    string concreteWidgetRendererClazz =(String)((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties()["element.class"];
+		    string concreteWidgetRendererClazz =requestObj.getProperties()["element.class"];
 
 		    var concreteWidget = _elementProvider.GetWidget(concreteWidgetRendererClazz);
 		    if (concreteWidget == null) return null;
 		    // create property list
 		    System.Collections.Hashtable properties = new System.Collections.Hashtable();
-		    foreach (var property in ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties())
+		    foreach (var property in requestObj.getProperties())
 		    {
 		        properties.Add(property.Key, new Property(property.Key, property.Value));
 		    }
 		    // create style
 		    UIPStyle style = new UIPStyle();
-		    foreach (var property in ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties())
+		    foreach (var property in requestObj.getProperties())
 		    {
 		        style.Properties.Add(property.Key, new Property(property.Key, property.Value));
 		    }
@@ -493,21 +493,21 @@ namespace UIProtocol.dotNET.GenericClient
 		    DummyWidget widget = new DummyWidget(concreteWidgetRendererClazz, properties, null, concreteWidget, style);
 		    // Widgets stretch by default, so when a size is asked for the widget is placed
 		    // absolutely at 0,0 with that width and height to give a bitmap of that size.
-		    if (((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties().ContainsKey("position.width")
-		        || ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties().ContainsKey("position.height"))
+		    if (requestObj.getProperties().ContainsKey("position.width")
+		        || requestObj.getProperties().ContainsKey("position.height"))
 		    {
 		        // prepare position
 		        List<UiTv.Renderer.Property> absolutePositionedProperties = new List<Property>();
 		        // position by default stretch, for generating bitmap of size width and height - absolute position needs to be set
 		        absolutePositionedProperties.Add(new Property("x", "0"));
 		        absolutePositionedProperties.Add(new Property("y", "0"));
-		        if (((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties().ContainsKey("position.width"))
+		        if (requestObj.getProperties().ContainsKey("position.width"))
 		        {
-		            absolutePositionedProperties.Add(new Property("width", ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties()["position.width"]));
+		            absolutePositionedProperties.Add(new Property("width", requestObj.getProperties()["position.width"]));
 		        }
-		        if (((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties().ContainsKey("position.height"))
+		        if (requestObj.getProperties().ContainsKey("position.height"))
 		        {
-		            absolutePositionedProperties.Add(new Property("height", ((EventProtocolCommunicator.EventHandlingObjects.Event)requestObj).getProperties()["position.height"]));
+		            absolutePositionedProperties.Add(new Property("height", requestObj.getProperties()["position.height"]));
 		        }
 		        widget.Position = new UIProtocol.ClientCore.Renderer.Position(absolutePositionedProperties);
 		    }
