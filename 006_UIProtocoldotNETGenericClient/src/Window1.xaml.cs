@@ -515,9 +515,8 @@ namespace UIProtocol.dotNET.GenericClient
 		    // render it
 		    Canvas canvas = new Canvas();
 		    WPFElementRenderArgs wpfWidgetRenderArgs = new WPFElementRenderArgs(canvas, null, widget.Position, this);
-		    object uipBitmap = concreteWidget.RenderToBase64EncodedBitmap(widget, wpfWidgetRenderArgs);
 		    // return resulting event
-		    return (EventProtocolCommunicator.UIPEvent)uipBitmap;
+		    return (EventProtocolCommunicator.UIPEvent)concreteWidget.RenderToBase64EncodedBitmap(widget, wpfWidgetRenderArgs);
 
 		}
 	}

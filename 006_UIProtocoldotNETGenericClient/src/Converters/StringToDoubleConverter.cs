@@ -28,9 +28,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 // Every comma becomes a point, so "1,5" gives 1.5 but "1,000.5" fails and yields
                 // 1.0.
                 valueTmp = valueTmp.Replace(",", ".");
-                double desiredValue = Double.Parse(valueTmp, myNFI);
-                
-                return desiredValue;
+                return Double.Parse(valueTmp, myNFI);
             }
             catch (FormatException exFormat)
             {

@@ -29,9 +29,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 valueTmp = valueTmp.Replace(",", ".");
                 double desiredValue = Double.Parse(valueTmp, myNFI);
 
-                GridLength newGridLenght = new GridLength(desiredValue, GridUnitType.Pixel);
-
-                return newGridLenght;
+                return new GridLength(desiredValue, GridUnitType.Pixel);
             }
             catch (FormatException exFormat)
             {

@@ -87,9 +87,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 bmp.StreamSource = ms;
                 bmp.EndInit();
                 // A BitmapImage already is an ImageSource.
-                ImageSource imageSource = bmp;
-
-                return imageSource;
+                return bmp;
             }
             catch (FormatException ex)
             {

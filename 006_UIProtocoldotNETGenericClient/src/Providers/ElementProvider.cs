@@ -30,7 +30,6 @@ namespace UIProtocol.dotNET.GenericClient.Providers
         /// </summary>
         IElementSetInfo GetElementSetInfo(Type[] types)
         {
-            IElementSetInfo elementSetInfo = null;
             foreach (var type in types)
             {
                 try
@@ -125,8 +124,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
                 Type type = ((IConcreteWidget) (this._concreteWidgets[elementSetid])).GetType();
                 // A new instance per call, so each rendered node owns its own concrete element;
                 // the registered instance only serves as a type template.
-                var obj = Activator.CreateInstance(type, true);
-                return (IConcreteWidget) obj;
+                return (IConcreteWidget) Activator.CreateInstance(type, true);
             }
             else return null;
         }
@@ -139,8 +137,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
             {
                 // Return a new instance to the concrete class each time
                 Type type = ((IConcreteContainer) (this._concreteContainers[elementSetid])).GetType();
-                var obj = Activator.CreateInstance(type, true);
-                return (IConcreteContainer) obj;
+                return (IConcreteContainer) Activator.CreateInstance(type, true);
             }
             else return null;
         }
@@ -186,8 +183,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
             }
             containers = containers.Trim();
 
-            String elements = String.Format("{0} {1}", widgets, containers).Trim();
-            return elements;
+            return String.Format("{0} {1}", widgets, containers).Trim();
         }
 
 	    public IElementSetInfo[] ElementInfos
@@ -200,7 +196,6 @@ namespace UIProtocol.dotNET.GenericClient.Providers
         /// </summary>
         public IElementSetInfo GetElementSetInfoByTypeName(string typeName)
         {
-            IElementSetInfo result = null;
             foreach (var info in _elementInfos)
             {
                 if (info.Type == typeName)
@@ -208,7 +203,7 @@ namespace UIProtocol.dotNET.GenericClient.Providers
                     return info;
                 }
             }
-            return result;
+            return null;
         }
 
 	    public String SelectedElementSet
