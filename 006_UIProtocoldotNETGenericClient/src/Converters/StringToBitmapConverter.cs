@@ -46,13 +46,13 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(binaryData);
 
                        
-                        BitmapImage bi = new BitmapImage();
-                        bi.BeginInit();
-                        bi.StreamSource = memoryStream;
+                        BitmapImage bitmap = new BitmapImage();
+                        bitmap.BeginInit();
+                        bitmap.StreamSource = memoryStream;
                         // The memory stream is left open because the image reads from it when
                         // EndInit runs.
-                        bi.EndInit();
-                        return bi;
+                        bitmap.EndInit();
+                        return bitmap;
                     }
                     catch (Exception ex)
                     {
@@ -88,15 +88,15 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                         img.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
                     }
 
-                    System.Windows.Media.Imaging.BitmapImage b = new System.Windows.Media.Imaging.BitmapImage();
-                    b.BeginInit();
+                    System.Windows.Media.Imaging.BitmapImage bitmap = new System.Windows.Media.Imaging.BitmapImage();
+                    bitmap.BeginInit();
                     // The memory stream has been written to the end, so it is rewound for the
                     // bitmap to read it from the start at EndInit.
                     mem.Position = 0;
-                    b.StreamSource = mem;
-                    b.EndInit();
+                    bitmap.StreamSource = mem;
+                    bitmap.EndInit();
 
-                    return b;
+                    return bitmap;
                 }
 
                 return _myBitmapImage;

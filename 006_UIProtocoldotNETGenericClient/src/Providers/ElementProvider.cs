@@ -34,10 +34,10 @@ namespace UIProtocol.dotNET.GenericClient.Providers
             {
                 try
                 {
-                    var obj = Activator.CreateInstance(type, true);
-                    if (obj is IElementSetInfo)
+                    var instance = Activator.CreateInstance(type, true);
+                    if (instance is IElementSetInfo)
                     {
-                        return (IElementSetInfo)obj;
+                        return (IElementSetInfo)instance;
                     }
                 }
                 catch (Exception)
@@ -77,19 +77,19 @@ namespace UIProtocol.dotNET.GenericClient.Providers
                             {
                                 try
                                 {
-                                    var obj = Activator.CreateInstance(type, true);
-                                    if (obj is IConcreteWidget)
+                                    var instance = Activator.CreateInstance(type, true);
+                                    if (instance is IConcreteWidget)
                                     {
-                                        IConcreteWidget concreteWidget = ((IConcreteWidget)obj);
+                                        IConcreteWidget concreteWidget = ((IConcreteWidget)instance);
                                         String elementSetId = elementSetInfo.Type;
                                         // A second element with the same set and class makes Add
                                         // throw; that element is logged and skipped, and the first
                                         // one kept.
                                         this._concreteWidgets.Add(String.Format("{0}.{1}", elementSetId, concreteWidget.Class), concreteWidget);
                                     }
-                                    if (obj is IConcreteContainer)
+                                    if (instance is IConcreteContainer)
                                     {
-                                        IConcreteContainer concreteContainer = ((IConcreteContainer)obj);
+                                        IConcreteContainer concreteContainer = ((IConcreteContainer)instance);
                                         String elementSetId = elementSetInfo.Type;
                                         this._concreteContainers.Add(String.Format("{0}.{1}", elementSetId, concreteContainer.Class), concreteContainer);
                                     }
