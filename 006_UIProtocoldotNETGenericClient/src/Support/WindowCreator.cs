@@ -18,10 +18,10 @@ namespace UIProtocol.dotNET.GenericClient.Support
 
         private void startCreation()
         {
-            Thread t = new Thread(new ThreadStart(CreateWindowJob));
-            t.SetApartmentState(ApartmentState.STA);
-            t.IsBackground = true;
-            t.Start();
+            Thread thread = new Thread(new ThreadStart(CreateWindowJob));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
             // The wait blocks the constructor until the window exists, so Window is set once
             // construction returns; the thread stays on, running the window's dispatcher.
             _windowCreated.WaitOne();
