@@ -29,9 +29,9 @@ namespace UIProtocol.dotNET.GenericClient.Converters
         {
         }
 
-        public StringToImageSourceConverter(ClientManager clientManagerReferece)
+        public StringToImageSourceConverter(ClientManager clientManagerReference)
         {
-            _clientManagerReference = clientManagerReferece;
+            _clientManagerReference = clientManagerReference;
         }
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -87,9 +87,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 bmp.StreamSource = ms;
                 bmp.EndInit();
                 // A BitmapImage already is an ImageSource.
-                ImageSource imageSource = bmp;
-
-                return imageSource;
+                return bmp;
             }
             catch (FormatException ex)
             {

@@ -36,7 +36,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
         {
             foreach (var boundProperty in boundProperties)
             {
-                SetBindingToProperty(boundProperty.Elemnent, boundProperty.Property1, boundProperty.Dp, boundProperty.Converter1, modelManagerReference);
+                SetBindingToProperty(boundProperty.Element, boundProperty.Property, boundProperty.Dp, boundProperty.Converter, modelManagerReference);
             }   
         }
 
@@ -238,7 +238,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                         //Directly binding to ModelItem is (should be) more efficient as the XAML engine is able to 
                         //avoid the boxing/unboxing issues (double <-> double?), but we wouldn't 
                         //gain too much using it with a converter involved anyway
-                        bool directlyBindedToModelItem = false;
+                        bool directlyBoundToModelItem = false;
                         if (!(converter is StringToMarginTopConverter) && !(converter is StringToMarginLeftConverter))
                         {
                             try
@@ -247,7 +247,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                                 // scope or item throws and falls back to the path binding.
                                 ModelItem item = (ModelItem)modelManagerReference[modelScope].Values[modelItem];
                                 binding = new Binding("Value") { Source = item };
-                                directlyBindedToModelItem = true;
+                                directlyBoundToModelItem = true;
                             }
                             catch (System.Exception e)
                             {
@@ -256,7 +256,7 @@ namespace UIProtocol.dotNET.GenericClient.Support
                             }
                         }
 
-                        if (!directlyBindedToModelItem)
+                        if (!directlyBoundToModelItem)
                         {
                             //The XAML engine will include this line in the visual tree  - simulates: "Model[scope][item]" 
                             binding = new Binding(string.Format("Model[{0}][{1}]", modelScope, modelItem)) { Source = modelManagerReference };
@@ -336,14 +336,14 @@ namespace UIProtocol.dotNET.GenericClient.Support
             {
                 // Tests the first element's thread and, when it differs, hands the whole list to
                 // that dispatcher; so all elements are assumed to share one dispatcher.
-                if (boundProperty.Elemnent.Dispatcher.Thread == Thread.CurrentThread)
+                if (boundProperty.Element.Dispatcher.Thread == Thread.CurrentThread)
                 {
-                    BindingOperations.ClearBinding(boundProperty.Elemnent, boundProperty.Dp);
+                    BindingOperations.ClearBinding(boundProperty.Element, boundProperty.Dp);
                 }
                 else
                 {
                     //we are not on the right thread, going recourse
-                    boundProperty.Elemnent.Dispatcher.Invoke(new ClearBindingDelegate(ClearBinding), boundProperties);
+                    boundProperty.Element.Dispatcher.Invoke(new ClearBindingDelegate(ClearBinding), boundProperties);
                 }
             }
         }

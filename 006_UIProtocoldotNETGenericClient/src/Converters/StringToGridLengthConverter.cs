@@ -10,7 +10,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
     /// <summary>
     /// Turns a numeric string into a GridLength of that many pixels.
     /// </summary>
-    public class StringToGridLenghtConverter : IValueConverter
+    public class StringToGridLengthConverter : IValueConverter
     {
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -29,9 +29,7 @@ namespace UIProtocol.dotNET.GenericClient.Converters
                 valueTmp = valueTmp.Replace(",", ".");
                 double desiredValue = Double.Parse(valueTmp, myNFI);
 
-                GridLength newGridLenght = new GridLength(desiredValue, GridUnitType.Pixel);
-
-                return newGridLenght;
+                return new GridLength(desiredValue, GridUnitType.Pixel);
             }
             catch (FormatException exFormat)
             {
