@@ -17,6 +17,6 @@ namespace UIProtocol.Client
         Hashtable Style { get; }
         Hashtable Behaviors { get; }
         INotifyPropertyChanged BoundModel { get; set; }
-        event PropertiesChandedDelegate PropertiesChanded;
+        event PropertiesChangedDelegate PropertiesChanged;
     }
 }

@@ -52,7 +52,7 @@ namespace UIProtocol.Client.WPF
 
         public INotifyPropertyChanged BoundModel { get; set; }
 
-        public event PropertiesChandedDelegate PropertiesChanded
+        public event PropertiesChangedDelegate PropertiesChanged
         {
             add { }
             remove { }

@@ -20,16 +20,16 @@ namespace UIProtocol.ClientCore.Renderer
             this.elementReference = elementReference;
             // The element now holds a reference to this widget through the handler; Dispose does
             // not unsubscribe it.
-            this.elementReference.PropertiesChanded += ElementPropertiesChanded;
+            this.elementReference.PropertiesChanged += ElementPropertiesChanged;
         }
 
-        private void ElementPropertiesChanded(Hashtable addedproperties, Hashtable removedproperties)
+        private void ElementPropertiesChanged(Hashtable addedproperties, Hashtable removedproperties)
         {
             // Forwards the element's change only when someone is subscribed, since raising a null
             // event would throw.
-            if (PropertiesChanded != null)
+            if (PropertiesChanged != null)
             {
-                PropertiesChanded(addedproperties, removedproperties);
+                PropertiesChanged(addedproperties, removedproperties);
             }
         }
 
@@ -48,7 +48,7 @@ namespace UIProtocol.ClientCore.Renderer
             }
         }
 
-        public event PropertiesChandedDelegate PropertiesChanded;
+        public event PropertiesChangedDelegate PropertiesChanged;
 
         #region IWidget Members
 

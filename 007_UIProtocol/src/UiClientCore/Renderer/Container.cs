@@ -104,7 +104,7 @@ namespace UIProtocol.UiClientCore.Renderer
             get { return _class; }
         }
 
-        public event PropertiesChandedDelegate PropertiesChanded;
+        public event PropertiesChangedDelegate PropertiesChanged;
       
         public UIProtocol.Client.IPosition Position
         {

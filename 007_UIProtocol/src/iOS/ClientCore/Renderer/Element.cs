@@ -122,7 +122,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
         {
             // With no subscriber, no notification is handled and the property table is left as it
             // is, even on invalidation.
-            if (PropertiesChanded == null) return;
+            if (PropertiesChanged == null) return;
             if (e.PropertyName.StartsWith("invalidate"))
             {
                 // Because the pattern has capturing groups, Split keeps the captured id:
@@ -133,7 +133,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                 var split = regex.Split(e.PropertyName);
                 if (_boundModel.Id == split[1])
                 {
-                    PropertiesChanded(new Hashtable(), _properties);
+                    PropertiesChanged(new Hashtable(), _properties);
                     _properties.Clear();
                 }
             }
@@ -165,7 +165,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                             _properties.Add(newProperty.Name, newProperty);
                             var add = new Hashtable();
                             add.Add(newProperty.Name, newProperty);
-                            PropertiesChanded(add, new Hashtable());
+                            PropertiesChanged(add, new Hashtable());
                         }
                     }
                 }
@@ -263,7 +263,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
             return string.Format("EL: {0}({1}){2}", _class, text, Environment.NewLine);
         }
 
-        public event PropertiesChandedDelegate PropertiesChanded;
+        public event PropertiesChangedDelegate PropertiesChanged;
 
         public Hashtable Behaviors
         {

@@ -5,5 +5,5 @@ namespace UIProtocol.Client
     /// <summary>
     /// Properties that a node gained and lost, by name.
     /// </summary>
-    public delegate void PropertiesChandedDelegate(Hashtable added, Hashtable removed);
+    public delegate void PropertiesChangedDelegate(Hashtable added, Hashtable removed);
 }
