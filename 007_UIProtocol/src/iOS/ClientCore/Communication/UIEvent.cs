@@ -9,19 +9,19 @@ namespace UIProtocol.iOS.ClientCore.Communication
     public class UIEvent
     {
         private readonly string _id;
-        private readonly PropertiesColection _properties;
+        private readonly PropertiesCollection _properties;
 
         public UIEvent(string id)
         {
             this._id = id;
-            this._properties = new PropertiesColection();
+            this._properties = new PropertiesCollection();
         }
 
         public UIEvent(XmlElement xmlElement)
         {
             // The element must carry an id attribute or this throws.
             this._id = xmlElement.Attributes["id"].Value;
-            this._properties = new PropertiesColection();
+            this._properties = new PropertiesCollection();
 
             // GetElementsByTagName matches descendants at any depth, so nested property elements
             // are collected too, in document order.
@@ -42,7 +42,7 @@ namespace UIProtocol.iOS.ClientCore.Communication
             this._properties.Add(new Property(name, value));
         }
 
-        public PropertiesColection Properties
+        public PropertiesCollection Properties
         {
             get { return this._properties; }
         }

@@ -5,7 +5,7 @@ namespace UiTv.Renderer
     /// <summary>
     /// The properties of an event by name, kept in the order they were added.
     /// </summary>
-    public class PropertiesColection : OrderedDictionary
+    public class PropertiesCollection : OrderedDictionary
     {
         public void Add(Property property)
         {
