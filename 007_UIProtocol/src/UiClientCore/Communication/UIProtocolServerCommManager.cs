@@ -31,7 +31,7 @@ namespace UIProtocol.UiClientCore.Communication
             connect.AddProperty("id", clientInfo.Id);
             connect.AddProperty("user.username", user);
             connect.AddProperty("device.screen.width", clientInfo.ScreenWidth.ToString(CultureInfo.InvariantCulture));
-            connect.AddProperty("device.screen.height", clientInfo.ScreenHeingt.ToString(CultureInfo.InvariantCulture));
+            connect.AddProperty("device.screen.height", clientInfo.ScreenHeight.ToString(CultureInfo.InvariantCulture));
             connect.AddProperty("device.screen.dpi", clientInfo.ScreenDPI.ToString(CultureInfo.InvariantCulture));
             connect.AddProperty("protocol.elements", clientInfo.SupportedElements);
             _uIProtocolServerClient.SendTextResponse(connect.GetConcreteContent());

@@ -6,7 +6,7 @@ namespace UIProtocol.iOS.Client.Interfaces
     public interface IClientInfo
     {
         int ScreenWidth { get; }
-        int ScreenHeingt { get; }
+        int ScreenHeight { get; }
         int ScreenDPI { get; }
         string SupportedElements { get; }
         string Id { get; }

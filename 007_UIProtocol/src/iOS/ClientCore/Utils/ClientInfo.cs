@@ -29,10 +29,7 @@ namespace UIProtocol.iOS.ClientCore.Utils
             get { return this._screenWidth; }
         }
 
-        /// <summary>
-        /// The name ScreenHeingt comes from IClientInfo and has to stay as is to implement it.
-        /// </summary>
-        public int ScreenHeingt
+        public int ScreenHeight
         {
             get { return this._screenHeight; }
         }
