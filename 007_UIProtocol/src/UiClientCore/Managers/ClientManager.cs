@@ -203,7 +203,7 @@ namespace UIProtocol.UiClientCore.Managers
             return null;
         }
 
-        public delegate Interface GetIntefaceAsyncCallback(String interfaceName);
+        public delegate Interface GetInterfaceAsyncCallback(String interfaceName);
         
 
         

@@ -30,20 +30,20 @@ namespace UIProtocol.UiClientCore.Renderer
         private UIPStyle _style;
         private Hashtable _behaviours;
 
-        public Container(XmlNode containterRootNode, InterfaceManager interfaceManagerReference, IUIProtocolClientRenderer.IElementProvider elementProvider)
+        public Container(XmlNode containerRootNode, InterfaceManager interfaceManagerReference, IUIProtocolClientRenderer.IElementProvider elementProvider)
         {
             // A null root leaves every field null, including the node list, so ToString and
             // Dispose would then throw.
-            if (containterRootNode == null)
+            if (containerRootNode == null)
                 return;
 
             // When Attributes is null, the "class" lookup further down throws a
             // NullReferenceException, because only the model lookup is guarded.
-            if (containterRootNode.Attributes != null)
+            if (containerRootNode.Attributes != null)
             {
-                if (containterRootNode.Attributes["model"] != null)
+                if (containerRootNode.Attributes["model"] != null)
                 {
-                    string id = containterRootNode.Attributes["model"].Value;
+                    string id = containerRootNode.Attributes["model"].Value;
                     // Binds the model registered under the id given in the "model" attribute; the
                     // lookup happens at build time, so the model must already be registered.
                     this._boundModel = interfaceManagerReference.ModelManagerReference[id];
@@ -51,23 +51,23 @@ namespace UIProtocol.UiClientCore.Renderer
             }
             _nodes = new List<InterfaceNode>();
             
-            if (containterRootNode.Attributes["class"] != null)
+            if (containerRootNode.Attributes["class"] != null)
             {
-                _class = containterRootNode.Attributes["class"].Value;
+                _class = containerRootNode.Attributes["class"].Value;
             }
             else
             {
                 _class = "unknown";
             }
 
-            _position = new UIProtocol.ClientCore.Renderer.Position(containterRootNode.SelectSingleNode("position"));
-            _layout = new UIProtocol.iOS.ClientCore.Renderer.Layout(containterRootNode.SelectSingleNode("layout"));
-            _style = new UiTv.Renderer.UIPStyle(containterRootNode.SelectSingleNode("style"));
-            _properties = SupportMethods.ParseProperties(containterRootNode);
-            _behaviours = SupportMethods.ParseBehaviours(containterRootNode);
+            _position = new UIProtocol.ClientCore.Renderer.Position(containerRootNode.SelectSingleNode("position"));
+            _layout = new UIProtocol.iOS.ClientCore.Renderer.Layout(containerRootNode.SelectSingleNode("layout"));
+            _style = new UiTv.Renderer.UIPStyle(containerRootNode.SelectSingleNode("style"));
+            _properties = SupportMethods.ParseProperties(containerRootNode);
+            _behaviours = SupportMethods.ParseBehaviours(containerRootNode);
 
             // Matches direct children only, in document order, so the child order follows the XML.
-            foreach (XmlNode itemNode in containterRootNode.SelectNodes(String.Format("{0}|{1}|{2}", "interface", "element", "container")))
+            foreach (XmlNode itemNode in containerRootNode.SelectNodes(String.Format("{0}|{1}|{2}", "interface", "element", "container")))
             {
                 switch (itemNode.Name)
                 {

@@ -201,9 +201,9 @@ namespace UIProtocol.UiClientCore.Renderer
             if (((InterfaceNode)widgetReference).Behaviors.ContainsKey(behaviorTrigger))
             {
                 Behavior behaviorFound = (Behavior)((InterfaceNode)widgetReference).Behaviors[behaviorTrigger];
-                UIProtocol.iOS.ClientCore.Communication.UIEvent behaviaorEvent = new UIEvent(behaviorFound.Action);
+                UIProtocol.iOS.ClientCore.Communication.UIEvent behaviorEvent = new UIEvent(behaviorFound.Action);
                 // Every event carries an "element" property holding the widget's class.
-                behaviaorEvent.Properties.Add(new Property("element", ((InterfaceNode)widgetReference).Class));
+                behaviorEvent.Properties.Add(new Property("element", ((InterfaceNode)widgetReference).Class));
                 foreach (Property item in behaviorFound.Properties)
                 {
                     // A property with neither a value nor a model resolution is sent as
@@ -219,9 +219,9 @@ namespace UIProtocol.UiClientCore.Renderer
                     {
                         valueResolved = modelResolved.ToString();
                     }                    
-                    behaviaorEvent.Properties.Add(new Property(item.Name, valueResolved));
+                    behaviorEvent.Properties.Add(new Property(item.Name, valueResolved));
                 }
-                clientManagerReference.UIEventManager.Send(behaviaorEvent);
+                clientManagerReference.UIEventManager.Send(behaviorEvent);
                 return true;         
             }
             return false;
@@ -237,8 +237,8 @@ namespace UIProtocol.UiClientCore.Renderer
         /// <returns></returns>
         public static bool ManageInternalBehaviour(Behavior behavior, IWidget widgetReference, ClientManager clientManagerReference)
         {
-            UIProtocol.iOS.ClientCore.Communication.UIEvent behaviaorEvent = new UIEvent(behavior.Action);
-            behaviaorEvent.Properties.Add(new Property("element", ((InterfaceNode)widgetReference).Class));
+            UIProtocol.iOS.ClientCore.Communication.UIEvent behaviorEvent = new UIEvent(behavior.Action);
+            behaviorEvent.Properties.Add(new Property("element", ((InterfaceNode)widgetReference).Class));
             foreach (Property item in behavior.Properties)
             {
                 string valueResolved = "MODEL_FAIL";
@@ -251,9 +251,9 @@ namespace UIProtocol.UiClientCore.Renderer
                 {
                     valueResolved = modelResolved.ToString();
                 }                
-                behaviaorEvent.Properties.Add(new Property(item.Name, valueResolved));
+                behaviorEvent.Properties.Add(new Property(item.Name, valueResolved));
             }
-            clientManagerReference.UIEventManager.Send(behaviaorEvent);
+            clientManagerReference.UIEventManager.Send(behaviorEvent);
             return true;
         }
 
@@ -263,12 +263,12 @@ namespace UIProtocol.UiClientCore.Renderer
         /// </summary>
         public static void SendEvent(String eventName, List<Property> properties, ClientManager clientManagerReference)
         {
-            UIProtocol.iOS.ClientCore.Communication.UIEvent behaviaorEvent = new UIEvent(eventName);
+            UIProtocol.iOS.ClientCore.Communication.UIEvent behaviorEvent = new UIEvent(eventName);
             foreach (Property item in properties)
             {
-                behaviaorEvent.Properties.Add(item);
+                behaviorEvent.Properties.Add(item);
             }
-            clientManagerReference.UIEventManager.Send(behaviaorEvent);
+            clientManagerReference.UIEventManager.Send(behaviorEvent);
         }
     }
 }

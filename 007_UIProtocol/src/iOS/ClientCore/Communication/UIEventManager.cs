@@ -15,11 +15,11 @@ namespace UIProtocol.iOS.ClientCore.Communication
     /// </summary>
     public class UIEventManager
     {
-        readonly ClientManager _clientMangerReference;
+        readonly ClientManager _clientManagerReference;
 
-        public UIEventManager(ClientManager clientMangerReference)
+        public UIEventManager(ClientManager clientManagerReference)
         {
-            _clientMangerReference = clientMangerReference;
+            _clientManagerReference = clientManagerReference;
         }
 
         public void Send(string eventId, List<KeyValuePair<string, string>> properties) {
@@ -63,9 +63,9 @@ namespace UIProtocol.iOS.ClientCore.Communication
             String xml = sb.ToString();
             // With no server communication manager, the serialized event is silently dropped and
             // nothing is reported.
-            if (_clientMangerReference.UiProtocolServerCommManager != null)
+            if (_clientManagerReference.UiProtocolServerCommManager != null)
             {
-                _clientMangerReference.UiProtocolServerCommManager.UIProtocolServerClient.SendTextResponse(xml);
+                _clientManagerReference.UiProtocolServerCommManager.UIProtocolServerClient.SendTextResponse(xml);
             }
         }
         
