@@ -106,8 +106,8 @@ namespace TVController
             {
                 using (StreamReader sr = new StreamReader("settings.xml"))
                 {
-                    XmlSerializer x = new XmlSerializer(typeof(SettingsData));
-                    settingsData = (SettingsData) x.Deserialize(sr);
+                    XmlSerializer serializer = new XmlSerializer(typeof(SettingsData));
+                    settingsData = (SettingsData) serializer.Deserialize(sr);
                 }
             }
             catch
@@ -150,8 +150,8 @@ namespace TVController
         {
             using (StreamWriter sw = new StreamWriter("settings.xml"))
             {
-                XmlSerializer x = new XmlSerializer(typeof(SettingsData));
-                x.Serialize(sw, settingsData);
+                XmlSerializer serializer = new XmlSerializer(typeof(SettingsData));
+                serializer.Serialize(sw, settingsData);
             }
         }
     }

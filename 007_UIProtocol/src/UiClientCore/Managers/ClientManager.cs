@@ -122,9 +122,9 @@ namespace UIProtocol.UiClientCore.Managers
                 try
                 {
                         // try to resolve into IP address
-                        System.Net.IPHostEntry heserver = System.Net.Dns.GetHostEntry(destination);
-                        if (heserver.AddressList.Length > 0)
-                            foreach (System.Net.IPAddress ip in heserver.AddressList)
+                        System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(destination);
+                        if (hostEntry.AddressList.Length > 0)
+                            foreach (System.Net.IPAddress ip in hostEntry.AddressList)
                             {
                                 if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                                 {
@@ -258,9 +258,9 @@ namespace UIProtocol.UiClientCore.Managers
                         {
                             if (!string.IsNullOrEmpty(oldModelItem.Key))
                             {
-                                String i = oldModelItem.Key;
-                                String ii = i.Substring(i.IndexOf(":") + 1);
-                                oldInterface = (Interface) _interfaceManager.Interfaces[ii];
+                                String oldKey = oldModelItem.Key;
+                                String oldInterfaceName = oldKey.Substring(oldKey.IndexOf(":") + 1);
+                                oldInterface = (Interface) _interfaceManager.Interfaces[oldInterfaceName];
                             }
                             else // no old interface, probably root element
                             {
@@ -282,8 +282,8 @@ namespace UIProtocol.UiClientCore.Managers
                             
                         }
 
-                        Interface interfac = _interfaceManager.GetInterface(id, false);
-                        if (interfac != null)
+                        Interface newInterface = _interfaceManager.GetInterface(id, false);
+                        if (newInterface != null)
                         {
                             
                             // this interface is alredy rendered
@@ -295,7 +295,7 @@ namespace UIProtocol.UiClientCore.Managers
                                 Monitor.Enter(_modelManager);
                                 try
                                 {
-                                    Log.WriteSpecial(String.Format("Interface rendering (start) {0}", interfac.Class), SignalSeverityEnum.MutaMonitor);
+                                    Log.WriteSpecial(String.Format("Interface rendering (start) {0}", newInterface.Class), SignalSeverityEnum.MutaMonitor);
                                 
                                     try
                                     {
@@ -308,11 +308,11 @@ namespace UIProtocol.UiClientCore.Managers
                                         Log.WriteException(e);
                                     }
                                 
-                                    interfac.Build(_renderer.ElementProvider);
+                                    newInterface.Build(_renderer.ElementProvider);
 
                                     // Reuses the old interface's render arguments so the new one is
                                     // drawn in the same place.
-                                    _renderer.Render(interfac, oldInterface.RenderArgs);
+                                    _renderer.Render(newInterface, oldInterface.RenderArgs);
                                 }
                                 finally
                                 {
@@ -325,7 +325,7 @@ namespace UIProtocol.UiClientCore.Managers
                             }
                             // Stores the built Interface object in the model in place of the raw
                             // value, so the next update finds it as the old value.
-                            updatedModel.UpdateValue(updatedModelItem.Name, updatedModelItem.Key, interfac, null, 0);
+                            updatedModel.UpdateValue(updatedModelItem.Name, updatedModelItem.Key, newInterface, null, 0);
                         }
                         else
                         {

@@ -79,23 +79,23 @@ namespace UIProtocol.UiClientCore.Renderer
         public void AddInterface(XmlElement rootNode)
         {
             XmlNode interfacesNode = rootNode.SelectSingleNode("interfaces");
-            foreach (XmlNode widgetContainer in interfacesNode.SelectNodes("interface"))
+            foreach (XmlNode interfaceNode in interfacesNode.SelectNodes("interface"))
             {
-                string iClass = widgetContainer.Attributes["class"].Value;
+                string interfaceClass = interfaceNode.Attributes["class"].Value;
 
-                Interface interf = new Interface(widgetContainer, this);
-                if (!_interfaces.Contains(iClass))
+                Interface newInterface = new Interface(interfaceNode, this);
+                if (!_interfaces.Contains(interfaceClass))
                 {
-                    _interfaces.Add(iClass, interf);
-                    Log.Write(SeverityEnum.Notice, String.Format("Interface for class {0} has been added to the interface cache", iClass));
+                    _interfaces.Add(interfaceClass, newInterface);
+                    Log.Write(SeverityEnum.Notice, String.Format("Interface for class {0} has been added to the interface cache", interfaceClass));
                 }
                 else
                 {
                     // An interface marked "empty" leaves the cached version and its rendering
                     // untouched.
-                    if (widgetContainer.Attributes["empty"] == null)
+                    if (interfaceNode.Attributes["empty"] == null)
                     {
-                        Interface old = (Interface)_interfaces[iClass];
+                        Interface old = (Interface)_interfaces[interfaceClass];
                         try
                         {
                             // A rebuild is skipped while the old interface is still building; in
@@ -103,14 +103,14 @@ namespace UIProtocol.UiClientCore.Renderer
                             if (!old.Building)
                             {
                                 old.Dispose();
-                                interf.Build(_clientManagerReference.Renderer.ElementProvider);
+                                newInterface.Build(_clientManagerReference.Renderer.ElementProvider);
                                 // The new interface is rendered with the old one's render
                                 // arguments, so it keeps the previous placement.
-                                _clientManagerReference.Renderer.Render(interf, old.RenderArgs);
+                                _clientManagerReference.Renderer.Render(newInterface, old.RenderArgs);
                                 Log.WriteSpecial("Interface rendering (stop) ...", 1);                                
                                 // The cache entry is replaced only after a successful render; if
                                 // anything throws, the old, already disposed entry stays.
-                                _interfaces[iClass] = interf;
+                                _interfaces[interfaceClass] = newInterface;
                             }
                             else
                                 Log.WriteSpecial("Attempt to rebuild building interface!", 1);

@@ -36,11 +36,11 @@ namespace UIProtocol.UiClientCore.Renderer
                 if (value != null)
                     result = ((Property)elementReference.Properties[propertyName]).Value.ToString();
                 
-                String prop = ((Property)elementReference.Properties[propertyName]).Key;
-                if (prop != null && prop.Contains(":"))
+                String modelKey = ((Property)elementReference.Properties[propertyName]).Key;
+                if (modelKey != null && modelKey.Contains(":"))
                 {
-                    String model = prop.Substring(0, prop.LastIndexOf(":"));
-                    String key = prop.Substring(prop.LastIndexOf(":") + 1);
+                    String model = modelKey.Substring(0, modelKey.LastIndexOf(":"));
+                    String key = modelKey.Substring(modelKey.LastIndexOf(":") + 1);
                     UiTv.Renderer.ModelManager.Model boundModel = modelManagerReference[model];
                     if (boundModel != null) result = boundModel[key];
                 }
@@ -55,11 +55,11 @@ namespace UIProtocol.UiClientCore.Renderer
         /// <returns></returns>
         public static string GetPropertyModel(Property mainProperty)
         {
-            String prop = mainProperty.Key;
+            String modelKey = mainProperty.Key;
             // The model is everything before the last colon; "ui:user:name" gives "ui:user", and a
             // Key without a colon (a key alone, see GetPropertyKey) gives "".
-            if (prop != null)
-                return prop.Substring(0, Math.Max(prop.LastIndexOf(":"), 0));
+            if (modelKey != null)
+                return modelKey.Substring(0, Math.Max(modelKey.LastIndexOf(":"), 0));
             else return "";
         }
         /// <summary>
@@ -69,10 +69,10 @@ namespace UIProtocol.UiClientCore.Renderer
         /// <returns></returns>
         public static string GetPropertyKey(Property mainProperty)
         {
-            String prop = mainProperty.Key;
+            String modelKey = mainProperty.Key;
             // The key is everything after the last colon; a Key without a colon is returned whole.
-            if (prop != null)
-                return prop.Substring(prop.LastIndexOf(":") + 1);
+            if (modelKey != null)
+                return modelKey.Substring(modelKey.LastIndexOf(":") + 1);
             else return "";
         }
 
@@ -89,11 +89,11 @@ namespace UIProtocol.UiClientCore.Renderer
                 object value = ((Property)containerReference.Properties[propertyName]).Value;
                 if (value != null)
                     result = ((Property)containerReference.Properties[propertyName]).Value.ToString();
-                String prop = ((Property)containerReference.Properties[propertyName]).Key;
-                if (prop != null && prop.Contains(":"))
+                String modelKey = ((Property)containerReference.Properties[propertyName]).Key;
+                if (modelKey != null && modelKey.Contains(":"))
                 {
-                    String model = prop.Substring(0, prop.LastIndexOf(":"));
-                    String key = prop.Substring(prop.LastIndexOf(":") + 1);
+                    String model = modelKey.Substring(0, modelKey.LastIndexOf(":"));
+                    String key = modelKey.Substring(modelKey.LastIndexOf(":") + 1);
                     UiTv.Renderer.ModelManager.Model boundModel = modelManagerReference[model];
                     if (boundModel != null) result = boundModel[key];
                 }

@@ -48,10 +48,10 @@ namespace UIProtocol.iOS.ClientCore.Communication
             eventNode.SetAttribute("id", evnt.Id);
             foreach (Property prop in evnt.Properties.Values)
             {                
-                XmlElement eventFiredNode = doc.CreateElement("property");
-                eventFiredNode.SetAttribute("name", prop.Name);
-                eventFiredNode.SetAttribute("value", prop.Value.ToString());
-                eventNode.AppendChild(eventFiredNode);
+                XmlElement propertyNode = doc.CreateElement("property");
+                propertyNode.SetAttribute("name", prop.Name);
+                propertyNode.SetAttribute("value", prop.Value.ToString());
+                eventNode.AppendChild(propertyNode);
             }
             eventsNode.AppendChild(eventNode);
             rootNode.AppendChild(eventsNode);

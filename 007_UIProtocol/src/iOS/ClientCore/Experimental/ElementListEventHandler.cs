@@ -27,15 +27,15 @@ namespace UIProtocol.iOS.ClientCore.Experimental
 
         public string handleEvent(Event @event)
         {
-            UIPEvent re = new UIPEvent("public.element.list.response");
+            UIPEvent response = new UIPEvent("public.element.list.response");
 
             // A null argument is passed to GetAvailableElements; the result goes in a single
             // "elementList" property.
-            string ret = this._clientManager.Renderer.ElementProvider.GetAvailableElements(null);
+            string elementList = this._clientManager.Renderer.ElementProvider.GetAvailableElements(null);
             // The middle argument is passed as null, and the list string is the third argument.
-            Property prop = new Property("elementList", null, ret);
-            re.Properties.Add(prop.Name, prop);
-            return re.GetConcreteContent();
+            Property prop = new Property("elementList", null, elementList);
+            response.Properties.Add(prop.Name, prop);
+            return response.GetConcreteContent();
         }
         #endregion
     }

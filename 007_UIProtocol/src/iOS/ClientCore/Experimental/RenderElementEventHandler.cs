@@ -28,20 +28,20 @@ namespace UIProtocol.iOS.ClientCore.Experimental
         {
             // The cast throws InvalidCastException if the renderer returns an event that is not a
             // UIPEvent.
-            UIPEvent re = (UIPEvent)_clientManager.Renderer.RenderElementBitmap(@event);
-            if (re == null)
+            UIPEvent response = (UIPEvent)_clientManager.Renderer.RenderElementBitmap(@event);
+            if (response == null)
             {
                 Console.WriteLine("Can not handle event, event properties");
                 // Cast of the properties to Dictionary<string, string>; any other type throws
                 // InvalidCastException here.
-                foreach(KeyValuePair<string, string> ev in (Dictionary<string, string>)@event.getProperties())
+                foreach(KeyValuePair<string, string> property in (Dictionary<string, string>)@event.getProperties())
                 {
-                    Console.WriteLine(String.Format("Property: {0} - {1}", ev.Key, ev.Value));
+                    Console.WriteLine(String.Format("Property: {0} - {1}", property.Key, property.Value));
                 }
             }
-            // When re is null the properties are logged above and the reply is empty, which the
+            // When response is null the properties are logged above and the reply is empty, which the
             // asking side reads as no reply.
-            return re != null ? re.GetConcreteContent() : null;
+            return response != null ? response.GetConcreteContent() : null;
         }
 
         #endregion

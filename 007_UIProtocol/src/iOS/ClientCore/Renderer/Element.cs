@@ -63,9 +63,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer
 
                 // A bound element keeps only the XML "info" property; all other declared
                 // properties give way to the model's own.
-                var tempInfoProperty = (Property) _properties["info"];
+                var infoProperty = (Property) _properties["info"];
                 _properties = new Hashtable();
-                if (tempInfoProperty != null) _properties.Add(tempInfoProperty.Name, tempInfoProperty);
+                if (infoProperty != null) _properties.Add(infoProperty.Name, infoProperty);
 
                 if (_boundModel != null)
                 {
@@ -106,14 +106,14 @@ namespace UIProtocol.iOS.ClientCore.Renderer
         {
             foreach (object o in properties.Values)
             {
-                var tmp = (Property) o;
-                if (_properties.ContainsKey(tmp.Name))
+                var property = (Property) o;
+                if (_properties.ContainsKey(property.Name))
                 {
-                    _properties[tmp.Name] = tmp;
+                    _properties[property.Name] = property;
                 }
                 else
                 {
-                    _properties.Add(tmp.Name, tmp);
+                    _properties.Add(property.Name, property);
                 }
             }
         }
@@ -163,9 +163,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                         if (!_properties.ContainsKey(newProperty.Name))
                         {
                             _properties.Add(newProperty.Name, newProperty);
-                            var add = new Hashtable();
-                            add.Add(newProperty.Name, newProperty);
-                            PropertiesChanged(add, new Hashtable());
+                            var added = new Hashtable();
+                            added.Add(newProperty.Name, newProperty);
+                            PropertiesChanged(added, new Hashtable());
                         }
                     }
                 }

@@ -60,8 +60,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
 
         public void UpdateModel(XmlNode rootNode)
         {
-            var id = _modelUpdateId++;
-            Log.WriteSpecial(String.Format("Parsing model update {0} (start) ...", id), 2);
+            var updateId = _modelUpdateId++;
+            Log.WriteSpecial(String.Format("Parsing model update {0} (start) ...", updateId), 2);
             var modelsNode = rootNode.SelectSingleNode("models");
             // A message without a "models" element changes nothing, though it still uses up an
             // update number.
@@ -71,19 +71,19 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
             foreach (XmlNode modelNode in modelsNode.SelectNodes("model"))
             {
                 var modelId = modelNode.Attributes["id"].Value;
-                Log.WriteSpecial(String.Format("Parsing model {0} -> update id ({1})", modelId, id), 3);
+                Log.WriteSpecial(String.Format("Parsing model {0} -> update id ({1})", modelId, updateId), 3);
                 Model newModel;
 
                 if (_models.Contains(modelId))
                 {
-                    Log.WriteSpecial(String.Format("Model {0} already exists -> update ({1})", modelId, id), 2);
+                    Log.WriteSpecial(String.Format("Model {0} already exists -> update ({1})", modelId, updateId), 2);
                     // The existing instance is reused, so a partial update merges into the values
                     // it already holds.
                     newModel = (Model) _models[modelId];
                 }
                 else
                 {
-                    Log.WriteSpecial(String.Format("Model {0} is new -> adding ({1})", modelId, id), 2);
+                    Log.WriteSpecial(String.Format("Model {0} is new -> adding ({1})", modelId, updateId), 2);
                     newModel = new Model(modelId, this);
                 }
 
@@ -141,25 +141,25 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
                         var props = SupportMethods.ParseProperties(modelNode);
                         foreach (DictionaryEntry entry in props)
                         {
-                            var tmpIndex = ((Property) entry.Value).Name;
-                            var tmpKey = ((Property) entry.Value).Key;
-                            var tmpValue = ((Property) entry.Value).Value;
+                            var itemName = ((Property) entry.Value).Name;
+                            var itemKey = ((Property) entry.Value).Key;
+                            var itemValue = ((Property) entry.Value).Value;
                             // Missing keys and values become empty strings, so stored items never
                             // carry null for them.
-                            if (tmpKey == null) tmpKey = "";
-                            if (tmpValue == null) tmpValue = "";
+                            if (itemKey == null) itemKey = "";
+                            if (itemValue == null) itemValue = "";
 
                             // The snapshot is taken before the update, so each pair holds the old
                             // item and the new one.
-                            var previousModelItem = newModel.GetValueAsModelItemCopy(tmpIndex);
+                            var previousModelItem = newModel.GetValueAsModelItemCopy(itemName);
                             // Removed first, so the model holds one subscription however often it
                             // is updated.
                             newModel.PropertyChanged -= ModelPropertyChanged;
                             newModel.PropertyChanged += ModelPropertyChanged;
-                            newModel.UpdateValue(tmpIndex, tmpKey, tmpValue, interpolation, duration);
+                            newModel.UpdateValue(itemName, itemKey, itemValue, interpolation, duration);
 
                             updatedValues.Add(new KeyValuePair<ModelItem, ModelItem>(previousModelItem,
-                                new ModelItem(newModel, tmpIndex, tmpKey, tmpValue, interpolation, duration)));
+                                new ModelItem(newModel, itemName, itemKey, itemValue, interpolation, duration)));
                         }
                         break;
                     // Invalidation returns early: no client manager call, change events or
@@ -378,8 +378,8 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
             var modelId = modelKey.Substring(0, modelKey.IndexOf(":"));
             var modelSubKey = modelKey.Substring(modelKey.IndexOf(":") + 1);
             var model = Model[modelId];
-            var tmp = model != null ? (ModelItem) model.Values[modelSubKey] : null;
-            if (tmp != null) return tmp.Value;
+            var modelItem = model != null ? (ModelItem) model.Values[modelSubKey] : null;
+            if (modelItem != null) return modelItem.Value;
             return null;
         }
 
