@@ -33,7 +33,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer.ModelManager
         /// <summary>
         /// Returns the model passed to the constructor, unchanged.
         /// </summary>
-        public Model Model1
+        public Model Model
         {
             get { return this._model; }
         }
