@@ -35,9 +35,8 @@ namespace UIProtocol.ClientCore.Renderer
 
         public void Dispose()
         {
-            // Disposes only the concrete element; this throws InvalidCastException if it does not
-            // implement IDisposable.
-            if (ConcreteElement != null) ((IDisposable)ConcreteElement).Dispose();
+            // Disposes only the concrete element.
+            if (ConcreteElement != null) ConcreteElement.Dispose();
         }
 
         public string Class

@@ -237,7 +237,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
             _interfaceManagerReference.ModelManagerReference.PropertyChanged -= BoundModelPropertyChanged;
             if (_contentWidget != null)
             {
-                ((IDisposable) _contentWidget).Dispose();
+                _contentWidget.Dispose();
                 _contentWidget = null;
             }
             if (_contentInterface != null)
