@@ -133,8 +133,7 @@ namespace UIProtocol.UiClientCore.Renderer
             if (interfaceClass.StartsWith("public.interfaces"))
                 interfaceClass = interfaceClass.Substring(interfaceClass.IndexOf(":")+1);
 
-            Interface result = _clientManagerReference.UiProtocolServerCommManager.InterfaceRequest(interfaceClass, async, position);
-            return result;
+            return _clientManagerReference.UiProtocolServerCommManager.InterfaceRequest(interfaceClass, async, position);
         }
 
         public Interface GetInterface(String interfaceClass, bool async)
@@ -142,9 +141,7 @@ namespace UIProtocol.UiClientCore.Renderer
             if (interfaceClass.StartsWith("public.interfaces"))
                 interfaceClass = interfaceClass.Substring(interfaceClass.IndexOf(":")+1);
 
-            Interface result = _clientManagerReference.UiProtocolServerCommManager.InterfaceRequest(interfaceClass, async);
-
-            return result;
+            return _clientManagerReference.UiProtocolServerCommManager.InterfaceRequest(interfaceClass, async);
         }
 
         [STAThread()]
