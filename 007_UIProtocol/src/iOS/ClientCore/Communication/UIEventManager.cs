@@ -15,11 +15,11 @@ namespace UIProtocol.iOS.ClientCore.Communication
     /// </summary>
     public class UIEventManager
     {
-        readonly ClientManager _clientMangerReference;
+        readonly ClientManager _clientManagerReference;
 
-        public UIEventManager(ClientManager clientMangerReference)
+        public UIEventManager(ClientManager clientManagerReference)
         {
-            _clientMangerReference = clientMangerReference;
+            _clientManagerReference = clientManagerReference;
         }
 
         public void Send(string eventId, List<KeyValuePair<string, string>> properties) {
@@ -48,10 +48,10 @@ namespace UIProtocol.iOS.ClientCore.Communication
             eventNode.SetAttribute("id", evnt.Id);
             foreach (Property prop in evnt.Properties.Values)
             {                
-                XmlElement eventFiredNode = doc.CreateElement("property");
-                eventFiredNode.SetAttribute("name", prop.Name);
-                eventFiredNode.SetAttribute("value", prop.Value.ToString());
-                eventNode.AppendChild(eventFiredNode);
+                XmlElement propertyNode = doc.CreateElement("property");
+                propertyNode.SetAttribute("name", prop.Name);
+                propertyNode.SetAttribute("value", prop.Value.ToString());
+                eventNode.AppendChild(propertyNode);
             }
             eventsNode.AppendChild(eventNode);
             rootNode.AppendChild(eventsNode);
@@ -63,9 +63,9 @@ namespace UIProtocol.iOS.ClientCore.Communication
             String xml = sb.ToString();
             // With no server communication manager, the serialized event is silently dropped and
             // nothing is reported.
-            if (_clientMangerReference.UiProtocolServerCommManager != null)
+            if (_clientManagerReference.UiProtocolServerCommManager != null)
             {
-                _clientMangerReference.UiProtocolServerCommManager.UIProtocolServerClient.SendTextResponse(xml);
+                _clientManagerReference.UiProtocolServerCommManager.UIProtocolServerClient.SendTextResponse(xml);
             }
         }
         

@@ -63,9 +63,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer
 
                 // A bound element keeps only the XML "info" property; all other declared
                 // properties give way to the model's own.
-                var tempInfoProperty = (Property) _properties["info"];
+                var infoProperty = (Property) _properties["info"];
                 _properties = new Hashtable();
-                if (tempInfoProperty != null) _properties.Add(tempInfoProperty.Name, tempInfoProperty);
+                if (infoProperty != null) _properties.Add(infoProperty.Name, infoProperty);
 
                 if (_boundModel != null)
                 {
@@ -106,14 +106,14 @@ namespace UIProtocol.iOS.ClientCore.Renderer
         {
             foreach (object o in properties.Values)
             {
-                var tmp = (Property) o;
-                if (_properties.ContainsKey(tmp.Name))
+                var property = (Property) o;
+                if (_properties.ContainsKey(property.Name))
                 {
-                    _properties[tmp.Name] = tmp;
+                    _properties[property.Name] = property;
                 }
                 else
                 {
-                    _properties.Add(tmp.Name, tmp);
+                    _properties.Add(property.Name, property);
                 }
             }
         }
@@ -122,7 +122,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
         {
             // With no subscriber, no notification is handled and the property table is left as it
             // is, even on invalidation.
-            if (PropertiesChanded == null) return;
+            if (PropertiesChanged == null) return;
             if (e.PropertyName.StartsWith("invalidate"))
             {
                 // Because the pattern has capturing groups, Split keeps the captured id:
@@ -133,7 +133,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                 var split = regex.Split(e.PropertyName);
                 if (_boundModel.Id == split[1])
                 {
-                    PropertiesChanded(new Hashtable(), _properties);
+                    PropertiesChanged(new Hashtable(), _properties);
                     _properties.Clear();
                 }
             }
@@ -163,9 +163,9 @@ namespace UIProtocol.iOS.ClientCore.Renderer
                         if (!_properties.ContainsKey(newProperty.Name))
                         {
                             _properties.Add(newProperty.Name, newProperty);
-                            var add = new Hashtable();
-                            add.Add(newProperty.Name, newProperty);
-                            PropertiesChanded(add, new Hashtable());
+                            var added = new Hashtable();
+                            added.Add(newProperty.Name, newProperty);
+                            PropertiesChanged(added, new Hashtable());
                         }
                     }
                 }
@@ -237,7 +237,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
             _interfaceManagerReference.ModelManagerReference.PropertyChanged -= BoundModelPropertyChanged;
             if (_contentWidget != null)
             {
-                ((IDisposable) _contentWidget).Dispose();
+                _contentWidget.Dispose();
                 _contentWidget = null;
             }
             if (_contentInterface != null)
@@ -263,7 +263,7 @@ namespace UIProtocol.iOS.ClientCore.Renderer
             return string.Format("EL: {0}({1}){2}", _class, text, Environment.NewLine);
         }
 
-        public event PropertiesChandedDelegate PropertiesChanded;
+        public event PropertiesChangedDelegate PropertiesChanged;
 
         public Hashtable Behaviors
         {
