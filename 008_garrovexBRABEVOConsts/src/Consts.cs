@@ -17,7 +17,7 @@ namespace garrovex.BRABEVO.Consts
         ///<summary>
         /// iTalkDialog connection balloon tip timeout in [s].
         ///</summary>
-        public const int BaloonTipTimeout = 1;
+        public const int BalloonTipTimeout = 1;
         
         ///<summary>
         /// HTTP client buffer size.
@@ -170,23 +170,15 @@ namespace garrovex.BRABEVO.Consts
         public const string AttributeNameSeparator = "separator";
         public const string AttributeNameConverter = "converter";
         public const string AttributeNameType = "type";
-        public const string AttribudeNameHttpPort = "http.port";
-        public const string AttribudeNameStreamPort = "stream.port";
-        public const string AttribudeNameStreamAdress = "stream.address";
+        public const string AttributeNameHttpPort = "http.port";
+        public const string AttributeNameStreamPort = "stream.port";
+        public const string AttributeNameStreamAddress = "stream.address";
         public const string AttributeNameUpdate = "update";
         public const string AttributeNameVersion = "version";
         public const string AttributeNameNames = "names";
         public const string AttributeNameValues = "values";
         public const string AttributeNameKeys = "keys";
-        public const string AttribudeNameDomain = "domain";
-        /// <summary>
-        /// The Attribude-spelled constants hold the same strings as their Attribute-spelled
-        /// counterparts, so either name produces the same XML.
-        /// </summary>
-        public const string AttribudeNameKeys = "keys";
-        public const string AttribudeNameSeparator = "separator";
-        public const string AttribudeNameName = "name";
-        public const string AttribudeNameValue = "value";
+        public const string AttributeNameDomain = "domain";
         public const string AttributeNameKey = "key";
         public const string AttributeNameTrigger = "trigger";
         public const string AttributeNameAction = "action";
@@ -205,13 +197,13 @@ namespace garrovex.BRABEVO.Consts
         /// </summary>
         public const string AttributeValuePartial = "partial";
         public const string AttributeValueComplete = "complete";
-        public const string AttributeValueIvalidate = "invalidate";
+        public const string AttributeValueInvalidate = "invalidate";
         public const string AttributeValuePersistent = "persistent";
 
         /// <summary>
         /// This attribute value identifies connection-related messages.
         /// </summary>
-        public const string AttribudeValueConnection = "connection";
+        public const string AttributeValueConnection = "connection";
         
    
  
