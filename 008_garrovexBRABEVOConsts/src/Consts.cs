@@ -25,7 +25,7 @@ namespace garrovex.BRABEVO.Consts
         public const int HttpClientBufferSize = 1024 * 1024;
 
         ///<summary>
-        /// Xmp client buffer size.
+        /// Xml client buffer size.
         ///</summary>
         public const int XmlClientBufferSize = 32 * 1024;
 
@@ -70,7 +70,7 @@ namespace garrovex.BRABEVO.Consts
         public const int XmlProtocolMaxAttributes = 5;
 
         ///<summary>
-        /// Maximum counf of internal items.
+        /// Maximum count of internal items.
         ///</summary>
         public const int XmlProtocolMaxItems = 10;
 
@@ -154,7 +154,7 @@ namespace garrovex.BRABEVO.Consts
         public const string ElementNameStyle = "style";
 
         ///<summary>
-        ///Protocol XML attribute definitios.
+        ///Protocol XML attribute definitions.
         ///Important: Must be the same as names in XSD schema.
         ///</summary>
         public const string AttributeValueServerProperties = "server.properties";
@@ -208,7 +208,7 @@ namespace garrovex.BRABEVO.Consts
    
  
         ///<summary>
-        /// Protocol XML property definitios.
+        /// Protocol XML property definitions.
         /// Important: Must be the same as names in XSD schema.
         ///</summary>
         public const string PropertyNameVersion = "protocol.version";
