@@ -17,7 +17,7 @@ namespace garrovex.BRABEVO.Consts
         ///<summary>
         /// iTalkDialog connection balloon tip timeout in [s].
         ///</summary>
-        public const int BaloonTipTimeout = 1;
+        public const int BalloonTipTimeout = 1;
         
         ///<summary>
         /// HTTP client buffer size.
@@ -25,7 +25,7 @@ namespace garrovex.BRABEVO.Consts
         public const int HttpClientBufferSize = 1024 * 1024;
 
         ///<summary>
-        /// Xmp client buffer size.
+        /// Xml client buffer size.
         ///</summary>
         public const int XmlClientBufferSize = 32 * 1024;
 
@@ -70,7 +70,7 @@ namespace garrovex.BRABEVO.Consts
         public const int XmlProtocolMaxAttributes = 5;
 
         ///<summary>
-        /// Maximum counf of internal items.
+        /// Maximum count of internal items.
         ///</summary>
         public const int XmlProtocolMaxItems = 10;
 
@@ -154,7 +154,7 @@ namespace garrovex.BRABEVO.Consts
         public const string ElementNameStyle = "style";
 
         ///<summary>
-        ///Protocol XML attribute definitios.
+        ///Protocol XML attribute definitions.
         ///Important: Must be the same as names in XSD schema.
         ///</summary>
         public const string AttributeValueServerProperties = "server.properties";
@@ -170,23 +170,15 @@ namespace garrovex.BRABEVO.Consts
         public const string AttributeNameSeparator = "separator";
         public const string AttributeNameConverter = "converter";
         public const string AttributeNameType = "type";
-        public const string AttribudeNameHttpPort = "http.port";
-        public const string AttribudeNameStreamPort = "stream.port";
-        public const string AttribudeNameStreamAdress = "stream.address";
+        public const string AttributeNameHttpPort = "http.port";
+        public const string AttributeNameStreamPort = "stream.port";
+        public const string AttributeNameStreamAddress = "stream.address";
         public const string AttributeNameUpdate = "update";
         public const string AttributeNameVersion = "version";
         public const string AttributeNameNames = "names";
         public const string AttributeNameValues = "values";
         public const string AttributeNameKeys = "keys";
-        public const string AttribudeNameDomain = "domain";
-        /// <summary>
-        /// The Attribude-spelled constants hold the same strings as their Attribute-spelled
-        /// counterparts, so either name produces the same XML.
-        /// </summary>
-        public const string AttribudeNameKeys = "keys";
-        public const string AttribudeNameSeparator = "separator";
-        public const string AttribudeNameName = "name";
-        public const string AttribudeNameValue = "value";
+        public const string AttributeNameDomain = "domain";
         public const string AttributeNameKey = "key";
         public const string AttributeNameTrigger = "trigger";
         public const string AttributeNameAction = "action";
@@ -205,18 +197,18 @@ namespace garrovex.BRABEVO.Consts
         /// </summary>
         public const string AttributeValuePartial = "partial";
         public const string AttributeValueComplete = "complete";
-        public const string AttributeValueIvalidate = "invalidate";
+        public const string AttributeValueInvalidate = "invalidate";
         public const string AttributeValuePersistent = "persistent";
 
         /// <summary>
         /// This attribute value identifies connection-related messages.
         /// </summary>
-        public const string AttribudeValueConnection = "connection";
+        public const string AttributeValueConnection = "connection";
         
    
  
         ///<summary>
-        /// Protocol XML property definitios.
+        /// Protocol XML property definitions.
         /// Important: Must be the same as names in XSD schema.
         ///</summary>
         public const string PropertyNameVersion = "protocol.version";
