@@ -29,7 +29,7 @@ namespace UIProtocolServer.UIProtocolServer
         private Hashtable translationTable;
         private readonly UIProtocol.UIProtocolServer uipm;
         private readonly UIEventManager uIEventManager;
-        private readonly InteraceManager ifManager;
+        private readonly InterfaceManager ifManager;
         private readonly ModelManager modelManager;
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace UIProtocolServer.UIProtocolServer
         /// <summary>
         /// Gets the interface manager
         /// </summary>
-        public InteraceManager InterfaceManager
+        public InterfaceManager InterfaceManager
         {
             get { return ifManager; }
         }
@@ -122,7 +122,7 @@ namespace UIProtocolServer.UIProtocolServer
                 this.uipm = uipm;
                 this.uIEventManager = new UIEventManager(this);
                 this.modelManager = new ModelManager(this);
-                this.ifManager = new InteraceManager(this);
+                this.ifManager = new InterfaceManager(this);
 
                 Log.Write(SeverityEnum.Info, "Gal", "Gal(const)", string.Format(CultureInfo.CurrentCulture, "Gal successfully intialized{0}", string.Empty));
             }

@@ -17,12 +17,12 @@ using garrovex.UCH.UIProtocolUIPM.ModelHandling;
 
 namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
 {
-    public class InteraceManager
+    public class InterfaceManager
     {
         private readonly Hashtable interfaces;
         private readonly Gal galReference;
 
-        public InteraceManager(Gal galReference)
+        public InterfaceManager(Gal galReference)
         {
             this.galReference = galReference;
             this.interfaces = new Hashtable();
