@@ -94,7 +94,7 @@ namespace UIProtocolServer.UIPApplication
         /// <summary>
         /// Get/set all concreate interface descriptors found in this application package
         /// </summary>
-        public FileInfo[] ConcreateInterfaces
+        public FileInfo[] ConcreteInterfaces
         {
             get { return _concreteInterfaces; }
             set { _concreteInterfaces = value; }

@@ -22,6 +22,6 @@ namespace UIProtocolServer.Core.Common
 
         public string Content { get { return _content; } }
 
-        public Uri SoruceFileUri { get { return _sourceFileUri; } }
+        public Uri SourceFileUri { get { return _sourceFileUri; } }
     }
 }

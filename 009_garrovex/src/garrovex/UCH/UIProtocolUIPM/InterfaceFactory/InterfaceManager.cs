@@ -36,13 +36,13 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
 
             foreach (UIPApplication application in galReference.UIPApplications)
             {
-                fileInfoAll.AddRange(application.ConcreateInterfaces);
+                fileInfoAll.AddRange(application.ConcreteInterfaces);
 
                 List<DirectoryInfo> directories = application.GetConcreteInterfaceDirectories();
-                foreach (DirectoryInfo uipInterfaceDIrectory in directories)
+                foreach (DirectoryInfo uipInterfaceDirectory in directories)
                 {
                     FileSystemWatcher watcher = new FileSystemWatcher();
-                    watcher.Path = uipInterfaceDIrectory.FullName;
+                    watcher.Path = uipInterfaceDirectory.FullName;
                     watcher.NotifyFilter = NotifyFilters.LastWrite;
                     watcher.Filter = "*uip.xml*";
                     watcher.InternalBufferSize = 65536;
@@ -157,7 +157,7 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
 
             if (interfaceClass != null)
             {
-                Interface uipInterface = new Interface(interfaceClass, content, interfaces.ContainsKey(interfaceClass) ? ((Interface)interfaces[interfaceClass]).SoruceFileUri : null);
+                Interface uipInterface = new Interface(interfaceClass, content, interfaces.ContainsKey(interfaceClass) ? ((Interface)interfaces[interfaceClass]).SourceFileUri : null);
                 if (interfaces.ContainsKey(interfaceClass))
                 {
                     interfaces[interfaceClass] = uipInterface;
@@ -209,11 +209,11 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
 
         #endregion
 
-        #region UpdareInterfaceFromSourceFile
-        public void UpdareInterfaceFromSourceFile(string @class)
+        #region UpdateInterfaceFromSourceFile
+        public void UpdateInterfaceFromSourceFile(string @class)
         {
             Interface @interface = GetInterface(@class, null);
-            Uri x = @interface.SoruceFileUri;
+            Uri x = @interface.SourceFileUri;
 
             string content;
             using (StreamReader sr = new StreamReader(x.LocalPath, System.Text.Encoding.UTF8))

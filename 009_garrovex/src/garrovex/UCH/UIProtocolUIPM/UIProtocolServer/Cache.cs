@@ -21,9 +21,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// </summary>
         static Dictionary<string, string> dictionary;
         /// <summary>
-        /// chacheDirectories
+        /// cacheDirectories
         /// </summary>
-        static List<string> chacheDirectories;
+        static List<string> cacheDirectories;
         /// <summary>
         /// Open
         /// </summary>
@@ -33,12 +33,12 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             // Open replaces all state, so calling it again discards earlier entries.
             cache = new List<string>();
             dictionary = new Dictionary<string, string>();
-            chacheDirectories = new List<string>();
+            cacheDirectories = new List<string>();
             foreach (global::UIProtocolServer.UIPApplication.UIPApplication uipApplication in galReference.UIPApplications)
             {
                 if (Directory.Exists(uipApplication.MediaPath))
                 {
-                    chacheDirectories.Add(uipApplication.MediaPath);
+                    cacheDirectories.Add(uipApplication.MediaPath);
                 }
                 else
                 {
@@ -47,10 +47,10 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                     Log.Write(SeverityEnum.DEBUG, "Cache", "Open", "Cache root directory not found, default current directory loaded");
                 }
             }
-            foreach (string chacheDirectory in chacheDirectories)
+            foreach (string cacheDirectory in cacheDirectories)
             {
                 // Only the top level is scanned, not subdirectories.
-                string[] files = Directory.GetFiles(chacheDirectory);
+                string[] files = Directory.GetFiles(cacheDirectory);
                 foreach (string file in files)
                 {
                     string filename = Path.GetFileName(file);

@@ -88,9 +88,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// </summary>
         private int _screenDpi;
         /// <summary>
-        /// _modelManagerReferece
+        /// _modelManagerReference
         /// </summary>
-        private ModelManager _modelManagerReferece;
+        private ModelManager _modelManagerReference;
         #endregion
 
         #region properties
@@ -264,12 +264,12 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// Initializes a new instance of the <see cref="ClientInfo"/> class.
         /// </summary>
         /// <param name="clientClass">The client class.</param>
-        /// <param name="modelManagerReferece">The model manager referece.</param>
-        public ClientInfo(string clientClass, ModelManager modelManagerReferece)
+        /// <param name="modelManagerReference">The model manager reference.</param>
+        public ClientInfo(string clientClass, ModelManager modelManagerReference)
         {
             _clientClass = clientClass;
             _properties = new Dictionary<string, string>();
-            _modelManagerReferece = modelManagerReferece;
+            _modelManagerReference = modelManagerReference;
             // Needs the model manager, so this must run after the reference field is assigned.
             LoadStaticClientInformation();
             
@@ -282,7 +282,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         private void LoadStaticClientInformation()
         { 
             //load rootinterface
-            _rootInterfaceClass = _modelManagerReferece.GetResolvedModelValue("igs.client." + _clientClass,
+            _rootInterfaceClass = _modelManagerReference.GetResolvedModelValue("igs.client." + _clientClass,
                                                                               "root_interface");        
             _settingsUserName = global::UIProtocolServer.UIProtocolServer.Settings.UserName;
             _settingsUserPassword = global::UIProtocolServer.UIProtocolServer.Settings.UserPassword;
