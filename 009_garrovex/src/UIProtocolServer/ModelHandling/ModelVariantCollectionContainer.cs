@@ -44,19 +44,19 @@ namespace UIProtocolServer.ModelHandling
             }
 
 
-            Model mode2 = _modelManagerReference.GetModel("public.model.variant.default");
+            Model defaultVariantModel = _modelManagerReference.GetModel("public.model.variant.default");
             // Compares with == against a newly built object, so it matches only if ModelVariant
             // overloads equality. The null check that follows can never be false.
-            ModelVariant modelVariant2 = new ModelVariant(mode2);
+            ModelVariant defaultVariant = new ModelVariant(defaultVariantModel);
             //---------------================----[Variant Dictionary]----================---------------//
-            if (modelVariant2 != null)
+            if (defaultVariant != null)
             {
                 
                 foreach (Model model in _models)
                 {
                     if (model.Variant != null)
                     {
-                        if (model.Variant == modelVariant2)
+                        if (model.Variant == defaultVariant)
                             return model;
                     }
                 }

@@ -218,22 +218,22 @@ namespace UIProtocolServer.UIEventHandling
             layoutElement.SetAttribute("class", "public.flow");
             if (!string.IsNullOrEmpty(axis))
             {
-                XmlElement child = _document.CreateElement("property");
-                child.SetAttribute("name", "axis");
-                child.SetAttribute("value", axis);
-                layoutElement.AppendChild(child);
+                XmlElement axisProperty = _document.CreateElement("property");
+                axisProperty.SetAttribute("name", "axis");
+                axisProperty.SetAttribute("value", axis);
+                layoutElement.AppendChild(axisProperty);
             }
             if (!string.IsNullOrEmpty(direction))
             {
-                XmlElement child1 = _document.CreateElement("property");
-                child1.SetAttribute("name", "direction");
-                child1.SetAttribute("value", direction);
-                layoutElement.AppendChild(child1);
+                XmlElement directionProperty = _document.CreateElement("property");
+                directionProperty.SetAttribute("name", "direction");
+                directionProperty.SetAttribute("value", direction);
+                layoutElement.AppendChild(directionProperty);
             }
-            XmlElement child2 = _document.CreateElement("property");
-            child2.SetAttribute("name", "wrap");
-            child2.SetAttribute("value", wrap.ToString());
-            layoutElement.AppendChild(child2);
+            XmlElement wrapProperty = _document.CreateElement("property");
+            wrapProperty.SetAttribute("name", "wrap");
+            wrapProperty.SetAttribute("value", wrap.ToString());
+            layoutElement.AppendChild(wrapProperty);
             _currentElement.AppendChild(layoutElement);
         }
 

@@ -143,7 +143,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// </summary>
         /// <param name="id"></param>
         /// <returns></returns>
-        public static FileStream LoadFile2(string id)
+        public static FileStream LoadFile(string id)
         {
             var name = string.Empty;
             if (dictionary.TryGetValue(id, out name))

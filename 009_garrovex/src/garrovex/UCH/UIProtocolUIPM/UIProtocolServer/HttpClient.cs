@@ -120,7 +120,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
                 string extension = dotIndex > endOfStr ? "" : Encoding.UTF8.GetString(buffer, dotIndex, endOfStr - dotIndex);
 
-                SendResponse2(id, extension, requestType);
+                SendResponse(id, extension, requestType);
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// Only GET with a path that passes IsRelativeRequestPath reaches the file cache; every
         /// other request is sent with a null stream.
         /// </summary>
-        private void SendResponse2(string id, string extension, string method)
+        private void SendResponse(string id, string extension, string method)
         {
             int readBytesCount = 0;
             StringBuilder responseHeader = new StringBuilder(500);
@@ -141,21 +141,21 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             if (method == "GET")
             {
                 //load file
-                FileStream fs = IsRelativeRequestPath(id) ? Cache.LoadFile2(id) : null;
+                FileStream fs = IsRelativeRequestPath(id) ? Cache.LoadFile(id) : null;
 
                 if (fs != null)  // File has sucesfully loaded
                 {
-                    SendResponseBytes2(true, extension, fs, responseHeader);
+                    SendResponseBytes(true, extension, fs, responseHeader);
                 }
                 else
                 {
-                    SendResponseBytes2(false, extension, fs, responseHeader);
+                    SendResponseBytes(false, extension, fs, responseHeader);
                 }
 
             }
             else
             {
-                SendResponseBytes2(false, extension, null, responseHeader);
+                SendResponseBytes(false, extension, null, responseHeader);
             }
 
         }
@@ -207,7 +207,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         /// Writes the header right-aligned to end at offset 500 and reads the first file chunk from
         /// offset 500, so header and first chunk go out in one Send.
         /// </summary>
-        private void SendResponseBytes2(bool noError, string extension, FileStream fs, StringBuilder responseHeader)
+        private void SendResponseBytes(bool noError, string extension, FileStream fs, StringBuilder responseHeader)
         {
 
             byte[] buffer = new byte[1048576];

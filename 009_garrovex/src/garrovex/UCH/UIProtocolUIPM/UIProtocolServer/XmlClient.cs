@@ -196,9 +196,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public int Send(byte[] buffer2, int offset, int size)
+        public int Send(byte[] buffer, int offset, int size)
         {
-            int sentBytes = socket.Send(buffer2, offset, size, SocketFlags.None);
+            int sentBytes = socket.Send(buffer, offset, size, SocketFlags.None);
             Log.Write(SeverityEnum.Debug, "XmlClient", "Send", string.Format("Xml Server sent {0} bytes to {1}", size, remoteAddress));
             return sentBytes;
         }
