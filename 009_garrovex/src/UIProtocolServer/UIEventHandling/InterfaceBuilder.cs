@@ -126,17 +126,17 @@ namespace UIProtocolServer.UIEventHandling
 
         public void introducePosition(string model, string layout)
         {
-            XmlElement behaviorElement = _document.CreateElement("position");
+            XmlElement positionElement = _document.CreateElement("position");
             if (!string.IsNullOrEmpty(model))
             {
-                behaviorElement.SetAttribute("model", model);
+                positionElement.SetAttribute("model", model);
             }
             if (!string.IsNullOrEmpty(layout))
             {
-                behaviorElement.SetAttribute("layout", layout);
+                positionElement.SetAttribute("layout", layout);
             }
-            _currentElement.AppendChild(behaviorElement);
-            _currentElement = behaviorElement;
+            _currentElement.AppendChild(positionElement);
+            _currentElement = positionElement;
         }
 
         public void finalizePosition()
@@ -149,9 +149,9 @@ namespace UIProtocolServer.UIEventHandling
         /// </summary>
         public void introduceStyle(string model, string layout)
         {
-            XmlElement behaviorElement = _document.CreateElement("style");
-            _currentElement.AppendChild(behaviorElement);
-            _currentElement = behaviorElement;
+            XmlElement styleElement = _document.CreateElement("style");
+            _currentElement.AppendChild(styleElement);
+            _currentElement = styleElement;
         }
 
         public void finalizeStyle()
@@ -166,46 +166,46 @@ namespace UIProtocolServer.UIEventHandling
         /// </summary>
         public void createProperties(string values, string names, string domain, string keys, string separator)
         {
-            XmlElement behaviorElement = _document.CreateElement("properties");
+            XmlElement propertiesElement = _document.CreateElement("properties");
             if (!string.IsNullOrEmpty(names))
             {
-                behaviorElement.SetAttribute("names", names);
+                propertiesElement.SetAttribute("names", names);
             }
             if (!string.IsNullOrEmpty(keys))
             {
-                behaviorElement.SetAttribute("keys", keys);
+                propertiesElement.SetAttribute("keys", keys);
             }
             if (!string.IsNullOrEmpty(values))
             {
-                behaviorElement.SetAttribute("values", values);
+                propertiesElement.SetAttribute("values", values);
             }
             if (!string.IsNullOrEmpty(separator))
             {
-                behaviorElement.SetAttribute("separator", separator);
+                propertiesElement.SetAttribute("separator", separator);
             }
-            _currentElement.AppendChild(behaviorElement);
+            _currentElement.AppendChild(propertiesElement);
         }
 
         public void createProperty(string value, string name, string key, string converter)
         {
-            XmlElement behaviorElement = _document.CreateElement("property");
+            XmlElement propertyElement = _document.CreateElement("property");
             if (!string.IsNullOrEmpty(name))
             {
-                behaviorElement.SetAttribute("name", name);
+                propertyElement.SetAttribute("name", name);
             }
             if (!string.IsNullOrEmpty(key))
             {
-                behaviorElement.SetAttribute("key", key);
+                propertyElement.SetAttribute("key", key);
             }
             if (!string.IsNullOrEmpty(value))
             {
-                behaviorElement.SetAttribute("value", value);
+                propertyElement.SetAttribute("value", value);
             }
             if (!string.IsNullOrEmpty(converter))
             {
-                behaviorElement.SetAttribute("converter", converter);
+                propertyElement.SetAttribute("converter", converter);
             }
-            _currentElement.AppendChild(behaviorElement);
+            _currentElement.AppendChild(propertyElement);
         }
 
         /// <summary>

@@ -47,20 +47,20 @@ namespace UIProtocolServer.UIEventHandling
         public void StartInitHandlers()
         {
             // start all event handlers whose class starts with "init"
-            foreach (IUIProtocolEventHandler h in _uipEventHandlers.Values)
+            foreach (IUIProtocolEventHandler handler in _uipEventHandlers.Values)
             {
                 // A null Class here throws out of the loop and stops the rest of the init
                 // handlers.
-                if (h.Class.StartsWith("init"))
+                if (handler.Class.StartsWith("init"))
                 {
-                    if (h is CSharpEventHandler)
+                    if (handler is CSharpEventHandler)
                     {
-                        ((CSharpEventHandler)h).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
+                        ((CSharpEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
                     }
                     
-                    if (h is JavaScriptEventHandler)
+                    if (handler is JavaScriptEventHandler)
                     {
-                        ((JavaScriptEventHandler)h).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
+                        ((JavaScriptEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
                     }
                 }
             }
@@ -84,12 +84,12 @@ namespace UIProtocolServer.UIEventHandling
                             // Each type is constructed with its parameterless constructor just to
                             // test the interface; types without one throw MissingMethodException
                             // and are skipped without logging.
-                            object tmp = Activator.CreateInstance(type);
+                            object instance = Activator.CreateInstance(type);
 
-                            if (tmp is ICSharpEventHandler.ICSharpEventHandler)
+                            if (instance is ICSharpEventHandler.ICSharpEventHandler)
                             {
 
-                                CSharpEventHandler eventHandler = new CSharpEventHandler((ICSharpEventHandler.ICSharpEventHandler)tmp, _galReference);
+                                CSharpEventHandler eventHandler = new CSharpEventHandler((ICSharpEventHandler.ICSharpEventHandler)instance, _galReference);
 
                                 // A duplicate Class throws ArgumentException, which is logged as a
                                 // warning while the first handler stays registered.

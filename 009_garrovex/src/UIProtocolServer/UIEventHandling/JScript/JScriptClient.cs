@@ -140,11 +140,11 @@ namespace UIProtocolServer.UIEventHandling.JScript
         {
             try
             {
-                Model tmpModel = _galReference.ModelManager.GetModel(modelId);
+                Model model = _galReference.ModelManager.GetModel(modelId);
 
-                if (tmpModel != null)
+                if (model != null)
                 {
-                    ModelItem modelItem = tmpModel.GetModelItem(name);
+                    ModelItem modelItem = model.GetModelItem(name);
 
                     if (modelItem != null)
                     {
@@ -184,11 +184,11 @@ namespace UIProtocolServer.UIEventHandling.JScript
         {
             try
             {
-                Model tmpModel = _galReference.ModelManager.GetModel(modelId);
+                Model model = _galReference.ModelManager.GetModel(modelId);
 
-                if (tmpModel != null)
+                if (model != null)
                 {
-                    ModelItem modelItem = tmpModel.GetModelItem(name);
+                    ModelItem modelItem = model.GetModelItem(name);
 
                     if (modelItem != null)
                     {
@@ -215,10 +215,10 @@ namespace UIProtocolServer.UIEventHandling.JScript
 
             try
             {
-                Model tmpModel = _galReference.ModelManager.GetModel(modelId);
-                if (tmpModel != null)
+                Model model = _galReference.ModelManager.GetModel(modelId);
+                if (model != null)
                 {
-                    foreach (ModelItem item in tmpModel.Values)
+                    foreach (ModelItem item in model.Values)
                     {
                         // A null prefix makes StartsWith throw; that is logged, and whatever was
                         // gathered so far is returned. An empty prefix matches every item.
@@ -294,7 +294,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
 
         public void sendCreatedObjects(ICSharpEventHandler.Interfaces.IBuilder builder)
         {
-            string abcd = builder.GetStringConent();
+            string content = builder.GetStringConent();
 
             // An abstract builder is regenerated for this client and user before it is stored and
             // sent; any other builder's text is stored and sent as it is.
@@ -327,9 +327,9 @@ namespace UIProtocolServer.UIEventHandling.JScript
             }
             else
             {
-                _galReference.InterfaceManager.UpdateInterfaceFromContent(abcd);
+                _galReference.InterfaceManager.UpdateInterfaceFromContent(content);
 
-                _clientReference.SendTextResponse(abcd);
+                _clientReference.SendTextResponse(content);
             }
 
         }
@@ -340,7 +340,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
         /// </summary>
         public void prepareCreatedObjects(ICSharpEventHandler.Interfaces.IBuilder builder)
         {
-            string abcd = builder.GetStringConent();
+            string content = builder.GetStringConent();
 
             if (builder is AbstractInterfaceBuilder)
             {
@@ -363,7 +363,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
             }
             else
             {
-                _galReference.InterfaceManager.UpdateInterfaceFromContent(abcd);
+                _galReference.InterfaceManager.UpdateInterfaceFromContent(content);
             }
 
         }

@@ -94,8 +94,8 @@ namespace UIProtocolServer.UIEventHandling.JScript {
                 {
                     // A single item with a null key. The model manager decides which items come
                     // back as updated.
-                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> ml = new List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem>() { new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem(name, null, value) };
-                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> updatedModel = _galReference.ModelManager.UpdateModel(modelId, garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelUpdateOrigin.EventHandler, ml, garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType.partial);
+                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> valuesToUpdate = new List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem>() { new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem(name, null, value) };
+                    List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> updatedModel = _galReference.ModelManager.UpdateModel(modelId, garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelUpdateOrigin.EventHandler, valuesToUpdate, garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType.partial);
                     Dictionary<string, object> result = new Dictionary<string, object>();
                     foreach (garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem mItem in updatedModel)
                     {

@@ -213,10 +213,10 @@ namespace garrovex.UCH.UIProtocolUIPM.InterfaceFactory
         public void UpdateInterfaceFromSourceFile(string @class)
         {
             Interface @interface = GetInterface(@class, null);
-            Uri x = @interface.SourceFileUri;
+            Uri sourceFileUri = @interface.SourceFileUri;
 
             string content;
-            using (StreamReader sr = new StreamReader(x.LocalPath, System.Text.Encoding.UTF8))
+            using (StreamReader sr = new StreamReader(sourceFileUri.LocalPath, System.Text.Encoding.UTF8))
             {
                 content = sr.ReadToEnd();
             }

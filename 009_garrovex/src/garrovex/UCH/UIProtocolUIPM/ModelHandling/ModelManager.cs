@@ -132,13 +132,13 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
             if (programLanguage.Count > 0)
             {
                 Property userLocale = programLanguage[0];
-                foreach (Property t in programLanguage)
+                foreach (Property language in programLanguage)
                 {
                     // Values are parsed with the invariant culture so "0.5" reads the same on
                     // every server locale; a non-numeric value throws FormatException.
-                    if (double.Parse(t.Value, NumberStyles.Any, NumberFormatInfo.InvariantInfo) > double.Parse(userLocale.Value, NumberStyles.Any, NumberFormatInfo.InvariantInfo))
+                    if (double.Parse(language.Value, NumberStyles.Any, NumberFormatInfo.InvariantInfo) > double.Parse(userLocale.Value, NumberStyles.Any, NumberFormatInfo.InvariantInfo))
                     {
-                        userLocale = t;//choose higher priority
+                        userLocale = language;//choose higher priority
                     }
                 }
 
@@ -309,11 +309,11 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
         private void UpdateDefaultModelVariant(string id, List<ModelItem> valuesToUpdate, XmlClient xmlClient)
         {
 
-            foreach (object obj in this._models.Values)
+            foreach (object entry in this._models.Values)
             {
-                if (obj is ModelVariantCollectionContainer)
+                if (entry is ModelVariantCollectionContainer)
                 {
-                    var container = (ModelVariantCollectionContainer)obj;
+                    var container = (ModelVariantCollectionContainer)entry;
                     // Only containers holding more than one variant are resent, since
                     // single-variant models do not change with the variant.
                     if (container.Models.Count > 1)
@@ -531,17 +531,17 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
             XmlDocument doc = new XmlDocument();
             doc.Load(reader);
 
-            foreach (XmlNode n in doc.GetElementsByTagName("models"))
+            foreach (XmlNode modelsNode in doc.GetElementsByTagName("models"))
             {
                 //Iterate through all interfaces nodes.
-                foreach (XmlNode x in n.SelectNodes("model"))
+                foreach (XmlNode modelNode in modelsNode.SelectNodes("model"))
                 {
                     // A model element without an id attribute throws NullReferenceException and
                     // stops parsing of this file.
-                    string modelId = x.Attributes["id"].Value;
+                    string modelId = modelNode.Attributes["id"].Value;
                     List<ModelItem> modelItems = new List<ModelItem>();
 
-                    foreach (XmlNode xProperty in x.SelectNodes("./property"))
+                    foreach (XmlNode xProperty in modelNode.SelectNodes("./property"))
                     {
                         XmlAttribute propertyName = xProperty.Attributes["name"];
                         XmlAttribute propertyValue = xProperty.Attributes["value"];
@@ -572,7 +572,7 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                     var model = new Model(this, modelId, modelItems, ModelType.Server);
 
                     // variant information
-                    XmlNode variantNode = x.SelectSingleNode("variant");
+                    XmlNode variantNode = modelNode.SelectSingleNode("variant");
                     {
                         if (variantNode != null)
                         {

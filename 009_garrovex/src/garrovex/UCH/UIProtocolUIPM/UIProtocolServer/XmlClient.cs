@@ -207,8 +207,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
         private void ParseXmlRequest(XmlDocument document)
         {
-            Command item = new Command(document.DocumentElement);
-            CommandType commandType = item.Type;
+            Command command = new Command(document.DocumentElement);
+            CommandType commandType = command.Type;
             switch (commandType)
             {
                 case CommandType.Event:
@@ -218,13 +218,13 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                         Thread.Sleep(100);
                     }
 
-                    server.Gal_reference.HandleEvent(item, this);
+                    server.Gal_reference.HandleEvent(command, this);
                     break;
                 default:
                     break;
             }
 
-            item.Dispose();
+            command.Dispose();
         }
         #endregion
 
@@ -252,7 +252,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public void SendErrorResponse(string eventx, string severity, string description)
+        public void SendErrorResponse(string eventValue, string severity, string description)
         {
             try
             {
@@ -260,7 +260,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 XmlTextWriter xtw = new XmlTextWriter(new StringWriter(buffer));
                 xtw.Formatting = Formatting.Indented;
 
-                Command command = new Command(eventx, severity, description);
+                Command command = new Command(eventValue, severity, description);
                 command.WriteXmlTo(xtw);
 
 
@@ -278,7 +278,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public void SendSimpleResponse(string eventx)
+        public void SendSimpleResponse(string eventValue)
         {
             try
             {
@@ -286,7 +286,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 XmlTextWriter xtw = new XmlTextWriter(new StringWriter(buffer));
                 xtw.Formatting = Formatting.Indented;
 
-                Command command = new Command(eventx);
+                Command command = new Command(eventValue);
                 command.WriteXmlTo(xtw);
 
                 string data = buffer.ToString();
