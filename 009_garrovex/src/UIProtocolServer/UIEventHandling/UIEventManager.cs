@@ -55,12 +55,12 @@ namespace UIProtocolServer.UIEventHandling
                 {
                     if (handler is CSharpEventHandler)
                     {
-                        ((CSharpEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
+                        ((CSharpEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", ""));
                     }
                     
                     if (handler is JavaScriptEventHandler)
                     {
-                        ((JavaScriptEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", (object) ""));
+                        ((JavaScriptEventHandler)handler).HandleModelUpdateEvent("init", null, new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem("", "", ""));
                     }
                 }
             }

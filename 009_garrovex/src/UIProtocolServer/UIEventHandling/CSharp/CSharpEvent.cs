@@ -16,7 +16,7 @@ namespace UIProtocolServer.UIEventHandling.CSharp {
         /// <param name="ci" type="garrovex.UCH.UIProtocolUIPM.UIProtocolServer.CommandItem"></param>
         public CSharpEvent(garrovex.UCH.UIProtocolUIPM.UIProtocolServer.CommandItem ci) {
             // Missing keys give the default of null instead of throwing.
-            this._properties=new ICSharpEventHandler.Interfaces.custom.DefaultableDictionary<string, string>(new System.Collections.Generic.Dictionary<string, string>(), ((string)(null)));
+            this._properties=new ICSharpEventHandler.Interfaces.custom.DefaultableDictionary<string, string>(new System.Collections.Generic.Dictionary<string, string>(), null);
             
                 System.Collections.Generic.Dictionary<string, garrovex.UCH.UIProtocolUIPM.UIProtocolServer.PropertyEntry>.Enumerator enumerator = ci.Properties.GetEnumerator();
                 System.Collections.Generic.KeyValuePair<string, garrovex.UCH.UIProtocolUIPM.UIProtocolServer.PropertyEntry> pair;
@@ -33,7 +33,7 @@ namespace UIProtocolServer.UIEventHandling.CSharp {
         /// Constructor
         /// </summary>
         public CSharpEvent() {
-            this._properties=new ICSharpEventHandler.Interfaces.custom.DefaultableDictionary<string, string>(new System.Collections.Generic.Dictionary<string, string>(), ((string)(null)));
+            this._properties=new ICSharpEventHandler.Interfaces.custom.DefaultableDictionary<string, string>(new System.Collections.Generic.Dictionary<string, string>(), null);
         }
         
         /// <summary>
