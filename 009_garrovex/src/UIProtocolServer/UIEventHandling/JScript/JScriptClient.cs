@@ -192,8 +192,7 @@ namespace UIProtocolServer.UIEventHandling.JScript
 
                     if (modelItem != null)
                     {
-                        object retKey = modelItem.Key;
-                        return retKey;
+                        return modelItem.Key;
                     }
                 }
                 else

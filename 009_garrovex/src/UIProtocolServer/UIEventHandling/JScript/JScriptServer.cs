@@ -210,8 +210,7 @@ namespace UIProtocolServer.UIEventHandling.JScript {
                         if (modelItem != null)
                         {
                             // The key is returned as is, without conversion to a string.
-                            object value = modelItem.Key;
-                            return value;
+                            return modelItem.Key;
                         }
                     }
                     else

@@ -640,10 +640,8 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
 
             // An unknown model id here throws NullReferenceException; the resolved model may
             // recurse through further keyed values.
-            string resolvedValue = ((ModelVariantCollectionContainer)this._models[modelKeyId])
+            return ((ModelVariantCollectionContainer)this._models[modelKeyId])
                 .GetModelForDefaultVariant().GetModelValue(modelKeyProperty);
-            
-            return resolvedValue;
         }
 
         public string GetResolvedModelValue(string modelId, string propertyName)
