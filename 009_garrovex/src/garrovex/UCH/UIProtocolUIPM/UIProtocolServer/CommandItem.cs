@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UIProtocolServer.UIProtocolServer;
+using garrovex.BRABEVO.Consts;
 
 namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 {
@@ -25,8 +26,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         public CommandItem()
         {
             // The capacities are only initial sizes; the dictionaries grow as needed.
-            properties = new Dictionary<string, PropertyEntry>(30);
-            attributes = new Dictionary<string, string>(5);
+            properties = new Dictionary<string, PropertyEntry>(Consts.XmlProtocolMaxProperties);
+            attributes = new Dictionary<string, string>(Consts.XmlProtocolMaxAttributes);
         }
 
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using System.Web;
 using UIProtocolServer.Utils;
+using garrovex.BRABEVO.Consts;
 
 namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 {
@@ -34,10 +35,10 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             {
                 // One megabyte per read; a request split across two reads is parsed as two
                 // separate requests.
-                byte[] buffer = new byte[1048576];
+                byte[] buffer = new byte[Consts.HttpClientBufferSize];
                 while (true)
                 {
-                    int readBytesCount = socket.Receive(buffer, 0, 1048576, SocketFlags.None);
+                    int readBytesCount = socket.Receive(buffer, 0, Consts.HttpClientBufferSize, SocketFlags.None);
                     if (readBytesCount == 0) { break; }
 
                     Log.Write(SeverityEnum.Debug, "HttpClient", "Receive", string.Format("Http Server received {0} bytes from {1}", readBytesCount, remoteAddress));
@@ -136,7 +137,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         private void SendResponse(string id, string extension, string method)
         {
             int readBytesCount = 0;
-            StringBuilder responseHeader = new StringBuilder(500);
+            StringBuilder responseHeader = new StringBuilder(Consts.HeaderMaxLength);
 
             if (method == "GET")
             {
@@ -200,7 +201,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             message +
             "\r\n</body>\r\n</html>";
 
-            readBytesCount = Encoding.UTF8.GetBytes(pageBody, 0, pageBody.Length, buffer, 500);
+            readBytesCount = Encoding.UTF8.GetBytes(pageBody, 0, pageBody.Length, buffer, Consts.HeaderMaxLength);
         }
 
         /// <summary>
@@ -210,7 +211,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         private void SendResponseBytes(bool noError, string extension, FileStream fs, StringBuilder responseHeader)
         {
 
-            byte[] buffer = new byte[1048576];
+            byte[] buffer = new byte[Consts.HttpClientBufferSize];
             long length = 0;
             int errorPageLength = 0;
 
@@ -258,10 +259,10 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
             using (fs)
             {
-                int read = fs != null ? fs.Read(buffer, 500, 1048076) : errorPageLength;
+                int read = fs != null ? fs.Read(buffer, Consts.HeaderMaxLength, Consts.HttpClientBufferSize - Consts.HeaderMaxLength) : errorPageLength;
                 // Requires the header to fit in 500 bytes; a longer header gives a negative start
                 // index.
-                int startIndex = 500 - responseHeader.Length;
+                int startIndex = Consts.HeaderMaxLength - responseHeader.Length;
                 int headerPlusFileLength = responseHeader.Length + read;
                 Encoding.UTF8.GetBytes(responseHeader.ToString(), 0, responseHeader.Length, buffer, startIndex);
 
@@ -277,10 +278,10 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 Log.Write(SeverityEnum.Debug, "HttpClient", "SendResponseBytes", string.Format("Http Server sent {0} bytes to {1}", headerPlusFileLength, remoteAddress));
                 // A full first chunk of 1048076 bytes means the file may continue; the rest goes
                 // in full-buffer sends and ends with the last partial read.
-                if (read == 1048076)
+                if (read == Consts.HttpClientBufferSize - Consts.HeaderMaxLength)
                 {
 
-                    while ((read = fs.Read(buffer, 0, 1048576)) == 1048576)
+                    while ((read = fs.Read(buffer, 0, Consts.HttpClientBufferSize)) == Consts.HttpClientBufferSize)
                     {
 
                         try

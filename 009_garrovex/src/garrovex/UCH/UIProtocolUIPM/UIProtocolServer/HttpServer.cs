@@ -6,6 +6,7 @@ using garrovex.UCH.UIProtocolUIPM.UIProtocolServer;
 using UIProtocolServer.Utils;
 using UIProtocolServer.UIProtocolServer;
 using System.Collections.Generic;
+using garrovex.BRABEVO.Consts;
 
 
 namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
@@ -42,8 +43,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 string informace = "Is listening for connections on " + IPAddress.Parse(((IPEndPoint)listener.LocalEndpoint).Address.ToString()) + "on port number " + ((IPEndPoint)listener.LocalEndpoint).Port;
                 Log.Write(SeverityEnum.Debug, "HttpServer", "HttpServer", informace);
 
-                clients = new List<HttpClient>(10);
-                threads = new List<Thread>(10);
+                clients = new List<HttpClient>(Consts.HttpServerMaxClients);
+                threads = new List<Thread>(Consts.HttpServerMaxClients);
 
                 listener.Start();
 

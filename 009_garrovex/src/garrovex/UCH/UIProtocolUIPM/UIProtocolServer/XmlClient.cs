@@ -10,6 +10,7 @@ using UIProtocolServer.Core.Interfaces;
 using UIProtocolServer.Core;
 using UIProtocolServer.Utils;
 using UIProtocolServer.UIProtocolServer;
+using garrovex.BRABEVO.Consts;
 
 namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 {
@@ -37,7 +38,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         {
             this.server = server;
             this.socket = socket;
-            sendBuffer = new byte[32768];
+            sendBuffer = new byte[Consts.XmlClientBufferSize];
 
             remoteAddress = socket.RemoteEndPoint.ToString();
 
@@ -79,8 +80,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 while (true)
                 {
                     // Nacitani prichozi zpravy od klienta, kopirovani do textoveho retezce
-                    byte[] buffer = new byte[32768];
-                    int readBytesCount = socket.Receive(buffer, 0, 32768, SocketFlags.None);
+                    byte[] buffer = new byte[Consts.XmlClientBufferSize];
+                    int readBytesCount = socket.Receive(buffer, 0, Consts.XmlClientBufferSize, SocketFlags.None);
 
                     if (readBytesCount == 0)
                     {

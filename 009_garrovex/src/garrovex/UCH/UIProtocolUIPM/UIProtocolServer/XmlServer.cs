@@ -6,6 +6,7 @@ using garrovex.UCH.UIProtocolUIPM.Utils;
 using garrovex.UCH.UIProtocolUIPM.UIProtocolServer;
 using UIProtocolServer.Utils;
 using System.Collections.Generic;
+using garrovex.BRABEVO.Consts;
 using UIProtocolServer.UIProtocolServer;
 
 
@@ -45,8 +46,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
                 listener.Start();
 
-                clients = new SafeList<XmlClient>(10);
-                threads = new List<Thread>(10);
+                clients = new SafeList<XmlClient>(Consts.XmlServerMaxClients);
+                threads = new List<Thread>(Consts.XmlServerMaxClients);
 
                 acceptorThread = new Thread(Accept);
                 acceptorThread.Start();
