@@ -126,7 +126,7 @@ namespace UIProtocolServer.UIEventHandling.JScript {
         public System.Collections.Generic.Dictionary<string, object> updateModel(string modelId, string name, object value, garrovex.UCH.UIProtocolUIPM.UIEventHandling.ModelUpdateType modelUpdateType) {
             
                 // Same as the overload above, but the caller picks the update type instead of
-                // Update.
+                // partial.
                 try
                 {
                     List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem> mItems = new List<garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem>() { new garrovex.UCH.UIProtocolUIPM.ModelHandling.ModelItem(name, null, value) };
