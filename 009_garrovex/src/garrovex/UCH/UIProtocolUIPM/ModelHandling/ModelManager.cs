@@ -146,10 +146,10 @@ namespace garrovex.UCH.UIProtocolUIPM.ModelHandling
                 // without a dot is kept whole because IndexOf returns -1.
                 string locale = userLocale.Name.Substring(userLocale.Name.IndexOf(".") + 1);//trim owner (e.g. igs)
 
-                List<ModelItem> model = new List<ModelItem>();
-                model.Add(new ModelItem("language", null, locale));
+                List<ModelItem> update = new List<ModelItem>();
+                update.Add(new ModelItem("language", null, locale));
 
-                UpdateModel("public.model.variant.default", model, ModelUpdateType.complete, null, 0, "");
+                UpdateModel("public.model.variant.default", update, ModelUpdateType.complete, null, 0, "");
 
             }
         }
