@@ -10,6 +10,7 @@ using UIProtocolServer.Core.Interfaces;
 using UIProtocolServer.Core;
 using UIProtocolServer.Utils;
 using UIProtocolServer.UIProtocolServer;
+using garrovex.BRABEVO.Consts;
 
 namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 {
@@ -37,7 +38,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
         {
             this.server = server;
             this.socket = socket;
-            sendBuffer = new byte[32768];
+            sendBuffer = new byte[Consts.XmlClientBufferSize];
 
             remoteAddress = socket.RemoteEndPoint.ToString();
 
@@ -79,8 +80,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 while (true)
                 {
                     // Nacitani prichozi zpravy od klienta, kopirovani do textoveho retezce
-                    byte[] buffer = new byte[32768];
-                    int readBytesCount = socket.Receive(buffer, 0, 32768, SocketFlags.None);
+                    byte[] buffer = new byte[Consts.XmlClientBufferSize];
+                    int readBytesCount = socket.Receive(buffer, 0, Consts.XmlClientBufferSize, SocketFlags.None);
 
                     if (readBytesCount == 0)
                     {
@@ -196,9 +197,9 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public int Send(byte[] buffer2, int offset, int size)
+        public int Send(byte[] buffer, int offset, int size)
         {
-            int sentBytes = socket.Send(buffer2, offset, size, SocketFlags.None);
+            int sentBytes = socket.Send(buffer, offset, size, SocketFlags.None);
             Log.Write(SeverityEnum.Debug, "XmlClient", "Send", string.Format("Xml Server sent {0} bytes to {1}", size, remoteAddress));
             return sentBytes;
         }
@@ -207,8 +208,8 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
 
         private void ParseXmlRequest(XmlDocument document)
         {
-            Command item = new Command(document.DocumentElement);
-            CommandType commandType = item.Type;
+            Command command = new Command(document.DocumentElement);
+            CommandType commandType = command.Type;
             switch (commandType)
             {
                 case CommandType.Event:
@@ -218,13 +219,13 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                         Thread.Sleep(100);
                     }
 
-                    server.Gal_reference.HandleEvent(item, this);
+                    server.Gal_reference.HandleEvent(command, this);
                     break;
                 default:
                     break;
             }
 
-            item.Dispose();
+            command.Dispose();
         }
         #endregion
 
@@ -252,7 +253,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public void SendErrorResponse(string eventx, string severity, string description)
+        public void SendErrorResponse(string eventValue, string severity, string description)
         {
             try
             {
@@ -260,7 +261,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 XmlTextWriter xtw = new XmlTextWriter(new StringWriter(buffer));
                 xtw.Formatting = Formatting.Indented;
 
-                Command command = new Command(eventx, severity, description);
+                Command command = new Command(eventValue, severity, description);
                 command.WriteXmlTo(xtw);
 
 
@@ -278,7 +279,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
             }
         }
 
-        public void SendSimpleResponse(string eventx)
+        public void SendSimpleResponse(string eventValue)
         {
             try
             {
@@ -286,7 +287,7 @@ namespace garrovex.UCH.UIProtocolUIPM.UIProtocolServer
                 XmlTextWriter xtw = new XmlTextWriter(new StringWriter(buffer));
                 xtw.Formatting = Formatting.Indented;
 
-                Command command = new Command(eventx);
+                Command command = new Command(eventValue);
                 command.WriteXmlTo(xtw);
 
                 string data = buffer.ToString();
