@@ -56,9 +56,9 @@ namespace EventProtocolCommunicator
                 while (request != "")
                 {
                     int index = request.IndexOf('\0');
-                    string temp = request;
+                    string received = request;
                     // Cuts off the first message; the remainder after the terminator is kept in
-                    // temp for the next round.
+                    // received for the next round.
                     request = request.Substring(0, index);
                     //load settings to avoid XmlEntityResolvingAttacks
 
@@ -85,7 +85,7 @@ namespace EventProtocolCommunicator
 
                                 // Moves on to any further messages from the same buffer, e.g.
                                 // "a\0b\0" answers "a" and then "b".
-                                request = temp.Substring(index + 1);
+                                request = received.Substring(index + 1);
                             }
                             catch (XmlException)
                             {
